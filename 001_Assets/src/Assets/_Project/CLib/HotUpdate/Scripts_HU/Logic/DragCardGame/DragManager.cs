@@ -1,0 +1,71 @@
+using DG.Tweening;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using BookReader;
+
+public class DragManager : MonoBehaviour, IDragHandler, IBeginDragHandler, IEndDragHandler, IPointerDownHandler
+{
+    private DragCard dragCard;
+    private GameObject drag_icon;
+    private RectTransform rect;
+
+    private Vector3 dragPos;
+
+    private Vector3 endPos;//结束位置
+
+    private Node parentNode;
+
+    private bool isCanDrug = true;
+
+    public void Init(DragCard drag, Node node)
+    {
+        dragCard = drag;
+        parentNode = node;
+        drag_icon = gameObject;
+        endPos = new Vector3(drag.endX, drag.endY, 0);
+        rect = GetComponent<RectTransform>();
+
+        isCanDrug = true;
+    }
+
+    public void OnDrag(PointerEventData eventData)
+    {
+        if (!isCanDrug)
+            return;
+        if (RectTransformUtility.ScreenPointToWorldPointInRectangle(drag_icon.GetComponent<RectTransform>(), eventData.position, eventData.pressEventCamera, out dragPos))
+        {
+            drag_icon.transform.position = dragPos;
+        }
+    }
+
+    public void OnBeginDrag(PointerEventData eventData)
+    {
+        if (!isCanDrug)
+            return;
+    }
+
+    public void OnEndDrag(PointerEventData eventData)
+    {
+        float dis = Vector3.Distance(rect.localPosition, endPos);
+        if (dis > dragCard.dis)
+        {
+            rect.anchoredPosition3D = new Vector3(dragCard.x, dragCard.y, 0);
+            (parentNode as DragCardGame).DragResult(false, dragCard.audio);
+        }
+        else
+        {
+            rect.anchoredPosition3D = new Vector3(dragCard.endX, dragCard.endY, 0);
+            isCanDrug = false;
+            (parentNode as DragCardGame).DragResult(true, dragCard.audio);
+        }
+    }
+
+    public void OnPointerDown(PointerEventData eventData)
+    {
+        if (!isCanDrug)
+            return;
+        DebugLogManager.DebugInfo("OnPointerDown");
+        (parentNode as DragCardGame).ClickCard();
+    }
+}

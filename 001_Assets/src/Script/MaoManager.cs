@@ -1,0 +1,84 @@
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public class MapManager : MonoBehaviour
+{
+    Loading loading;
+
+    void Start()
+    {
+        loading = GetComponent<Loading>();
+        int isUpgrade = 0;
+        if (Singleton<MapModel>.Instance.IsUpgrade)
+        {
+            isUpgrade = 1;
+        }
+        DebugLogManager.DebugInfo("地图开始----");
+        SingletonMonoBehaviour<NetManager>.Instance.GetMapInfo(Singleton<MapModel>.Instance.CurGameId, GlobalVars.MAPGAMEFROM, GetServerDataCall, isUpgrade);
+    }
+
+    void GetServerDataCall(string text)
+    {
+        DebugLogManager.DebugInfo(text);
+        if (loading != null)
+        {
+            loading.ShowProgressInfo(99);
+        }
+        JObject data = JsonConvert.DeserializeObject<JObject>(text);
+        if (data["errorcode"].Value<int>() != 0)
+        {
+            SingletonMonoBehaviour<MethodManager>.Instance.OpenErrorInfo(data["msg"].Value<string>());
+            return;
+        }
+        Singleton<MapModel>.Instance.MapData = data;
+        //进入地图界面
+        GetMap();
+        //检测维护公告信息
+        string maintainCode = data["maintaincode"].Value<string>();
+        if (maintainCode != "0")
+        {
+            //可能的情况1为维护2为公告
+            string ntcCntt = data["maintain_notice"].Value<string>();
+            string ntcPunt = data["maintain_publisher"].Value<string>();
+            string ntcPunttime = data["maintain_publish_time"].Value<string>();
+            if (maintainCode == "1" || maintainCode == "2")
+            {
+                Singleton<NoticeModel>.Instance.OpenNotice(maintainCode, ntcCntt, ntcPunt, ntcPunttime, false, null);
+            }
+        }
+    }
+    void GetMap()
+    {
+        //判断缓存中是否已经下载完
+        if (Singleton<MapModel>.Instance.GetCacheMapDic() != null)
+        {
+            DebugLogManager.DebugInfo("关卡地图从缓存中加载");
+            Singleton<MapModel>.Instance.MapSprite = Singleton<MapModel>.Instance.GetCacheMapDic();
+            if (loading != null)
+            {
+                loading.ShowProgressInfo(100);
+                loading.async.allowSceneActivation = true;
+            }
+        }
+        else
+        {
+            string mapUrl = Singleton<MapModel>.Instance.MapData["info"]["map_url"].Value<string>();
+            StartCoroutine(SingletonMonoBehaviour<WWWManager>.Instance.FastWWW(mapUrl, LoadMapCallBack));
+        }
+    }
+
+    private void LoadMapCallBack(WWW www)
+    {
+        DebugLogManager.DebugInfo("加载已下载的地图");
+        Texture2D x = www.texture;
+        Sprite spr = Sprite.Create(x, new Rect(0, 0, x.width, x.height), new Vector2(0.5f, 0.5f));
+        Singleton<MapModel>.Instance.MapSprite = spr;
+        if (loading != null)
+        {
+            loading.ShowProgressInfo(100);
+            loading.async.allowSceneActivation = true;
+        }
+    }
+}

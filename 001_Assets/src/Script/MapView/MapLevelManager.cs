@@ -1,0 +1,12 @@
+using UnityEngine;
+using Newtonsoft.Json.Linq;
+public class MapLevelManager : MonoBehaviour {
+
+	void Start () {
+	
+	}
+	
+	void Update () {
+	
+	}
+}
