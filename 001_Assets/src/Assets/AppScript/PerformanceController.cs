@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using VoidAR.Core;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using Newtonsoft.Json.Linq;
@@ -876,9 +875,9 @@ public class PerformanceController : SingletonMonoBehaviour<PerformanceControlle
             ENBtn.SetActive(false);
             CNBtn.SetActive(true);
         }
-        if (ARPagesController.Instance.CurPageIndex != -1)
+        if (ARPagesController.Instance.currPageIndex != -1)
         {
-            ARPagesController.Instance.ReadPage(ARPagesController.Instance.CurPageIndex, false);
+            ARPagesController.Instance.ReadPage(ARPagesController.Instance.currPageIndex, false);
         }
     }
 }

@@ -111,7 +111,7 @@ public class CoverScanController : MonoBehaviour
         GlobalVars.CameraDevice_Idx = newcameraID;
         GetComponent<VoidARBehaviour>().CameraIndex = GlobalVars.CameraDevice_Idx;
         DebugLogManager.DebugInfo("New Camera idx = " + GlobalVars.CameraDevice_Idx);
-        if (VoidAR.GetInstance().state == VoidAR.EState.CAMERA_STARTED)
+        if (VoidAR.GetInstance().state == VoidAR.EState.E_Tracking)
         {
             VoidAR.GetInstance().StopCapture();
             VoidAR.GetInstance().CloseCamera();
@@ -364,7 +364,7 @@ public class CoverScanController : MonoBehaviour
             string markerKey = Path.GetFileNameWithoutExtension(name);
             string filePath = Path.Combine(FileManager.CoverPath, name);
             BookMarker bookMarker = new BookMarker(markerKey, OnLocalFind);
-            bookMarker.storageType = VoidAR.StorageType.ABSOLUTE;
+            bookMarker.storageType = VoidAR.StorageType.Absolute;
             bookMarker.SetPath(filePath);
             VoidAR.GetInstance().addTargetNew((IMarker)bookMarker);
         }

@@ -96,6 +96,12 @@ public enum ModuleID {
 
 public delegate void PanelCallBack(int id); //回调函数
 public class PanelManager : Singleton<PanelManager> {
+    public static class EPanel {
+        public const int _EnumPanelPlayerView = (int)ModuleID.PlayVideoUI;
+        public const int _EnumPanelPlayerControllerView = (int)ModuleID.PlayProcessUI;
+        public const int _EnumPanelQuestionView = (int)ModuleID.QuestionUI;
+        public const int _EnumPanelSpellWordView = (int)ModuleID.SpellWordUI;
+    }
     /// <summary>
     /// 面板层次
     /// </summary>

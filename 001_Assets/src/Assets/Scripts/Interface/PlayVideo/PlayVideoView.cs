@@ -25,7 +25,7 @@ public class PlayVideoView : SingletonMonoBehaviour<PlayVideoView>
     string startEffect = string.Empty;
     string endEffect = string.Empty;
 
-    Sequence sequence;
+    DG.Tweening.Sequence sequence;
     System.Action EndCallBack;
 
     /// <summary>

@@ -107,7 +107,7 @@ public class NetManagerModel : Singleton<NetManagerModel>
                 SingletonMonoBehaviour<PerformanceController>.Instance.CameraObj.SetActive(false);
                 Singleton<PanelManager>.Instance.OpenPanel(40, false, true, false);
                 UpgradeView upgradeView = ResManager.GetInstance().GetCompentForID<UpgradeView>(40);
-                if (Singleton<BuyBookZIPModel>.Instance.bookType == BuyBookZIPModel.BookType.book)
+                if (Singleton<BuyBookZIPModel>.Instance.bookType == BookType.NormalBook)
                 {
                     upgradeView.SetInfo(dataURL["info"]["upgrade_info"].Value<JObject>(), UpgradCallBack);
                 }
@@ -120,7 +120,7 @@ public class NetManagerModel : Singleton<NetManagerModel>
             }
             else
             {
-                if (Singleton<BuyBookZIPModel>.Instance.bookType == BuyBookZIPModel.BookType.book)
+                if (Singleton<BuyBookZIPModel>.Instance.bookType == BookType.NormalBook)
                 {
                     UpgradCallBack();
                 }

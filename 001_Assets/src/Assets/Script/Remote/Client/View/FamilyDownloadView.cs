@@ -1,5 +1,4 @@
 using UnityEngine;
-using VoidAR;
 using UnityEngine.UI;
 using Newtonsoft.Json.Linq;
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using VoidAR;
 using System.Collections.Generic;
 using UnityEngine.UI;
 using Newtonsoft.Json.Linq;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using VoidAR;
 using LitJson;
 using System.Collections.Generic;
 using UnityEngine.UI;

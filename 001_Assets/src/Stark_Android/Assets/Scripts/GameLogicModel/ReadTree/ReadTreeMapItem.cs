@@ -54,7 +54,7 @@ public class ReadTreeMapItem : MonoBehaviour {
         bookId = info["book_id"].Value<string>();
         if (curState == 0)
         {
-            if (Singleton<BuyBookZIPModel>.Instance.bookType != BOOKTYPE.NOBUY)
+            if (Singleton<BuyBookZIPModel>.Instance.bookType != BookType.NOBUY)
             {
                 ReadState.SetActive(true);
                 PlayBG.SetActive(true);
@@ -164,7 +164,7 @@ public class ReadTreeMapItem : MonoBehaviour {
             Singleton<UserDataManageModel>.Instance.TreeMap_UserData4(bookId);
             Singleton<CoverModel>.Instance.OpenCoverUI(3.0f, Info["child_star"].Value<int>(), Info["book_cover_big"].Value<string>());
         }
-        else if (Singleton<BuyBookZIPModel>.Instance.bookType != BOOKTYPE.NOBUY)
+        else if (Singleton<BuyBookZIPModel>.Instance.bookType != BookType.NOBUY)
         {
             View.InitOtherState();
             Singleton<ReadTreeMapModel>.Instance.CurPlayBookId = bookId;
@@ -267,7 +267,7 @@ public class ReadTreeMapItem : MonoBehaviour {
     }
     public void InitPlayState()
     {
-        if (curState != 1 && Singleton<BuyBookZIPModel>.Instance.bookType != BOOKTYPE.NOBUY)
+        if (curState != 1 && Singleton<BuyBookZIPModel>.Instance.bookType != BookType.NOBUY)
         {
             Playing.gameObject.SetActive(false);
             PlayProcess.gameObject.SetActive(false);

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// The view PanelManager adds to panel 86 ("UI_ReadAchievement"); nothing else uses it.
+/// </summary>
+public class AchievementView : MonoBehaviour {
+}

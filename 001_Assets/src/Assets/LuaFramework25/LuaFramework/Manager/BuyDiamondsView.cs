@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// The view PanelManager adds to panel 33 ("UI_BuyDiamonds"); nothing else uses it.
+/// </summary>
+public class BuyDiamondsView : MonoBehaviour {
+}

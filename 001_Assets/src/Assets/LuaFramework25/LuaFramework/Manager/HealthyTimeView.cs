@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// The view PanelManager adds to panel 20 ("UI_HealthyTime"); nothing else uses it.
+/// </summary>
+public class HealthyTimeView : MonoBehaviour {
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// The view PanelManager adds to panel 81 ("UI_Task"); nothing else uses it.
+/// </summary>
+public class TaskView : MonoBehaviour {
+}

@@ -1,0 +1,7 @@
+using UnityEngine.UI;
+
+/// <summary>
+/// An Image shown round (the users' avatars).
+/// </summary>
+public class CircleImage : Image {
+}

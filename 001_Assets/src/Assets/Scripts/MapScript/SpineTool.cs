@@ -1,0 +1,21 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// Plays and dresses the Spine skeleton on its object (the child's avatar).
+/// </summary>
+public class SpineTool : MonoBehaviour {
+    /// <summary>
+    /// Plays animation name (looping or once) at speed; onEnd runs when a single play ends.
+    /// </summary>
+    public void PlayAnimation(string name, bool loop = true, float speed = 1, Action onEnd = null) {
+        throw new NotImplementedException("see issue 10");
+    }
+
+    /// <summary>
+    /// Puts the attachment named attachmentName on slot (every caller passes false as option).
+    /// </summary>
+    public void DressUp(string slot, string attachmentName, bool option) {
+        throw new NotImplementedException("see issue 13");
+    }
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Kinds of scored play reported by name through ARReadController.DispatchScoreEvent.
+/// </summary>
+public enum ScoreType {
+    SpellWord
+}

@@ -1,0 +1,10 @@
+/// <summary>
+/// The commands the recording panel (RecordingView) sends to the page's AudioRecord.
+/// </summary>
+public enum ReaderCommandEnum {
+    Start,
+    Record,
+    Stop,
+    Delete,
+    Share,
+}

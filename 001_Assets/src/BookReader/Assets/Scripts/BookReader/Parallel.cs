@@ -1,0 +1,9 @@
+namespace BookReader {
+    /// <summary>
+    /// Runs its children together.
+    /// </summary>
+    public class Parallel : Node {
+        public Parallel() {
+        }
+    }
+}
