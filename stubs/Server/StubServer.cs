@@ -40,6 +40,8 @@ public class StubServer : IDisposable {
     /// <summary>The requests seen so far, oldest first.</summary>
     public List<StubRequest> Requests { get { lock (requests) return new List<StubRequest>(requests); } }
 
+    public void ClearRequests() { lock (requests) requests.Clear(); }
+
     static int FreePort() {
         var l = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
         l.Start();

@@ -1,14 +1,14 @@
-using System;
+using UnityEngine;
 
 /// <summary>
 /// 调试日志
 /// </summary>
 public static class DebugLogManager {
     public static void DebugInfo(string info) {
-        throw new NotImplementedException("see issue 3");
+        Debug.Log(info);
     }
 
     public static void DebugErrorInfo(string info) {
-        throw new NotImplementedException("see issue 3");
+        Debug.LogError(info);
     }
 }

@@ -1,13 +1,13 @@
-using System;
+using UnityEngine;
 
-// The app's language: sent to the server with every request, chosen in the family settings.
+// The app's language: sent to the server with every request, chosen in the family settings (kept across starts).
 public class Localization : Singleton<Localization> {
 
     public const string CHINESE = "cn";
     public const string ENGLISH = "en";
 
     public string CurrentLanguage {
-        get { throw new NotImplementedException("see issue 3"); }
-        set { throw new NotImplementedException("see issue 3"); }
+        get { return PlayerPrefs.HasKey("Language") ? PlayerPrefs.GetString("Language") : CHINESE; }
+        set { PlayerPrefs.SetString("Language", value); }
     }
 }
