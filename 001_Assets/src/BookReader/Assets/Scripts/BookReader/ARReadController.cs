@@ -49,8 +49,13 @@ public class ARReadController {
         }
     }
 
+    /// <summary>
+    /// Tells every OnReadEvent listener.
+    /// </summary>
     public void DispatchEvent(string eventName, int data) {
-        throw new NotImplementedException("see issue 8");
+        if (OnReadEvent != null) {
+            OnReadEvent(eventName, data);
+        }
     }
 
     public void DispatchScoreEvent(string name, float time, bool pass, string data) {
@@ -73,8 +78,29 @@ public class ARReadController {
         throw new NotImplementedException("see issue 8");
     }
 
+    /// <summary>
+    /// Switches on or off the book's Event and Timer nodes tagged tag.
+    /// </summary>
     public void ReadEventActive(string tag, bool active) {
-        throw new NotImplementedException("see issue 8");
+        if (bookTree != null) {
+            SetEventActive(bookTree.rootNode, tag, active);
+        }
+    }
+
+    private static void SetEventActive(Node node, string tag, bool active) {
+        if (node == null) {
+            return;
+        }
+        if (node.tag == tag) {
+            if (node is BookReader.Event) {
+                (node as BookReader.Event).SetActive(active);
+            } else if (node is BookReader.Timer) {
+                (node as BookReader.Timer).SetActive(active);
+            }
+        }
+        foreach (Node child in node.children) {
+            SetEventActive(child, tag, active);
+        }
     }
 
     public Node GetReadEventByTag(string tag) {

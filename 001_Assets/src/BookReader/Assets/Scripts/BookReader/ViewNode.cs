@@ -15,7 +15,36 @@ namespace BookReader {
         public string startEffect;
         public string endEffect;
 
+        //the view node's own part is over (its duration ran out, or its effect ended)
         protected bool stoped;
+
+        /// <summary>
+        /// With a duration: Running until it has passed, then Success; otherwise lastStatus.
+        /// </summary>
+        protected override Status OnUpdate() {
+            if (!stoped && duration > 0.0f && Time.time - nodeStartTime >= duration) {
+                stoped = true;
+            }
+            if (stoped) {
+                return Status.Success;
+            }
+            return lastStatus;
+        }
+
+        public override void Reset() {
+            base.Reset();
+            stoped = false;
+        }
+
+        /// <summary>
+        /// Removes the display object from the page.
+        /// </summary>
+        protected override void OnExit() {
+            if (displayObject != null) {
+                UnityEngine.Object.Destroy(displayObject);
+                displayObject = null;
+            }
+        }
 
         /// <summary>
         /// Calls onTimeout once seconds have passed.
