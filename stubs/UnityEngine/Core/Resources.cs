@@ -1,4 +1,4 @@
-// Stand-in of UnityEngine.Resources: a GameObject comes from the layout `<Resources>/<path>.prefab`; art asked for by path is a blank placeholder.
+// Stand-in of UnityEngine.Resources: a GameObject comes from the layout `<Resources>/<path>.prefab`, a sound from `<path>.wav|mp3|ogg`; other art asked for by path is a blank placeholder.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -36,7 +36,7 @@ namespace UnityEngine
             }
             string key = type.FullName + ":" + path;
             if (s_Cache.TryGetValue(key, out Object cached) && cached) return cached;
-            Object asset = Placeholder(type);
+            Object asset = type == typeof(AudioClip) ? LoadAudio(path) : Placeholder(type);
             if (asset == null) return null;
             asset.name = Path.GetFileName(path);
             s_Cache[key] = asset;
@@ -54,6 +54,17 @@ namespace UnityEngine
             go.name = Path.GetFileName(path);
             s_Cache[key] = go;
             return go;
+        }
+
+        // A shipped sound (<path>.wav/.mp3/.ogg), its length read from the file; else the blank clip
+        static Object LoadAudio(string path)
+        {
+            foreach (string ext in new[] { ".wav", ".mp3", ".ogg" })
+            {
+                string file = Path.Combine(Root, path + ext);
+                if (File.Exists(file)) return AudioClip.FromFileData(File.ReadAllBytes(file), Path.GetFileName(path));
+            }
+            return Placeholder(typeof(AudioClip));
         }
 
         static Object Placeholder(Type type)

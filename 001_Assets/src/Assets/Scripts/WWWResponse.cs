@@ -26,9 +26,18 @@ public class WWWResponse {
     }
 
     /// <summary>
-    /// The finished request's body as T (string or byte[]).
+    /// The finished request's body as T (string: the text, byte[]: the bytes); default when it did not finish.
     /// </summary>
     public T getData<T>() {
-        throw new NotImplementedException("see issue 3");
+        if (Raw == null) {
+            return default(T);
+        }
+        if (typeof(T) == typeof(string)) {
+            return (T)(object)Raw.text;
+        }
+        if (typeof(T) == typeof(byte[])) {
+            return (T)(object)Raw.bytes;
+        }
+        throw new NotSupportedException("WWWResponse.getData<" + typeof(T).Name + ">: only string or byte[]");
     }
 }

@@ -1,18 +1,34 @@
-using System;
 using UnityEngine;
 
-// The UI canvas's size, for views that lay themselves out by it.
+/// <summary>
+/// The UI canvas's size in canvas units, for views that lay themselves out by it: the screen's size divided by
+/// the canvas's scale factor (what a screen-space canvas measures), read again by each Init.
+/// </summary>
 public class CanvasSizeManager : SingletonMonoBehaviour<CanvasSizeManager> {
 
+    private float width;
+    private float height;
+    private bool isInit;
+
     public void Init() {
-        throw new NotImplementedException("see issue 3");
+        Canvas canvas = FindObjectOfType<Canvas>();
+        float scale = canvas != null && canvas.scaleFactor > 0f ? canvas.scaleFactor : 1f;
+        width = Screen.width / scale;
+        height = Screen.height / scale;
+        isInit = true;
     }
 
     public float GetCanvasWidth() {
-        throw new NotImplementedException("see issue 3");
+        if (!isInit) {
+            Init();
+        }
+        return width;
     }
 
     public float GetCanvasHeight() {
-        throw new NotImplementedException("see issue 3");
+        if (!isInit) {
+            Init();
+        }
+        return height;
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.Events;
@@ -6,48 +7,101 @@ using UnityEngine.Events;
 // The app's general helpers: scenes, camera and AI, server replies, errors and wait panels.
 public class MethodManager : SingletonMonoBehaviour<MethodManager> {
 
-    // Network reachable.
+    // Network reachable. Only asks: the callers choose what to do offline (the server heartbeat shows panel 28).
     public bool GetNetworkState() {
-        throw new NotImplementedException("see issue 3");
+        return Application.internetReachability != NetworkReachability.NotReachable;
     }
 
     // A server reply as JSON; null (and onError(code, message)) when its errorcode is not 0.
+    // The message is shown (error panel 999). A reply without errorcode (the account server's) counts as a success.
     public JObject ToJObject(string reply, Action<int, string> onError = null) {
-        throw new NotImplementedException("see issue 3");
+        JObject json;
+        try {
+            json = JObject.Parse(reply ?? string.Empty);
+        } catch (JsonReaderException e) {
+            DebugLogManager.DebugErrorInfo("ToJObject: not a JSON object: " + reply + "\n" + e.Message);
+            if (onError != null) {
+                onError(-1, e.Message);
+            }
+            return null;
+        }
+        JToken code = json["errorcode"];
+        if (code == null || code.Type == JTokenType.Null) {
+            return json;
+        }
+        int errorCode;
+        if (!int.TryParse(code.ToString(), out errorCode)) {
+            errorCode = -1;
+        }
+        if (errorCode == 0) {
+            return json;
+        }
+        JToken msgToken = json["msg"];
+        string msg = msgToken == null || msgToken.Type == JTokenType.Null ? string.Empty : msgToken.ToString();
+        DebugLogManager.DebugInfo("ToJObject errorcode = " + errorCode + " msg = " + msg);
+        if (!string.IsNullOrEmpty(msg)) {
+            OpenErrorInfo(msg);
+        }
+        if (onError != null) {
+            onError(errorCode, msg);
+        }
+        return null;
     }
 
+    // Now, in unix seconds.
     public long GetSysTime() {
-        throw new NotImplementedException("see issue 3");
+        return DateTimeOffset.UtcNow.ToUnixTimeSeconds();
     }
 
     // Shows the error panel (999) with the message.
     public void OpenErrorInfo(string message) {
-        throw new NotImplementedException("see issue 3");
+        Singleton<PanelManager>.Instance.OpenPanel(999, false, true, false);
+        ErrorInfoManager view = ResManager.GetInstance().GetCompentForID<ErrorInfoManager>(999);
+        view.SetInfo(message);
     }
 
+    // The pressed feedback of a button whose onClick the caller wires itself (the button shrinks while held).
     public void UIClickCall(GameObject target, UnityAction onClick) {
-        throw new NotImplementedException("see issue 3");
+        if (target.GetComponent<UIClickEffect>() == null) {
+            target.AddComponent<UIClickEffect>();
+        }
     }
 
+    // Forgets the login: the tokens LoginController keeps in PlayerPrefs, and the one in use.
     public void DeleteToken() {
-        throw new NotImplementedException("see issue 3");
+        PlayerPrefs.DeleteKey("access_token");
+        PlayerPrefs.DeleteKey("access_token_expires");
+        PlayerPrefs.DeleteKey("refresh_token");
+        PlayerPrefs.DeleteKey("refresh_token_expires");
+        PlayerPrefs.DeleteKey("token_time");
+        PlayerPrefs.DeleteKey("reToken_time");
+        PlayerPrefs.Save();
+        GlobalVars.AUTH_TOKEN = string.Empty;
     }
 
+    // Starts the server heartbeat (TimerObjManager): network checks and the token's refresh.
     public void ServerHeart() {
-        throw new NotImplementedException("see issue 3");
+        TimerObjManager.Instance.StartHeart();
     }
 
+    // Reloads the user's data (coins, VIP, settings) from the server into GlobalVars.UserDatas.
     public void UpdateUserDataInfo() {
-        throw new NotImplementedException("see issue 3");
+        SingletonMonoBehaviour<NetManager>.Instance.GetUserInitInfo(Singleton<LoginController>.Instance.UserInfoCallBack);
     }
 
     // The wait panel (46) with its text and progress.
     public void OpenWaitLoadingUI(string text, bool show) {
-        throw new NotImplementedException("see issue 4");
+        Singleton<PanelManager>.Instance.OpenPanel((int)ModuleID.WaitLoadingUI, true, false, false);
+        WaitLoadingView v = ResManager.GetInstance().GetCompentForID<WaitLoadingView>((int)ModuleID.WaitLoadingUI);
+        v.SetInfo(text, show);
     }
 
+    // Updates the open wait panel; nothing when it is not open.
     public void SetProcess(string text, bool show, float progress) {
-        throw new NotImplementedException("see issue 4");
+        WaitLoadingView v = ResManager.GetInstance().GetCompentForID<WaitLoadingView>((int)ModuleID.WaitLoadingUI);
+        if (v != null && v.gameObject.activeSelf) {
+            v.SetInfo(text, show, progress);
+        }
     }
 
     // Loads a scene through the loading scene.

@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 
 // Adds a panel's view component to the panel's GameObject.
@@ -13,7 +12,13 @@ public class CompentManager {
         return instance;
     }
 
+    //面板再次打开时已有该组件，不重复添加
     public void AddCompent<T>(GameObject window) where T : Component {
-        throw new NotImplementedException("see issue 4");
+        if (window == null) {
+            return;
+        }
+        if (window.GetComponent<T>() == null) {
+            window.AddComponent<T>();
+        }
     }
 }
