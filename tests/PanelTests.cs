@@ -8,7 +8,7 @@ public class PanelTests {
     public PanelTests() {
         TestApp.Fresh();
         EngineHost.SceneBuilder = Scenes.Build;
-        SceneManager.LoadScene(GlobalVars.START_SCENE);
+        SceneManager.LoadScene("Panels");   // a scene of only the canvases (the start scene runs the start-up)
     }
 
     static PanelManager Panels => Singleton<PanelManager>.Instance;

@@ -1,5 +1,5 @@
-// Stand-in of the app's web API: answers a request for /a/b with the file DIR/a/b, else DIR/a/b.json, else 404,
-// and prints each request (method, path, form fields). Runs as a program or in-process (tests).
+// Stand-in of the app's web API: answers a request for /a/b with the file DIR/a/b, else DIR/a/b.json ({server} in it
+// = this server's URL), else 404, and prints each request (method, path, form fields). Runs as a program or in-process (tests).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -78,6 +78,9 @@ public class StubServer : IDisposable {
             return;
         }
         byte[] reply = File.ReadAllBytes(file);
+        // a reply names the server's files (a book's zip, a cover) by full URL, as the real one does: {server} is this server
+        if (file.EndsWith(".json"))
+            reply = Encoding.UTF8.GetBytes(Encoding.UTF8.GetString(reply).Replace("{server}", ctx.Request.Url.GetLeftPart(UriPartial.Authority) + "/"));
         ctx.Response.ContentType = file.EndsWith(".json") ? "application/json; charset=utf-8" : "application/octet-stream";
         ctx.Response.ContentLength64 = reply.Length;
         ctx.Response.OutputStream.Write(reply, 0, reply.Length);

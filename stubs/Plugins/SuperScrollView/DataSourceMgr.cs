@@ -53,6 +53,18 @@ namespace SuperScrollView
             return mItemDataList[index];
         }
 
+        /// <summary>
+        /// Appends loadCount unchecked items after the others (their checked states stay), then runs onLoadMoreFinished.
+        /// The demo waits a second first to look like a server; the app's lists call it once their server answered.
+        /// </summary>
+        public void RequestLoadMoreDataList(int loadCount, System.Action onLoadMoreFinished)
+        {
+            int count = mItemDataList.Count;
+            for (int i = count; i < count + loadCount; i++) mItemDataList.Add(new ItemData { mId = i, mName = "Item" + i });
+            mTotalDataCount = mItemDataList.Count;
+            if (onLoadMoreFinished != null) onLoadMoreFinished();
+        }
+
         /// <summary>Removes the checked items; true when any was removed.</summary>
         public bool DeleteAllCheckedItem()
         {

@@ -159,6 +159,7 @@ public static class GlobalVars {
     public static readonly string MAP_SCENE = "Map";
     public static readonly string TextRead_SCENE = "TextRead";
     public static readonly string AI_SCENE = "AI";
+    public static readonly string LOADING_SCENE = "Loading";
     public static string CurLoadScene;
 
     //==========书的类型 (book_feature; case labels, so const)==========
@@ -222,21 +223,23 @@ public static class GlobalVars {
     /// 新精读模式是否开启
     /// </summary>
     public static bool GetNewQualityType() {
-        throw new NotImplementedException("see issue 8");
+        return currReadBook != null && currReadBook.feature == NEWQUALITYREAD3;
     }
 
     /// <summary>
     /// 音频书调试: 页面立即结束
     /// </summary>
     public static bool GetAudioReadType() {
-        throw new NotImplementedException("see issue 8");
+        //调试开关: 关
+        return false;
     }
 
     /// <summary>
     /// 视频书调试: 页面立即结束
     /// </summary>
     public static bool GetVideoReadType() {
-        throw new NotImplementedException("see issue 8");
+        //调试开关: 关
+        return false;
     }
 
     private static string ServerUrl() {

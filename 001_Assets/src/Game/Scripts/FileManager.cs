@@ -204,9 +204,24 @@ public static class FileManager {
     }
 
     /// <summary>
-    /// 绘本页图片转识别标记, progress: (index, count)
+    /// 绘本页图片转识别标记: 每页图片 (JPEG/PNG) 复制为 packagePath/Markers/图片名, 供 VoidAR 作图片识别目标.
+    /// 只做文件操作 (可在下载线程中调用). progress: 每转完一张回调 (已转张数, 总张数).
+    /// 图片缺失或不是 JPEG/PNG 时抛出异常 (安装失败).
     /// </summary>
     public static void ConvertMarkers(List<string> pageImages, string packagePath, Action<int, int> progress) {
-        throw new NotImplementedException("see issue 7");
+        string markerPath = Path.Combine(packagePath, "Markers");
+        Directory.CreateDirectory(markerPath);
+        for (int i = 0; i < pageImages.Count; i++) {
+            byte[] data = File.ReadAllBytes(Path.Combine(packagePath, pageImages[i]));
+            bool isJpeg = data.Length > 3 && data[0] == 0xFF && data[1] == 0xD8 && data[2] == 0xFF;
+            bool isPng = data.Length > 8 && data[0] == 0x89 && data[1] == 'P' && data[2] == 'N' && data[3] == 'G';
+            if (!isJpeg && !isPng) {
+                throw new InvalidDataException("page image is not a JPEG or PNG: " + pageImages[i]);
+            }
+            File.WriteAllBytes(Path.Combine(markerPath, Path.GetFileName(pageImages[i])), data);
+            if (progress != null) {
+                progress(i + 1, pageImages.Count);
+            }
+        }
     }
 }

@@ -104,25 +104,47 @@ public class MethodManager : SingletonMonoBehaviour<MethodManager> {
         }
     }
 
-    // Loads a scene through the loading scene.
-    public void LoadSceneManager(string scene, bool flag1 = false, bool flag2 = false) {
-        throw new NotImplementedException("see issue 5");
+    // Loads a scene through the loading scene (Loading loads GlobalVars.CurLoadScene with a progress bar).
+    // unloadAssets: free what the scene left behind first; isDownLoading: the loading scene also shows the book download ring.
+    public void LoadSceneManager(string scene, bool unloadAssets = false, bool isDownLoading = false) {
+        GlobalVars.CurLoadScene = scene;
+        Singleton<LoadingModel>.Instance.IsDownLoading = isDownLoading;
+        if (unloadAssets) {
+            Resources.UnloadUnusedAssets();
+        }
+        UnityEngine.SceneManagement.SceneManager.LoadScene(GlobalVars.LOADING_SCENE);
     }
 
+    // Plays the Chinese or the English voice (by GlobalVars.IsCN); callback when it has played to the end.
     public void AudioLanguage(string cnAudio, string enAudio, Action callback) {
-        throw new NotImplementedException("see issue 6");
+        SingletonMonoBehaviour<AudioManager>.Instance.LocalAudioCallBack(GlobalVars.IsCN ? cnAudio : enAudio, callback);
     }
 
+    // Removes a downloaded book: its package folder and its package record (the family page's delete).
     public void DeleteLocalBook(string bookId) {
-        throw new NotImplementedException("see issue 6");
+        if (string.IsNullOrEmpty(bookId)) {
+            return;
+        }
+        FileManager.DelectDirectory(System.IO.Path.Combine(FileManager.PackagePath, bookId));
+        CacheManager.DeletePackageSet(bookId);
+        DebugLogManager.DebugInfo("DeleteLocalBook " + bookId);
     }
 
+    // Hides an entry the iOS build does not offer; nothing on other platforms.
     public void IosHide(GameObject target) {
-        throw new NotImplementedException("see issue 6");
+        if (Application.platform == RuntimePlatform.IPhonePlayer && target != null) {
+            target.SetActive(false);
+        }
     }
 
+    // The scanner's cloud recognition off: matching stops and the AR script pauses (OpenAI turns them back on).
     public void CloseAI() {
-        throw new NotImplementedException("see issue 6");
+        GameObject arCamera = GameObject.Find("ARCamera");
+        CoverScanController scanner = arCamera != null ? arCamera.GetComponent<CoverScanController>() : null;
+        if (scanner != null) {
+            scanner.StopMatch();
+            scanner.CloseVoidARBehaviour();
+        }
     }
 
     public void OpenAI() {
@@ -133,17 +155,22 @@ public class MethodManager : SingletonMonoBehaviour<MethodManager> {
         throw new NotImplementedException("see issue 11");
     }
 
-    // The saved magic setting to MagicStrickController.
+    // The magic setting (GlobalVars.IsOpenMagic, saved by CacheMagic) to MagicStrickController.
     public void SetMagicState() {
-        throw new NotImplementedException("see issue 7");
+        SingletonMonoBehaviour<MagicStrickController>.Instance.Active = GlobalVars.IsOpenMagic;
     }
 
-    // Saves the magic setting (IsOpenMagic).
+    // Saves the magic setting (IsOpenMagic) so that it outlives a restart.
     public void CacheMagic() {
-        throw new NotImplementedException("see issue 15");
+        PlayerPrefs.SetInt("IsOpenMagic", GlobalVars.IsOpenMagic ? 1 : 0);
+        PlayerPrefs.Save();
     }
 
+    // The saved magic setting (now also GlobalVars.IsOpenMagic); none saved yet: the current one.
     public bool GetCacheMagic() {
-        throw new NotImplementedException("see issue 15");
+        if (PlayerPrefs.HasKey("IsOpenMagic")) {
+            GlobalVars.IsOpenMagic = PlayerPrefs.GetInt("IsOpenMagic") == 1;
+        }
+        return GlobalVars.IsOpenMagic;
     }
 }

@@ -82,6 +82,8 @@ public class VideoGuideView : MonoBehaviour
 		{
 			Singleton<TaskModel>.Instance.GetTaskResult(1);
 		}
+		if (GuideObj.activeSelf) Singleton<PanelManager>.Instance.ClosePanel(68); //mend: Skip left the guide open
+		Action cb = CallBack; CallBack = null; if (cb != null) cb(); //mend: the opener's callback never ran
 	}
 
 	private void OnClickSuJiao()

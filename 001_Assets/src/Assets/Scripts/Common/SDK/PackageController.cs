@@ -357,6 +357,7 @@ public class PackageController : MonoBehaviour
             }
 
             packageBookID = string.Empty;
+            downlaodPackage.step = 0; //mend: the step's progress no longer overwrites 100% (or the failure)
         }
 
         if (!string.IsNullOrEmpty(DownloadFailMessage))

@@ -184,7 +184,8 @@ public class FamilyReadView : MonoBehaviour
     private void GetMsgInfo(int page_no = 1)
     {
         IsGetData = false;
-        Singleton<FamilyMsgModel>.Instance.MsgInfoList.Clear();
+        Singleton<FamilyReadModel>.Instance.MsgInfoList.Clear();
+        Singleton<FamilyReadModel>.Instance.HideTimeIndex.Clear();
         SingletonMonoBehaviour<NetManager>.Instance.getReadingRecordsToServer(page_no,MsgInfoCallBack);
     }
 

@@ -2,9 +2,38 @@ using UnityEngine;
 
 namespace SuperScrollView
 {
-    // Pull-to-load-more list script of FamilyReadView (derived from SuperScrollView's demo). Its list behaviour: see issue 15.
-    public class ReadPullToMore : MonoBehaviour
+    // The reading records of FamilyReadView (61): a FamilyReadItem per record; more = the next page.
+    public class ReadPullToMore : PullToMoreList
     {
-        public int mLoadMoreCount;
+        private FamilyReadView view;
+
+        private FamilyReadView View {
+            get {
+                if (view == null) {
+                    view = GetComponentInParent<FamilyReadView>();
+                }
+                return view;
+            }
+        }
+
+        protected override string ItemPrefabName { get { return "ReadItem"; } }
+        protected override DataSourceMgr DataSource { get { return View.dataSourceMgr; } }
+        protected override bool IsGetData { get { return View.IsGetData; } }
+        protected override int DataCount { get { return Singleton<FamilyReadModel>.Instance.MsgInfoList.Count; } }
+
+        protected override void InitItem(GameObject item)
+        {
+            Item<FamilyReadItem>(item).Init();
+        }
+
+        protected override void SetItemData(GameObject item, ItemData itemData, int index)
+        {
+            item.GetComponent<FamilyReadItem>().SetItemData(itemData, index);
+        }
+
+        protected override void LoadMore()
+        {
+            View.UpdateMsgInfo(mPageNo + 1);
+        }
     }
 }

@@ -302,7 +302,7 @@ public class FamilySetView : MonoBehaviour
 
         ReadBookNum.text = GlobalVars.UserDatas.ReadBookNum.ToString() + "本";
         StudyDay.text = GlobalVars.UserDatas.ReadDays.ToString() + "天";
-        TodayReadTime.text = GlobalVars.UserDatas.ReadMinute.ToString() + "分钟";
+        TodayReadTime.text = GlobalVars.UserDatas.TodayReadMinute.ToString() + "分钟";
     }
 
     void Update()

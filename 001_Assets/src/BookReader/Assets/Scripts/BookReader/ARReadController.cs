@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using BookReader;
 using UnityEngine;
 using UnityEngine.UI;
@@ -45,9 +46,15 @@ public class ARReadController {
     /// </summary>
     public bool isNormalBook {
         get {
-            throw new NotImplementedException("see issue 8");
+            BookObject book = GlobalVars.currReadBook;
+            return book != null && (book.feature == GlobalVars.AUDIOREAD || book.feature == GlobalVars.VIDEOREAD);
         }
     }
+
+    //the sections being read now (BookMenu's current stage: "a-b"), and those of it already complete
+    private RangeInt readRange;
+    private bool hasReadRange;
+    private HashSet<int> completeSections = new HashSet<int>();
 
     /// <summary>
     /// Tells every OnReadEvent listener.
@@ -62,20 +69,91 @@ public class ARReadController {
         throw new NotImplementedException("see issue 10");
     }
 
+    /// <summary>
+    /// Whether the book's stages are all passed (its BookMenu's last stage full); false without a BookMenu.
+    /// </summary>
     public bool StagesPass() {
-        throw new NotImplementedException("see issue 8");
+        return bookMenu != null && bookMenu.StagesPass();
     }
 
+    /// <summary>
+    /// The stage reached in the book being read, as saved (-1: none yet).
+    /// </summary>
     public int GetReadStep() {
-        throw new NotImplementedException("see issue 8");
+        return PlayerPrefs.GetInt(ReadStepKey(), -1);
     }
 
+    /// <summary>
+    /// Saves the stage reached in the book being read.
+    /// </summary>
     public void SetReadStage(int stage) {
-        throw new NotImplementedException("see issue 8");
+        PlayerPrefs.SetInt(ReadStepKey(), stage);
+        PlayerPrefs.Save();
     }
 
+    private static string ReadStepKey() {
+        return "ReadStep_" + (GlobalVars.currReadBook != null ? GlobalVars.currReadBook.bookID : GlobalVars.BookId);
+    }
+
+    /// <summary>
+    /// The sections read now ("a-b", or "a"): each that completes gives SECTION_COMPLETE; once all have, the stage
+    /// after the saved one is saved and STAGE_CHANGE tells it.
+    /// </summary>
     public void SetReadRange(string range) {
-        throw new NotImplementedException("see issue 8");
+        string[] ends = range.Split('-');
+        int start = int.Parse(ends[0]);
+        int end = ends.Length > 1 ? int.Parse(ends[1]) : start;
+        readRange = new RangeInt(start, end - start);
+        hasReadRange = true;
+        completeSections.Clear();
+    }
+
+    /// <summary>
+    /// A section of the book has been read to its end (ARPagesController tells).
+    /// </summary>
+    public void OnSectionComplete(int sectionId) {
+        DispatchEvent(ReadEvent.SECTION_COMPLETE, sectionId);
+        if (!hasReadRange || sectionId < readRange.start || sectionId > readRange.end) {
+            return;
+        }
+        completeSections.Add(sectionId);
+        int count = GlobalVars.currReadBook.getSectionsCount(readRange);
+        if (completeSections.Count >= count) {
+            hasReadRange = false;
+            int stage = StageOfReadRange() + 1;
+            if (stage > GetReadStep()) {
+                SetReadStage(stage);
+            }
+            DispatchEvent(ReadEvent.STAGE_CHANGE, stage);
+        }
+    }
+
+    //the BookMenu stage (child tagged "a-b") the read range is; without a menu, the saved stage
+    private int StageOfReadRange() {
+        if (bookMenu != null) {
+            for (int i = 0; i < bookMenu.children.Count; i++) {
+                string tag = bookMenu.children[i].tag;
+                if (tag != null && tag.Split('-')[0] == readRange.start.ToString()) {
+                    return i;
+                }
+            }
+        }
+        return Math.Max(GetReadStep(), 0);
+    }
+
+    /// <summary>
+    /// The reading is over (its scene goes): listeners, trees and state of this reading are dropped.
+    /// </summary>
+    public void EndRead() {
+        OnReadEvent = null;
+        OnPlayScoreEvent = null;
+        bookTree = null;
+        bookMenu = null;
+        hasReadRange = false;
+        completeSections.Clear();
+        CurClickEventTag = "-1";
+        IsRightEvent = IsEnterEvent = IsEventOver = IsEnterGame = IsStageComplete = ARDisabled = false;
+        EnterGameIndex = 0;
     }
 
     /// <summary>

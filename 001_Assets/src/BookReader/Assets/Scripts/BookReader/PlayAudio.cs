@@ -90,7 +90,7 @@ namespace BookReader
 
         protected override void OnStart()
         {
-            if (GlobalVars.IsCN)
+            if (!GlobalVars.IsEnglishRead)
             {
                 if (GlobalVars.currReadBook.isBilingual)
                 {//双语

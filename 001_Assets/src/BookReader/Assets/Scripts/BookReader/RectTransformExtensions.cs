@@ -10,8 +10,11 @@ namespace BookReader {
             throw new NotImplementedException("see issue 10");
         }
 
+        // The width becomes newWidth, the pivot staying where it is.
         public static void SetWidth(this RectTransform trans, float newWidth) {
-            throw new NotImplementedException("see issue 6");
+            float delta = newWidth - trans.rect.width;
+            trans.offsetMin = trans.offsetMin - new Vector2(delta * trans.pivot.x, 0f);
+            trans.offsetMax = trans.offsetMax + new Vector2(delta * (1f - trans.pivot.x), 0f);
         }
 
         public static void SetHeight(this RectTransform trans, float newHeight) {

@@ -2,9 +2,39 @@ using UnityEngine;
 
 namespace SuperScrollView
 {
-    // Pull-to-load-more list script of FamilyMsgView (derived from SuperScrollView's demo). Its list behaviour: see issue 15.
-    public class MsgPullToMore : MonoBehaviour
+    // The message list of FamilyMsgView (36): a FamilyMsgItem per message; more = the messages after the last one.
+    public class MsgPullToMore : PullToMoreList
     {
-        public int mLoadMoreCount;
+        private FamilyMsgView view;
+
+        private FamilyMsgView View {
+            get {
+                if (view == null) {
+                    view = GetComponentInParent<FamilyMsgView>();
+                }
+                return view;
+            }
+        }
+
+        protected override string ItemPrefabName { get { return "MsgItem"; } }
+        protected override DataSourceMgr DataSource { get { return View.dataSourceMgr; } }
+        protected override bool IsGetData { get { return View.IsGetData; } }
+        protected override int DataCount { get { return FamilyMsgModel.Instance.MsgInfoList.Count; } }
+
+        protected override void InitItem(GameObject item)
+        {
+            Item<FamilyMsgItem>(item).Init();
+        }
+
+        protected override void SetItemData(GameObject item, ItemData itemData, int index)
+        {
+            item.GetComponent<FamilyMsgItem>().SetItemData(itemData, index);
+        }
+
+        protected override void LoadMore()
+        {
+            int count = FamilyMsgModel.Instance.MsgInfoList.Count;
+            View.UpdateMsgInfo(count > 0 ? FamilyMsgModel.Instance.MsgInfoList[count - 1]["notify_id"].ToString() : "0");
+        }
     }
 }
