@@ -4,7 +4,7 @@ using UnityEngine;
 // network every HeartTime seconds and opens the network-error panel (28) when it is gone, and counts the
 // access token's life down (GlobalVars.TOKEN_TIMEOUT) to refresh it in time. Remembers whether the
 // network-error panel is showing (NetErrorView clears it when the child confirms).
-public class TimerObjManager : MonoBehaviour {
+public class TimerObjManager : SingletonMonoBehaviour<TimerObjManager> {
 
     //两次检查网络的间隔(秒)
     public float HeartTime = 1f;
@@ -12,22 +12,6 @@ public class TimerObjManager : MonoBehaviour {
 
     bool IsHeart;
     float NextHeartTime;
-
-    private static TimerObjManager instance;
-
-    public static TimerObjManager Instance {
-        get {
-            if (instance == null) {
-                instance = FindObjectOfType<TimerObjManager>();
-                if (instance == null) {
-                    GameObject go = new GameObject(typeof(TimerObjManager).Name);
-                    DontDestroyOnLoad(go);
-                    instance = go.AddComponent<TimerObjManager>();
-                }
-            }
-            return instance;
-        }
-    }
 
     //开启心跳
     public void StartHeart() {
