@@ -26,6 +26,7 @@ public class ReaderTests {
         ARReadController.Instance.EndRead();    // the last test's reader went without its OnDestroy (EngineHost.Reset)
         EngineHost.SceneBuilder = Scenes.Build;
         VoidARNative.ResetDevice();
+        VoidAR.GetInstance().unloadResource();  // nor the AR camera's (its page markers)
         GlobalVars.UserDatas = new UserData();
         GlobalVars.IsEnglishRead = GlobalVars.IsGroupPackage = false;
         GlobalVars.CurLoadScene = null;
@@ -47,6 +48,9 @@ public class ReaderTests {
         Directory.CreateDirectory(dir);
         File.WriteAllText(Path.Combine(dir, "book.txt"), string.Format(Head, feature, bilingual ? "true" : "false") + body);
         foreach (string wav in new[] { "p1.wav", "p2.wav", "cn1.wav", "a.wav" }) File.WriteAllBytes(Path.Combine(dir, wav), Wav(1));
+        var book = new BookObject(Id);      // the page pictures become markers (<book>/Markers/<image>)
+        foreach (string image in book.pageImagesList) File.WriteAllBytes(Path.Combine(dir, image), new byte[] { 0x89, 0x50, 0x4E, 0x47, 13, 10, 26, 10, 0 });
+        FileManager.ConvertMarkers(book.pageImagesList, dir, null);
         GlobalVars.BookId = Id;
         GlobalVars.currReadBook = offline ? null : new BookObject(Id);
         Application.internetReachability = offline ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork;
@@ -95,14 +99,17 @@ public class ReaderTests {
         Open("qualityread", TwoPages);
         int completes = 0;
         ARReadController.Instance.OnReadEvent += (e, d) => { if (e == ReadEvent.PAGE_COMPLETE) completes++; };
-        Pages.OnFind("p1");
+        Assert.Contains("tracked", VoidARNative.Scan("p1"));    // the Player's `scan p1`: the camera sees page 1's marker
         TestApp.RunUntil(() => Pages.currPageIndex == 1);
         Assert.Equal(1, Pages.CurrSection.id);
         TestApp.RunUntil(() => Read(1));
         EngineHost.RunFrames(5);
         Assert.Equal(1, completes);
         Assert.True(Panel((int)ModuleID.PageNumUI).transform.Find("ScrollView/Viewport/Content/Group1/PageNumObj/Page1/state").gameObject.activeSelf);
-        Pages.OnFind("p1");     // read again: no second PAGE_COMPLETE
+        VoidARNative.LookAway();
+        EngineHost.Step();
+        VoidARNative.Scan("p1");    // seen again: read again, no second PAGE_COMPLETE
+        TestApp.RunUntil(() => Pages.GetAudioSource().isPlaying);
         EngineHost.RunFrames(50);
         Assert.Equal(1, completes);
         Pages.OnFind("nokey");  // an unknown marker changes nothing

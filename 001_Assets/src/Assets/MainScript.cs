@@ -246,7 +246,7 @@ public class MainScoreResult : MonoBehaviour {
         asrClass.CallStatic("homeQuite");
 
         //获取分类数据
-        CategoryType = Ucamera.GetComponent<MainScript>().type;
+        CategoryType = Ucamera.GetComponent<MainScript>().currentPosition == "2" ? 1 : 0;   // the mode's list (type is the scoring flag)
         content.GetComponent<PopuLateGrid>().Init();
 
         buttonView.SetActive(false);

@@ -60,8 +60,8 @@ public class VoidARDefaultHelper : IVoidARHelper
     public byte[] GetNewCloudTarget(ref int cloudCode, byte[] url, byte[] name, byte[] metadata, ref int width, ref int height) { return VoidARNative.GetNewCloudTarget(ref cloudCode, url, name, metadata, ref width, ref height); }
     public void SetUser(string accessKey, string secretKey, int useCloud, int privateCloud, string host, int port, string path) { VoidARNative.SetUser(accessKey, secretKey, useCloud, privateCloud, host, port, path); }
     public void EnabledExtensionTracking(bool use) { VoidARNative.ExtensionTracking = use; }
-    public void AddImageTarget(string path, int storageType) { VoidARNative.AddTarget(path); }
-    public void AddImageBinaryTarget(string path) { VoidARNative.AddTarget(path); }
+    public void AddImageTarget(string path, int storageType) { VoidARNative.AddTarget(path, storageType == 0); }
+    public void AddImageBinaryTarget(string path) { VoidARNative.AddTarget(path, false); }
     public void FinishAddImageTargets() { VoidARNative.TargetsLoaded = true; }
     public void saveImageTargetDescriptor(string path) { VoidARNative.SaveTargetDescriptor(path); }
     public void RemoveImageTarget(string name) { VoidARNative.RemoveTarget(name); }

@@ -8,7 +8,7 @@ using UnityEngine;
 
 /// <summary>
 /// The one AR camera device. It grants permission and opens; it has no picture, so what it "sees" is named by the host:
-/// Scan(name) makes a registered image target whose path or file name is `name` tracked (reported by GetMatchResult while
+/// Scan(name) makes a loaded image target whose path or file name (less its extension) is `name` tracked (reported by GetMatchResult while
 /// matching runs), and, while cloud matching is on (VoidAR-Plugin's _startCloudMatching) and the network is up, queues one
 /// cloud result whose name and metadata are `name` with a blank camera image, handed out once by GetNewCloudTarget.
 /// </summary>
@@ -142,7 +142,15 @@ public static class VoidARNative
 
     internal static int GetTrackingStatus() { return Capturing && Matching && tracked != null ? 1 : 0; }
 
-    internal static void AddTarget(string path) { if (!targets.Contains(path)) targets.Add(path); TargetsLoaded = false; }
+    // a target is its picture (or descriptor) file, absolute or, for StorageType.Assets, in the app's assets (the
+    // streaming-assets folder here); one whose file cannot be read is not loaded and is never seen
+    internal static void AddTarget(string path, bool inAssets)
+    {
+        string file = inAssets && !Path.IsPathRooted(path) ? Path.Combine(Application.streamingAssetsPath, path) : path;
+        if (!File.Exists(file)) { Debug.LogWarning("VoidAR: cannot load target " + path); return; }
+        if (!targets.Contains(path)) targets.Add(path);
+        TargetsLoaded = false;
+    }
 
     // the descriptor cache: here, the list of target paths, one a line
     internal static void SaveTargetDescriptor(string path) { File.WriteAllLines(path, targets); }

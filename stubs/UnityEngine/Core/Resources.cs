@@ -69,7 +69,7 @@ namespace UnityEngine
 
         static Object Placeholder(Type type)
         {
-            if (type == typeof(Sprite)) return new Sprite();
+            if (type == typeof(Sprite)) return Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), new Vector2(0.5f, 0.5f));   // a sprite always has its texture
             if (type == typeof(Texture2D) || type == typeof(Texture)) return new Texture2D(1, 1);
             if (type == typeof(AudioClip)) return new AudioClip();
             if (type == typeof(Shader)) return new Shader();

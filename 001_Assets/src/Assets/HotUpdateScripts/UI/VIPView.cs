@@ -111,10 +111,11 @@ public class VIPView : MonoBehaviour
 
     private void OnClickReturn()
     {
+        Action returnCallBack = ReturnCallBack;
         Singleton<PanelManager>.Instance.ClosePanel(45);
-        if (ReturnCallBack != null)
+        if (returnCallBack != null)
         {
-            ReturnCallBack();
+            returnCallBack();
         }
 
         Singleton<BuyBookZIPModel>.Instance.UpdatePayData();

@@ -19,6 +19,8 @@ public class BuyBookZIPModel : Singleton<BuyBookZIPModel> {
     private Action curAllowedCall;
     //what runs when the server agrees to the download (CheckBookCall)
     private Action checkBookCall;
+    //the book the buy panel was opened for, until it may be downloaded
+    private JObject curBuyBook;
 
     /// <summary>
     /// The entitlement gate before a book's download. Allowed (free, bought, VIP, activated): the download panel
@@ -40,6 +42,7 @@ public class BuyBookZIPModel : Singleton<BuyBookZIPModel> {
             }
             return;
         }
+        curBuyBook = book;
         Singleton<PanelManager>.Instance.OpenPanel(ConfirmBuyPanelId, true, false, false);
         ConfirmBuyView view = ResManager.GetInstance().GetCompentForID<ConfirmBuyView>(ConfirmBuyPanelId);
         view.SetCallBack(BoughtCall, Flag(book, "book_price"), Flag(book, "only_active_code") == 1);
@@ -47,6 +50,7 @@ public class BuyBookZIPModel : Singleton<BuyBookZIPModel> {
 
     //bought or activated through the buy panel: the book is the user's now
     private void BoughtCall() {
+        curBuyBook = null;
         Singleton<PanelManager>.Instance.OpenPanel(DownLoadViewPanelId, false, false, false);
         if (curAllowedCall != null) {
             curAllowedCall();
@@ -133,12 +137,19 @@ public class BuyBookZIPModel : Singleton<BuyBookZIPModel> {
         Singleton<FamilySetModel>.Instance.IsMainEnter = true;
     }
 
-    // On leaving VIP or balance: the book being bought sees the new VIP/balance.
+    // On leaving VIP or balance: the shelf of the book being bought shows the new balance and access.
     public void UpdatePayData() {
-        throw new NotImplementedException("see issue 16");
+        if (bookListView != null) {
+            bookListView.PayUpdateData();
+        }
     }
 
+    // Back from paying for a book's download: the book waiting on the buy panel downloads if the user may now
+    // (became VIP); else it stays waiting.
     public void PayDownloadCallBack() {
-        throw new NotImplementedException("see issue 16");
+        if (curBuyBook != null && MayDownload(curBuyBook)) {
+            Singleton<PanelManager>.Instance.ClosePanel(ConfirmBuyPanelId);
+            BoughtCall();
+        }
     }
 }

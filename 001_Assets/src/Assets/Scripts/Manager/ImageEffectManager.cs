@@ -41,6 +41,13 @@ public class ImageEffectManager : SingletonMonoBehaviour<ImageEffectManager> {
     }
 
     /// <summary>
+    /// The effect kept for the next image (GetImageEffect(string)).
+    /// </summary>
+    public string keptEffect {
+        get { return effect; }
+    }
+
+    /// <summary>
     /// Keeps effect for the next image handed over by GetImageData(Image) or GetImageScaleData.
     /// </summary>
     public void GetImageEffect(string effect) {

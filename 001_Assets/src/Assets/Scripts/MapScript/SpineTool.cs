@@ -1,4 +1,5 @@
 using System;
+using Spine.Unity;
 using UnityEngine;
 
 /// <summary>
@@ -13,9 +14,10 @@ public class SpineTool : MonoBehaviour {
     }
 
     /// <summary>
-    /// Puts the attachment named attachmentName on slot (every caller passes false as option).
+    /// Puts the attachment named attachmentName on slot of its SkeletonGraphic (the avatar's clothes).
+    /// Every caller passes false as option; nothing tells what true would change, so it changes nothing.
     /// </summary>
     public void DressUp(string slot, string attachmentName, bool option) {
-        throw new NotImplementedException("see issue 13");
+        GetComponent<SkeletonGraphic>().Skeleton.SetAttachment(slot, attachmentName);
     }
 }

@@ -1,11 +1,16 @@
-using System;
 using UnityEngine;
+using UnityEngine.UI;
 
 /// <summary>
 /// Sets the Text on its object.
 /// </summary>
 public class TextManager : MonoBehaviour {
-    public void SetInfo(string text) {
-        throw new NotImplementedException("see issue 13");
+    private Text text;
+
+    public void SetInfo(string info) {
+        if (text == null) {
+            text = GetComponent<Text>();
+        }
+        text.text = info;
     }
 }

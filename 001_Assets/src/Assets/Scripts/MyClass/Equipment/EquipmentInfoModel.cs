@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
@@ -20,24 +19,50 @@ public class EquipmentInfoModel : Singleton<EquipmentInfoModel> {
     public SpineTool spineTool;
     public EquipmentShowView EquView;
 
+    //the icons downloaded so far, by goods id (the shop cells, the buy panels and the wardrobe share them)
+    private readonly Dictionary<string, Sprite> iconDic = new Dictionary<string, Sprite>();
+    //what each slot wears now: "id@spine name"
+    private readonly Dictionary<string, string> changeDic = new Dictionary<string, string>();
+
     public void AddDataToDic(string goodsId, Sprite icon) {
-        throw new NotImplementedException("see issue 16");
+        iconDic[goodsId] = icon;
     }
 
+    // The goods' icon, or null while it is not downloaded.
     public Sprite GetDicKey(string goodsId) {
-        throw new NotImplementedException("see issue 16");
+        Sprite icon;
+        return goodsId != null && iconDic.TryGetValue(goodsId, out icon) ? icon : null;
     }
 
     // Records the prop chosen for a slot ("id@name"), one per slot.
     public void AddDdataToChangeDic(string slot, string prop) {
-        throw new NotImplementedException("see issue 16");
+        changeDic[slot] = prop;
     }
 
+    // The ids of the props worn now, one per slot.
     public List<string> GetChangePropData() {
-        throw new NotImplementedException("see issue 16");
+        List<string> ids = new List<string>();
+        foreach (string prop in changeDic.Values) {
+            ids.Add(prop.Split('@')[0]);
+        }
+        return ids;
     }
 
+    // Forgets the worn props (a new dress comes from the server).
+    public void ClearChangeDic() {
+        changeDic.Clear();
+    }
+
+    // The worn marks of the wardrobe's cells follow the props worn now.
     public void UpdateEquState() {
-        throw new NotImplementedException("see issue 16");
+        if (EquView == null) {
+            return;
+        }
+        List<string> worn = GetChangePropData();
+        foreach (EquipenmtInfoItem item in EquView.GetComponentsInChildren<EquipenmtInfoItem>()) {
+            if (item.State != null) {
+                item.State.SetActive(worn.Contains(item.GoodsId));
+            }
+        }
     }
 }

@@ -88,6 +88,7 @@ public class ShopBuyView : MonoBehaviour
         {
             SingletonMonoBehaviour<AudioManager>.Instance.LocalAudio("Audio/Spendmoney", false);
             GlobalVars.UserDatas.UserGold -= CurPrice;
+            Singleton<EquipmentInfoModel>.Instance.CurGold = GlobalVars.UserDatas.UserGold;
             Singleton<EquipmentInfoModel>.Instance.shopView.UpdateGold();
             SingletonMonoBehaviour<MethodManager>.Instance.OpenErrorInfo((string)jsonData["msg"]);
             OnClickClose();

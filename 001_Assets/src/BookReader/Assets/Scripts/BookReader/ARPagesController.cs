@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using BookReader;
 using UnityEngine;
+using UnityEngine.UI;
 
 /// <summary>
 /// The reader's page side ("PageContent"): builds and ticks the book's node tree, runs the page found or chosen.
@@ -102,19 +103,25 @@ public class ARPagesController : MonoBehaviour {
         }
     }
 
-    //the book's page markers, known to the AR camera when the scene has one: a marker seen finds its page
+    //the book's page markers, known to the AR camera when the scene has one: a marker seen finds its page.
+    //A page's marker is its picture as the install left it (FileManager.ConvertMarkers: <book>/Markers/<image>).
     private void AddPageMarkers() {
         if (FindObjectOfType<VoidARBehaviour>() == null) {
             return;
         }
-        string folder = Path.Combine(FileManager.PackagePath, GlobalVars.currReadBook.bookID);
+        string folder = Path.Combine(FileManager.PackagePath, GlobalVars.currReadBook.bookID, "Markers");
         foreach (Page page in AllPages()) {
             if (string.IsNullOrEmpty(page.key)) {
                 continue;
             }
+            string image = GlobalVars.currReadBook.GetPageImageName(page.index);
+            if (string.IsNullOrEmpty(image)) {
+                DebugLogManager.DebugErrorInfo("AddPageMarkers: page " + page.index + " (marker " + page.key + ") has no image");
+                continue;
+            }
             BookMarker marker = new BookMarker(page.key, OnMarker);
             marker.storageType = VoidAR.StorageType.Absolute;
-            marker.SetPath(Path.Combine(folder, page.key + ".jpg"));
+            marker.SetPath(Path.Combine(folder, Path.GetFileName(image)));
             VoidAR.GetInstance().addTargetNew(marker);
         }
         VoidAR.GetInstance().FinishAddImageTarget();
@@ -341,7 +348,44 @@ public class ARPagesController : MonoBehaviour {
         throw new NotImplementedException("see issue 11");
     }
 
+    /// <summary>
+    /// A hot-spot of the page: the book's picture src (none: an invisible one) at rect's x, y, rect's size. A tap on
+    /// it is a tap on the page's ARButton whose key is key (ignored while ARReadController.ARDisabled).
+    /// </summary>
     public GameObject CreateHotObject(string src, Rect rect, string key) {
-        throw new NotImplementedException("see issue 9");
+        Vector2 size = new Vector2(rect.width, rect.height);
+        Image image = ARReadController.Instance.AddUIImage(src, true, img => img.rectTransform.sizeDelta = size);
+        GameObject hot = image.gameObject;
+        hot.name = "Hot_" + key;
+        if (string.IsNullOrEmpty(src)) {
+            image.color = Color.clear;
+        }
+        ImageEffectManager.Instance.GetCenterData(null, image.rectTransform, rect.x, rect.y);
+        image.rectTransform.sizeDelta = size;
+        hot.AddComponent<Button>().onClick.AddListener(() => OnHotClick(key));
+        return hot;
+    }
+
+    private void OnHotClick(string key) {
+        if (ARReadController.Instance.ARDisabled || pageTree == null) {
+            return;
+        }
+        ARButton button = FindARButton(pageTree.rootNode, key);
+        if (button != null) {
+            button.OnClick();
+        }
+    }
+
+    private static ARButton FindARButton(Node node, string key) {
+        if (node is ARButton && (node as ARButton).key == key) {
+            return node as ARButton;
+        }
+        foreach (Node child in node.children) {
+            ARButton found = FindARButton(child, key);
+            if (found != null) {
+                return found;
+            }
+        }
+        return null;
     }
 }

@@ -1,5 +1,7 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 using BookReader;
 using UnityEngine;
 using UnityEngine.UI;
@@ -55,6 +57,8 @@ public class ARReadController {
     private RangeInt readRange;
     private bool hasReadRange;
     private HashSet<int> completeSections = new HashSet<int>();
+    //the EventOpentions visited (their tags), by page index
+    private Dictionary<int, HashSet<string>> eventOpentionStateDic = new Dictionary<int, HashSet<string>>();
 
     /// <summary>
     /// Tells every OnReadEvent listener.
@@ -151,6 +155,7 @@ public class ARReadController {
         bookMenu = null;
         hasReadRange = false;
         completeSections.Clear();
+        eventOpentionStateDic.Clear();
         CurClickEventTag = "-1";
         IsRightEvent = IsEnterEvent = IsEventOver = IsEnterGame = IsStageComplete = ARDisabled = false;
         EnterGameIndex = 0;
@@ -185,63 +190,238 @@ public class ARReadController {
         throw new NotImplementedException("see issue 10");
     }
 
+    /// <summary>
+    /// A button of node was tapped whose onClick names no method of it: the read event (Event or Timer) tagged
+    /// eventName is switched on.
+    /// </summary>
     public void OnClickEvent(Node node, string eventName) {
-        throw new NotImplementedException("see issue 9");
+        DebugLogManager.DebugInfo("OnClickEvent " + node.NodeName + " -> " + eventName);
+        if (bookTree == null || !(bookTree.GetNodeByTag(eventName) is IReadEvent)) {
+            DebugLogManager.DebugErrorInfo("OnClickEvent: the book has no event " + eventName);
+            return;
+        }
+        ReadEventActive(eventName, true);
     }
 
+    /// <summary>
+    /// Whether the EventOpention tagged tag on page pageIndex has been visited in this reading.
+    /// </summary>
     public bool CheckEventOpentionState(int pageIndex, string tag) {
-        throw new NotImplementedException("see issue 9");
+        HashSet<string> tags;
+        return eventOpentionStateDic.TryGetValue(pageIndex, out tags) && tags.Contains(tag);
     }
 
+    /// <summary>
+    /// The EventOpention tagged tag on page pageIndex has been visited.
+    /// </summary>
     public void UpdateEventOpentionStateDic(int pageIndex, string tag) {
-        throw new NotImplementedException("see issue 9");
+        HashSet<string> tags;
+        if (!eventOpentionStateDic.TryGetValue(pageIndex, out tags)) {
+            tags = new HashSet<string>();
+            eventOpentionStateDic[pageIndex] = tags;
+        }
+        tags.Add(tag);
     }
 
     public void EnableMaskButton(bool enable) {
         throw new NotImplementedException("see issue 10");
     }
 
+    /// <summary>
+    /// A new Image on the page (PageContent) showing the picture src: the book's file (inPackage), else the app's
+    /// Resources picture. The picture loads after this returns; then the Image takes its size and onLoaded gets it.
+    /// </summary>
     public Image AddUIImage(string src, bool inPackage, Action<Image> onLoaded = null) {
-        throw new NotImplementedException("see issue 9");
+        Image image = NewPageObject(src, typeof(Image)).GetComponent<Image>();
+        LoadImage(image, src, inPackage, onLoaded);
+        return image;
     }
 
+    /// <summary>
+    /// A new Button on the page with the picture src as its Image (loaded as AddUIImage does).
+    /// </summary>
     public Button AddUIButton(string src, bool inPackage, Action<Image> onLoaded = null) {
-        throw new NotImplementedException("see issue 9");
+        Image image = AddUIImage(src, inPackage, onLoaded);
+        Button button = image.gameObject.AddComponent<Button>();
+        button.targetGraphic = image;
+        return button;
     }
 
+    /// <summary>
+    /// A new RawImage on the page, showing the picture src when one is given (it then takes its size).
+    /// </summary>
     public RawImage AddUIRawImage(string src, bool inPackage) {
-        throw new NotImplementedException("see issue 9");
+        RawImage rawImage = NewPageObject(src, typeof(RawImage)).GetComponent<RawImage>();
+        if (!string.IsNullOrEmpty(src)) {
+            ARPagesController.Instance.StartCoroutine(LoadTexture(src, inPackage, texture => {
+                if (rawImage != null && texture != null) {
+                    rawImage.texture = texture;
+                    rawImage.SetNativeSize();
+                }
+            }));
+        }
+        return rawImage;
     }
 
+    /// <summary>
+    /// A new Text on the page at x, y (canvas units from the page's top-left, y upwards).
+    /// </summary>
     public Text AddUIText(string text, float x, float y) {
-        throw new NotImplementedException("see issue 9");
+        Text displayText = NewPageObject("Text", typeof(Text)).GetComponent<Text>();
+        displayText.text = text;
+        displayText.rectTransform.anchoredPosition = new Vector2(x, y);
+        return displayText;
     }
 
     public Image CreateUIImage() {
         throw new NotImplementedException("see issue 10");
     }
 
+    /// <summary>
+    /// Loads the picture src into image (after this returns): the book's file (inPackage), else the app's. The
+    /// image takes the picture's size, then onLoaded gets it, with the effect ImageEffectManager kept for the next
+    /// image as it was at this call (the node's start effect, whatever other images loaded meanwhile); a picture
+    /// that cannot be read leaves the image as it was (logged), onLoaded still gets it. Nothing happens for an
+    /// image gone meanwhile.
+    /// </summary>
     public void LoadImage(Image image, string src, bool inPackage, Action<Image> onLoaded) {
-        throw new NotImplementedException("see issue 9");
+        string effect = ImageEffectManager.Instance.keptEffect;
+        ARPagesController.Instance.StartCoroutine(LoadTexture(src, inPackage, texture => {
+            if (image == null) {
+                return;
+            }
+            if (texture != null) {
+                image.sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
+                image.SetNativeSize();
+            }
+            if (onLoaded != null) {
+                ImageEffectManager.Instance.GetImageEffect(effect);
+                onLoaded(image);
+            }
+        }));
     }
 
     public void LoadSprite(string src, bool inPackage, Action<Sprite> onLoaded) {
         throw new NotImplementedException("see issue 10");
     }
 
+    /// <summary>
+    /// A copy of the app's prefab src (Resources) on the page, on the layer named (when one is); null (logged)
+    /// when the app has no such prefab.
+    /// </summary>
     public GameObject AddPrefabObject(string src, string layer) {
-        throw new NotImplementedException("see issue 9");
+        GameObject prefab = Resources.Load<GameObject>(src);
+        if (prefab == null) {
+            DebugLogManager.DebugErrorInfo("AddPrefabObject: no prefab " + src);
+            return null;
+        }
+        GameObject obj = UnityEngine.Object.Instantiate(prefab, ARPagesController.Instance.transform);
+        SetLayer(obj, layer);
+        return obj;
     }
 
+    /// <summary>
+    /// Loads the book's asset bundle src (its file in the book folder) and puts a copy of its model on the page
+    /// (the asset named as the file, else its first), on the layer named; onLoaded gets it. Nothing (logged) when
+    /// the bundle cannot be read.
+    /// </summary>
     public void LoadAssetsBundleFromPackage(string src, Action<GameObject> onLoaded, string layer) {
-        throw new NotImplementedException("see issue 9");
+        ARPagesController.Instance.StartCoroutine(LoadBundle(src, onLoaded, layer));
     }
 
+    private IEnumerator LoadBundle(string src, Action<GameObject> onLoaded, string layer) {
+        string path = Path.Combine(FileManager.PackagePath, GlobalVars.currReadBook.bookID, src);
+        AssetBundleCreateRequest request = AssetBundle.LoadFromFileAsync(path);
+        yield return request;
+        AssetBundle bundle = request.assetBundle;
+        if (bundle == null) {
+            DebugLogManager.DebugErrorInfo("LoadAssetsBundleFromPackage: cannot read " + path);
+            yield break;
+        }
+        string name = Path.GetFileNameWithoutExtension(src);
+        string[] names = bundle.GetAllAssetNames();
+        if (!bundle.Contains(name) && names.Length > 0) {
+            name = names[0];
+        }
+        AssetBundleRequest assetRequest = bundle.LoadAssetAsync<GameObject>(name);
+        yield return assetRequest;
+        GameObject model = assetRequest.asset as GameObject;
+        GameObject obj = null;
+        if (model != null && ARPagesController.Instance != null) {
+            obj = UnityEngine.Object.Instantiate(model, ARPagesController.Instance.transform);
+            SetLayer(obj, layer);
+        }
+        bundle.Unload(false);
+        if (obj == null) {
+            DebugLogManager.DebugErrorInfo("LoadAssetsBundleFromPackage: no model in " + path);
+            yield break;
+        }
+        if (onLoaded != null) {
+            onLoaded(obj);
+        }
+    }
+
+    /// <summary>
+    /// The page's own copy of the scene's model tagged tag (e.g. the mascot), beside it and on the layer named:
+    /// the Animation under it (its parent the copy), which the page may move, show, hide and take away with it.
+    /// Null (logged) when no active scene object has the tag or it holds no Animation.
+    /// </summary>
     public Animation AddAnimationByTag(string tag, string layer) {
-        throw new NotImplementedException("see issue 9");
+        GameObject target = string.IsNullOrEmpty(tag) ? null : GameObject.FindWithTag(tag);
+        if (target == null || target.GetComponentInChildren<Animation>() == null || target.GetComponent<Animation>() != null) {
+            DebugLogManager.DebugErrorInfo("AddAnimationByTag: no scene model tagged " + tag + " (an Animation under it)");
+            return null;
+        }
+        GameObject copy = UnityEngine.Object.Instantiate(target, target.transform.parent);
+        copy.name = target.name;
+        copy.tag = "Untagged";
+        SetLayer(copy, layer);
+        return copy.GetComponentInChildren<Animation>();
     }
 
-    public void PlayAudio(string src, Action<AudioClip> onEnd) {
-        throw new NotImplementedException("see issue 9");
+    /// <summary>
+    /// Plays the book's audio file src on the page's AudioSource (what played there stops); onPlay gets the clip
+    /// as it starts.
+    /// </summary>
+    public void PlayAudio(string src, Action<AudioClip> onPlay) {
+        ARPagesController.Instance.PlayAudio(src, onPlay);
+    }
+
+    //a new object of the page (under PageContent) with a RectTransform and the component given
+    private static GameObject NewPageObject(string name, Type component) {
+        GameObject obj = new GameObject(string.IsNullOrEmpty(name) ? component.Name : Path.GetFileNameWithoutExtension(name), typeof(RectTransform), component);
+        obj.transform.SetParent(ARPagesController.Instance.transform, false);
+        return obj;
+    }
+
+    //the picture src as a texture (null when it cannot be read) to onLoaded, in a later frame
+    private static IEnumerator LoadTexture(string src, bool inPackage, Action<Texture2D> onLoaded) {
+        Texture2D texture = null;
+        if (string.IsNullOrEmpty(src)) {
+            yield return null;
+        } else if (inPackage) {
+            string path = Path.Combine(FileManager.PackagePath, GlobalVars.currReadBook.bookID, src);
+            WWW www = new WWW(GlobalVars.LOCAL_FILE_STARTWITH + path);
+            yield return www;
+            if (string.IsNullOrEmpty(www.error)) {
+                texture = www.texture;
+            } else {
+                DebugLogManager.DebugErrorInfo("LoadImage: " + src + " error = " + www.error);
+            }
+            www.Dispose();
+        } else {
+            string path = Path.ChangeExtension(src, null);
+            Sprite sprite = Resources.Load<Sprite>(path);
+            texture = sprite != null && sprite.texture != null ? sprite.texture : Resources.Load<Texture2D>(path);
+            yield return null;
+        }
+        onLoaded(texture);
+    }
+
+    //obj and all under it on the layer named (none: as they are)
+    private static void SetLayer(GameObject obj, string layer) {
+        if (!string.IsNullOrEmpty(layer)) {
+            Animation3D.AddChildNodeLayer(obj.transform, layer);
+        }
     }
 }

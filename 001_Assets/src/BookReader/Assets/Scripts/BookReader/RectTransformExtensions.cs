@@ -17,12 +17,18 @@ namespace BookReader {
             trans.offsetMax = trans.offsetMax + new Vector2(delta * (1f - trans.pivot.x), 0f);
         }
 
+        // The height becomes newHeight, the pivot staying where it is.
         public static void SetHeight(this RectTransform trans, float newHeight) {
-            throw new NotImplementedException("see issue 9");
+            float delta = newHeight - trans.rect.height;
+            trans.offsetMin = trans.offsetMin - new Vector2(0f, delta * trans.pivot.y);
+            trans.offsetMax = trans.offsetMax + new Vector2(0f, delta * (1f - trans.pivot.y));
         }
 
+        // Pivot and both anchors at aVec (normalized): e.g. (0, 1) places the rect from its parent's top-left corner.
         public static void SetPivotAndAnchors(this RectTransform trans, Vector2 aVec) {
-            throw new NotImplementedException("see issue 10");
+            trans.pivot = aVec;
+            trans.anchorMin = aVec;
+            trans.anchorMax = aVec;
         }
 
         public static void SetPositionOfPivot(this RectTransform trans, Vector2 newPos) {

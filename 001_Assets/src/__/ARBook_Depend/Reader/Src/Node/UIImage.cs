@@ -75,6 +75,7 @@ namespace BookReader
 			}
 			else
 			{
+                ImageEffectManager.Instance.GetImage(image);
                 ImageEffectManager.Instance.EffectDataAnalysis(endEffect);
                 if (ImageEffectManager.Instance.sequence != null)
 				{
