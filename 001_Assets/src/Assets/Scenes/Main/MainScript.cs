@@ -751,6 +751,7 @@ public class MainScript : MonoBehaviour
                 JObject parsedObject = (JObject)JsonConvert.DeserializeObject(jsonStr);
 
                 JArray arr = parsedObject["info"].Value<JArray>();
+                orderIndexArray.Clear();   // this mode's order only
 
                 for (int i = 0; i < arr.Count; i++)
                 {
