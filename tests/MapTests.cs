@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using Newtonsoft.Json.Linq;
 using Spine.Unity;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -89,6 +88,12 @@ public class MapTests {
         Assert.True(open.Find("Slider/FillArea").gameObject.activeSelf);
         Assert.NotNull(open.Find("Icon").GetComponent<Image>().sprite);
         Assert.True(Scanner.Shown((int)ModuleID.NoticeUI));
+
+        SingletonMonoBehaviour<MethodManager>.Instance.CloseAI();                   // as the list's opener leaves the camera
+        SingletonMonoBehaviour<MethodManager>.Instance.MainCameraState(false);
+        Scanner.Click(7, "ReturnBtn");
+        Assert.False(Scanner.Shown(7));
+        Assert.True(VoidARNative.CloudMatching && GlobalVars.CameraIsShow && Scanner.Controller.CameraPlane.activeSelf);
     }
 
     [Fact]
@@ -232,7 +237,7 @@ public class MapTests {
         Assert.Equal(GlobalVars.LOADING_SCENE, SceneManager.GetActiveScene().name);
     }
 
-    [Theory(Skip = "the avatar's walk needs SpineTool.PlayAnimation (issue 10)")]
+    [Theory]
     [InlineData(0)]
     [InlineData(1)]
     public void AfterALevelUpThePassedLevelsStarsPopThenTheAvatarWalksToTheNewLevel(int allPassed) {

@@ -249,6 +249,7 @@ Quote a path that holds spaces: click ""Canvas/My Panel/Ok"".";
                 case InputField input: parts.Add("[input \"" + input.text + "\"]"); break;
                 case Slider slider: parts.Add("[slider " + slider.value.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture) + "]"); break;
                 case IPointerClickHandler _: parts.Add("[tap]"); break;
+                case IDragHandler _: parts.Add("[drag]"); break;
             }
         }
         return parts.Count == 0 ? "" : " " + string.Join(" ", parts);

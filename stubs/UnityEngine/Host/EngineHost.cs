@@ -84,9 +84,11 @@ namespace UnityEngine
         }
 
         // A drag of the object by delta (screen units): down, begin drag, drag, up, drop (on what lies under the end point), end drag.
+        // As the graphics raycaster, it neither presses nor drops on an object whose UI graphics are not raycast targets.
         public static void Drag(GameObject target, Vector2 delta)
         {
             if (target == null || !target.activeInHierarchy) { Debug.LogWarning($"Drag: '{target?.name}' is not active"); return; }
+            if (!RaycastTarget(target)) { Debug.LogWarning($"Drag: '{target.name}' is not a raycast target"); return; }
             Vector2 from = ScreenPosition(target), to = new Vector2(from.x + delta.x, from.y + delta.y);
             QueuePointer(from, to);
 
@@ -199,6 +201,13 @@ namespace UnityEngine
             return new Vector2(p.x, p.y);
         }
 
+        // the graphics raycaster sees an object through its UI graphics: one with graphics but none on (enabled, raycastTarget) is not hit
+        static bool RaycastTarget(GameObject go)
+        {
+            var graphics = go.m_Components.OfType<UI.Graphic>().Where(g => !g.m_Destroyed).ToList();
+            return graphics.Count == 0 || graphics.Any(g => g.raycastTarget && Receives(g));
+        }
+
         // the last (topmost) active object with a drop handler whose rectangle holds the point, not the dragged one or its children
         static GameObject ObjectUnder(Vector2 point, GameObject dragged)
         {
@@ -206,7 +215,7 @@ namespace UnityEngine
             foreach (GameObject go in Engine.LiveRoots().SelectMany(r => r.Walk(false)))
             {
                 if (go.transform.IsChildOf(dragged.transform) || !(go.transform is RectTransform rt)) continue;
-                if (!go.m_Components.Any(c => c is IDropHandler && Receives(c))) continue;
+                if (!go.m_Components.Any(c => c is IDropHandler && Receives(c)) || !RaycastTarget(go)) continue;
                 Vector3 pos = rt.position, s = rt.lossyScale;
                 Rect r = rt.rect;
                 float x0 = pos.x + r.x * s.x, x1 = x0 + r.width * s.x, y0 = pos.y + r.y * s.y, y1 = y0 + r.height * s.y;

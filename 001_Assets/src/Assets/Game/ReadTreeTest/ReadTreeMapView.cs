@@ -350,7 +350,7 @@ public class ReadTreeMapView : MonoBehaviour
     /// </summary>
     private void UpClick()
     {
-        if (isClick)
+        if (isClick && isCanUpDrag)
         {
             Singleton<UserDataManageModel>.Instance.TreeMap_UserData2();
             GetMapPos(true);

@@ -1,4 +1,4 @@
-using System;
+using UnityEngine;
 
 // WeChat sharing through the Android side.
 public class WXShareController {
@@ -14,8 +14,19 @@ public class WXShareController {
         }
     }
 
-    // Shares the page at url (scene: 0 a chat).
+    // the Android side's WeChat SDK (as OpenSDKController reaches it)
+    private AndroidJavaObject weChat;
+
+    // Shares the page at url (scene: 0 a chat, 1 Moments) with the WeChat SDK on the Android side.
     public void ShareURL(string url, int scene) {
-        throw new NotImplementedException("see issue 11");
+        if (string.IsNullOrEmpty(url)) {
+            DebugLogManager.DebugErrorInfo("ShareURL: nothing to share");
+            return;
+        }
+        if (weChat == null) {
+            weChat = new AndroidJavaClass("com.lordano.edu.wxapi.WeChatSDK").CallStatic<AndroidJavaObject>("GetInstance");
+            weChat.Call("Init", "YOUR_WECHAT_APP_ID");
+        }
+        weChat.Call("ShareURL", url, scene);
     }
 }

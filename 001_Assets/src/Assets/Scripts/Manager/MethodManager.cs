@@ -147,12 +147,25 @@ public class MethodManager : SingletonMonoBehaviour<MethodManager> {
         }
     }
 
+    // The scanner's cloud recognition back on (after CloseAI): the AR script runs and matching starts.
     public void OpenAI() {
-        throw new NotImplementedException("see issue 11");
+        GameObject arCamera = GameObject.Find("ARCamera");
+        CoverScanController scanner = arCamera != null ? arCamera.GetComponent<CoverScanController>() : null;
+        if (scanner != null) {
+            scanner.OpenVoidARBehaviour();
+            scanner.StartMatch();
+        }
     }
 
+    // Shows (state true) or hides the scanner's camera picture and remembers it in GlobalVars.CameraIsShow, which the
+    // home view (MainView) follows when it opens. flag: no caller passes true and the code shows no meaning for it.
     public void MainCameraState(bool state, bool flag = false) {
-        throw new NotImplementedException("see issue 11");
+        GlobalVars.CameraIsShow = state;
+        GameObject arCamera = GameObject.Find("ARCamera");
+        CoverScanController scanner = arCamera != null ? arCamera.GetComponent<CoverScanController>() : null;
+        if (scanner != null && scanner.CameraPlane != null) {
+            scanner.CameraPlane.SetActive(state);
+        }
     }
 
     // The magic setting (GlobalVars.IsOpenMagic, saved by CacheMagic) to MagicStrickController.

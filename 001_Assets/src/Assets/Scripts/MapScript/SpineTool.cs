@@ -1,4 +1,5 @@
 using System;
+using Spine;
 using Spine.Unity;
 using UnityEngine;
 
@@ -7,10 +8,20 @@ using UnityEngine;
 /// </summary>
 public class SpineTool : MonoBehaviour {
     /// <summary>
-    /// Plays animation name (looping or once) at speed; onEnd runs when a single play ends.
+    /// Plays animation name (looping or once) at speed; onEnd runs when its first play ends.
     /// </summary>
     public void PlayAnimation(string name, bool loop = true, float speed = 1, Action onEnd = null) {
-        throw new NotImplementedException("see issue 10");
+        TrackEntry entry = GetComponent<SkeletonGraphic>().AnimationState.SetAnimation(0, name, loop);
+        entry.TimeScale = speed;
+        if (onEnd != null) {
+            bool ended = false;
+            entry.Complete += e => {
+                if (!ended) {
+                    ended = true;
+                    onEnd();
+                }
+            };
+        }
     }
 
     /// <summary>

@@ -62,7 +62,7 @@ public class SchoolReportModel : Singleton<SchoolReportModel>
     public void ScoreDeal(string eventName,float time,bool pass,string data)
     {
         Debug.LogError("====================" + eventName);
-        if (CurStageIndex == 2 && GlobalVars.currReadBook.feature != GlobalVars.NEWQUALITYREAD3)
+        if (CurStageIndex == 2 && GlobalVars.currReadBook.feature != GlobalVars.NEWQUALITYREAD3 && GlobalVars.currReadBook.feature != GlobalVars.UNITREAD)
         {
             Singleton<UserDataManageModel>.Instance.Score_UserData5(eventName, pass + "");
             if (eventName == "Select")//选择题正确率

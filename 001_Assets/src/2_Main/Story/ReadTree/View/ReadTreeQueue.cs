@@ -61,11 +61,11 @@ public class ReadTreeQueue : MonoBehaviour {
     }
     private void OpenGiftBoxCall(string str)
     {
-        BoxClose.gameObject.SetActive(false);
-        BoxOpen.SetActive(true);
         JObject jb = SingletonMonoBehaviour<MethodManager>.Instance.ToJObject (str);
         if (jb!=null)
         {
+            BoxClose.gameObject.SetActive(false);
+            BoxOpen.SetActive(true);
             Singleton<PanelManager>.Instance.OpenPanel (65, true, false,false);
             AwardView script = ResManager.GetInstance().GetCompentForID<AwardView>(65);
             script.SetInfo(jb["info"]["deer_money"].Value<string>());

@@ -340,12 +340,25 @@ public class ARPagesController : MonoBehaviour {
         audioSource.Stop();
     }
 
+    /// <summary>
+    /// Plays clip (a recording) on the page's AudioSource, dropping the audio playing or loading.
+    /// </summary>
     public void PlayAudio(AudioClip clip) {
-        throw new NotImplementedException("see issue 11");
+        StopAudioSource();
+        if (clip == null) {
+            return;
+        }
+        audioSource.clip = clip;
+        audioSource.time = 0;
+        audioSource.Play();
     }
 
+    /// <summary>
+    /// Stops what the page's AudioSource plays; a file still loading plays when it comes (a node that starts its
+    /// audio as its panel opens keeps it: the recording panel stops the page's audio as it opens).
+    /// </summary>
     public void StopAudio() {
-        throw new NotImplementedException("see issue 11");
+        audioSource.Stop();
     }
 
     /// <summary>

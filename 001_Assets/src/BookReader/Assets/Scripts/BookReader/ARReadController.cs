@@ -69,8 +69,13 @@ public class ARReadController {
         }
     }
 
+    /// <summary>
+    /// A scored try of a play (a game or question node): tells every OnPlayScoreEvent listener.
+    /// </summary>
     public void DispatchScoreEvent(string name, float time, bool pass, string data) {
-        throw new NotImplementedException("see issue 10");
+        if (OnPlayScoreEvent != null) {
+            OnPlayScoreEvent(name, time, pass, data);
+        }
     }
 
     /// <summary>
@@ -186,8 +191,27 @@ public class ARReadController {
         }
     }
 
+    /// <summary>
+    /// The book's read event (an Event or Timer node) tagged tag; null when there is none (or no tag).
+    /// </summary>
     public Node GetReadEventByTag(string tag) {
-        throw new NotImplementedException("see issue 10");
+        if (bookTree == null || string.IsNullOrEmpty(tag)) {
+            return null;
+        }
+        return FindReadEvent(bookTree.rootNode, tag);
+    }
+
+    private static Node FindReadEvent(Node node, string tag) {
+        if (node is IReadEvent && node.tag == tag) {
+            return node;
+        }
+        foreach (Node child in node.children) {
+            Node found = FindReadEvent(child, tag);
+            if (found != null) {
+                return found;
+            }
+        }
+        return null;
     }
 
     /// <summary>
@@ -223,8 +247,19 @@ public class ARReadController {
         tags.Add(tag);
     }
 
+    /// <summary>
+    /// Shows (or hides) the reading scene's mask, the CanvasGroup under the Canvas behind the page: while shown it
+    /// takes the taps meant for what lies behind the page's objects, so only the options shown on the page answer.
+    /// </summary>
     public void EnableMaskButton(bool enable) {
-        throw new NotImplementedException("see issue 10");
+        GameObject canvas = GameObject.Find("Canvas");
+        CanvasGroup mask = canvas != null ? canvas.GetComponentInChildren<CanvasGroup>(true) : null;
+        if (mask == null) {
+            DebugLogManager.DebugErrorInfo("EnableMaskButton: the scene has no mask");
+            return;
+        }
+        mask.blocksRaycasts = enable;
+        mask.gameObject.SetActive(enable);
     }
 
     /// <summary>
@@ -273,8 +308,11 @@ public class ARReadController {
         return displayText;
     }
 
+    /// <summary>
+    /// A new Image on the page without a picture (the caller gives it a sprite).
+    /// </summary>
     public Image CreateUIImage() {
-        throw new NotImplementedException("see issue 10");
+        return NewPageObject(null, typeof(Image)).GetComponent<Image>();
     }
 
     /// <summary>
@@ -301,8 +339,21 @@ public class ARReadController {
         }));
     }
 
+    /// <summary>
+    /// Loads the picture src as a Sprite (named after the file) for onLoaded, after this returns: the book's file
+    /// (inPackage), else the app's. A picture that cannot be read gives null (logged).
+    /// </summary>
     public void LoadSprite(string src, bool inPackage, Action<Sprite> onLoaded) {
-        throw new NotImplementedException("see issue 10");
+        ARPagesController.Instance.StartCoroutine(LoadTexture(src, inPackage, texture => {
+            Sprite sprite = null;
+            if (texture != null) {
+                sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
+                sprite.name = Path.GetFileNameWithoutExtension(src);
+            }
+            if (onLoaded != null) {
+                onLoaded(sprite);
+            }
+        }));
     }
 
     /// <summary>

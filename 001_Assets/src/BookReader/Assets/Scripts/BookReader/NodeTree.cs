@@ -104,8 +104,23 @@ namespace BookReader {
             }
         }
 
+        /// <summary>
+        /// Runs action on the nodes above node: each of its ancestors and their other children (node's siblings,
+        /// its parent's siblings ...), from the nearest up to the root; nothing under node nor below those.
+        /// </summary>
         public void UpperNodesAction(Node node, Action<Node> action) {
-            throw new NotImplementedException("see issue 10");
+            Node below = node;
+            Node parent = GetParentNode(node);
+            while (parent != null) {
+                foreach (Node child in parent.children.ToArray()) {
+                    if (child != below) {
+                        action(child);
+                    }
+                }
+                action(parent);
+                below = parent;
+                parent = GetParentNode(parent);
+            }
         }
 
         private static Node Find(Node node, Predicate<Node> match) {

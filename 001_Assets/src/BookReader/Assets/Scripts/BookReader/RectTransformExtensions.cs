@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 
 namespace BookReader {
@@ -6,8 +5,12 @@ namespace BookReader {
     /// Size and anchoring helpers for RectTransform.
     /// </summary>
     public static class RectTransformExtensions {
+        // The size becomes newSize, the pivot staying where it is.
         public static void SetSize(this RectTransform trans, Vector2 newSize) {
-            throw new NotImplementedException("see issue 10");
+            Vector2 oldSize = trans.rect.size;
+            Vector2 delta = newSize - oldSize;
+            trans.offsetMin = trans.offsetMin - new Vector2(delta.x * trans.pivot.x, delta.y * trans.pivot.y);
+            trans.offsetMax = trans.offsetMax + new Vector2(delta.x * (1f - trans.pivot.x), delta.y * (1f - trans.pivot.y));
         }
 
         // The width becomes newWidth, the pivot staying where it is.
@@ -31,8 +34,9 @@ namespace BookReader {
             trans.anchorMax = aVec;
         }
 
+        // The pivot goes to newPos in the parent's space.
         public static void SetPositionOfPivot(this RectTransform trans, Vector2 newPos) {
-            throw new NotImplementedException("see issue 10");
+            trans.localPosition = new Vector3(newPos.x, newPos.y, trans.localPosition.z);
         }
     }
 }

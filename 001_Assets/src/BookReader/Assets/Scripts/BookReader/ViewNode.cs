@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using UnityEngine;
 
 namespace BookReader {
@@ -47,10 +48,15 @@ namespace BookReader {
         }
 
         /// <summary>
-        /// Calls onTimeout once seconds have passed.
+        /// Calls onTimeout once seconds have passed (while the page's controller is there).
         /// </summary>
         public void TimeOut(float seconds, Action onTimeout) {
-            throw new NotImplementedException("see issue 10");
+            ARPagesController.Instance.StartCoroutine(WaitTimeOut(seconds, onTimeout));
+        }
+
+        private static IEnumerator WaitTimeOut(float seconds, Action onTimeout) {
+            yield return new WaitForSeconds(seconds);
+            onTimeout();
         }
     }
 }

@@ -282,7 +282,7 @@ public class ReadTreeView : MonoBehaviour
 
     private void UpClick()  //向上
     {
-        if (isClick)
+        if (isClick && isCanUpDrag)
         {
             Singleton<UserDataManageModel>.Instance.ReadTree_UserData2();
             GetTreePos(true);

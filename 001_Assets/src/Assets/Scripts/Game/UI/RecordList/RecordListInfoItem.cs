@@ -108,6 +108,7 @@ public class RecordListInfoItem : UILoopGridItem
             FileManager.DelectDirectory(filePath);
         }
 
+        GlobalVars.BookId = BookID;     //DeleteAudioInfo deletes GlobalVars.BookId's recordings: this row's book
         SingletonMonoBehaviour<NetManager>.Instance.DeleteAudioInfo(GetServerDataCall, "-1");  //删除服务器文件
     }
 

@@ -72,7 +72,7 @@ public class SchoolReportNewView : MonoBehaviour
         else
         {
             WordNum.text = "共学" + (string)info["zip_word_num"] + "个单词";
-            SentenceNum.text = (string)info["zip_sentence_num"] + "个句子";
+            SentenceNum.text = "共学" + (string)info["zip_sentence_num"] + "个句子";
         }
         ReadNum.text = "第" + (string)info["current_reading_times"] + "次完成该绘本";
 

@@ -30,7 +30,6 @@ public class SchoolReportView : MonoBehaviour
         SentenceNum = transform.Find("Desc5").GetComponent<Text>();
         ReadBookNum = transform.Find("Desc6").GetComponent<Text>();
         Confirm.onClick.AddListener(OnClickConfirm);
-        SetInfo(null);
     }
 
     public void SetInfo(System.Action closeCallBack, string wordnum = "", string sentencenum = "", string readbooknum = "")

@@ -114,7 +114,7 @@ public class ReadTreeMapItem : MonoBehaviour {
             {
                 Playing.gameObject.SetActive(false);
                 PlayProcess.gameObject.SetActive(false);
-                Play.SetActive(true);
+                Play.SetActive(Singleton<BuyBookZIPModel>.Instance.bookType != BookType.NOBUY);
             }
 
         }

@@ -117,15 +117,15 @@ public class ReadTreeMapQueue : MonoBehaviour
     }
     private void OpenGiftBoxCall(string str)
     {
-        Box1Close.gameObject.SetActive(false);
-        Box1Open.gameObject.SetActive(true);
-
-        Box2Close.gameObject.SetActive(false);
-        Box2Open.gameObject.SetActive(true);
         Debug.Log("str====="+ str);
         JObject info = MethodManager.Instance.ToJObject(str);
         if (info != null)
         {
+            Box1Close.gameObject.SetActive(false);
+            Box1Open.gameObject.SetActive(true);
+
+            Box2Close.gameObject.SetActive(false);
+            Box2Open.gameObject.SetActive(true);
             Singleton<PanelManager>.Instance.OpenPanel(EmPanelType.AWARD, true, false, false);
             AwardView view = ResManager.GetInstance().GetCompentForID<AwardView>(EmPanelType.AWARD);
             view.SetInfo(info["info"]["deer_money"].Value<string>());

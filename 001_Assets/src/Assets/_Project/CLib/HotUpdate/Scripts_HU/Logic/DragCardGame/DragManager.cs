@@ -47,6 +47,8 @@ public class DragManager : MonoBehaviour, IDragHandler, IBeginDragHandler, IEndD
 
     public void OnEndDrag(PointerEventData eventData)
     {
+        if (!isCanDrug)
+            return;
         float dis = Vector3.Distance(rect.localPosition, endPos);
         if (dis > dragCard.dis)
         {

@@ -58,7 +58,7 @@ public class DubbingAudioManager : MonoBehaviour
     {
         var path = GlobalVars.LOCAL_FILE_STARTWITH + FileManager.DubbingAudioZIPPath + "/" + GlobalVars.BookId + ".zip";
         WWW www = new WWW(path);
-        yield return www.bytes;
+        yield return www;
         byte[] bytes = www.bytes;
         SingletonMonoBehaviour<NetManager>.Instance.getSaveZipToServer(Singleton<DubbingModel>.Instance.GetDubbingScore(), bytes, ZIPSaveCallback);
     }
