@@ -18,6 +18,7 @@ public class FamilyTests {
         // logged in as LoginController leaves it: not VIP, few coins, unread messages, no channel label sent yet
         GlobalVars.UserDatas = new UserData { UserGold = 12, VipExpired = "0", NetworkState = "wifi-only", EyeModelTime = 0, MsgState = 1, IsHaveChannel = true };
         GlobalVars.IsOpenMagic = false;
+        GlobalVars.ReadPlanPromptInit = true;     // the home's start-up pop-ups have run
         Singleton<FamilySetModel>.Instance.CurServerHead = null;
         EngineHost.SceneBuilder = Scenes.Build;
         SceneManager.LoadScene(GlobalVars.SCANNER_SCENE);
@@ -122,10 +123,9 @@ public class FamilyTests {
         Assert.Equal("Lulu", Text(35, BG + "HeadInfo/Name"));
         Assert.Equal(Singleton<UserDataManage>.Instance.GetAge(new DateTime(2020, 6, 1), DateTime.Now), Text(35, BG + "HeadInfo/Time"));
         Assert.Equal(TestApp.Server.BaseUrl + "avatar.png", GlobalVars.UserDatas.Avatar);
-        TestApp.RunUntil(() => Singleton<FamilySetModel>.Instance.CurServerHead != null);
-        EngineHost.Step();
-        Sprite head = Child(35, BG + "HeadInfo/CUserIcon").GetComponent<CircleImage>().sprite;
-        Assert.Same(Singleton<FamilySetModel>.Instance.CurServerHead, head);
+        CircleImage icon = Child(35, BG + "HeadInfo/CUserIcon").GetComponent<CircleImage>();
+        TestApp.RunUntil(() => Singleton<FamilySetModel>.Instance.CurServerHead != null && icon.sprite == Singleton<FamilySetModel>.Instance.CurServerHead);
+        Sprite head = icon.sprite;
         Assert.Equal(64, head.texture.width);
     }
 

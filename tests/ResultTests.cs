@@ -80,7 +80,6 @@ public class ResultTests : System.IDisposable {
         TestApp.Reply(GlobalVars.READPROCESS_URL, Progress);
         TestApp.Reply(GlobalVars.BATTLE_URL, "{\"errorcode\":0,\"info\":{\"scene_img_url\":\"\",\"scene_monster\":\"\",\"scene_monster_name\":\"\"}}");
         Open("qualityread", Staged);
-        var pages = ARPagesController.Instance;
         TestApp.RunUntil(() => Shown((int)ModuleID.StageProcessUI));
         Panel((int)ModuleID.StageProcessUI).transform.Find("StageObj/Stage1/lockIcon").GetComponent<Button>().onClick.Invoke();
         Model.CurScore = 30;     // answers cost points meanwhile

@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -14,12 +16,16 @@ public static class TestApp {
     public static readonly string Root = Path.Combine(Path.GetTempPath(), "arbook-tests-" + Environment.ProcessId);
     public static readonly string Replies = Path.Combine(Root, "server");
     public static readonly StubServer Server;
+    // GlobalVars' shared state as the app starts with it, put back before each test
+    static readonly (FieldInfo field, object value)[] startState;
 
     static TestApp() {
         Directory.CreateDirectory(Replies);
         Environment.SetEnvironmentVariable("APP_DATA_DIR", Path.Combine(Root, "data"));
         Server = new StubServer(Replies) { OnRequest = null };
         Environment.SetEnvironmentVariable("APP_SERVER_URL", Server.BaseUrl);
+        startState = typeof(GlobalVars).GetFields(BindingFlags.Public | BindingFlags.Static)
+            .Where(f => !f.IsInitOnly && !f.IsLiteral).Select(f => (f, f.GetValue(null))).ToArray();
     }
 
     /// <summary>A fresh start: no objects, no saved data, no replies, no requests seen.</summary>
@@ -31,6 +37,7 @@ public static class TestApp {
         }
         PlayerPrefs.Reload();
         Server.ClearRequests();
+        foreach (var (field, value) in startState) field.SetValue(null, value);
         GlobalVars.AUTH_TOKEN = "test-token";
     }
 
