@@ -45,12 +45,7 @@ public class BookTests {
             Add(z, "book.txt", Encoding.UTF8.GetBytes("#Parallel feature=" + feature + " cover=p1.png isBilingual=false readMode=0\n"
                 + "#Section id=1 flag=1000\nPages\n\tPage index=1 key=p1 image=p1.png audio=p1.wav\n\t\tPlayAudio src=p1.wav\n"));
             Add(z, "p1.png", Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNk+M9QDwADhgGAWjR9awAAAABJRU5ErkJggg=="));
-            var wav = new MemoryStream();
-            var w = new BinaryWriter(wav);
-            w.Write(Encoding.ASCII.GetBytes("RIFF")); w.Write(36 + 8000); w.Write(Encoding.ASCII.GetBytes("WAVEfmt "));
-            w.Write(16); w.Write((short)1); w.Write((short)1); w.Write(8000); w.Write(8000); w.Write((short)1); w.Write((short)8);
-            w.Write(Encoding.ASCII.GetBytes("data")); w.Write(8000); w.Write(Enumerable.Repeat((byte)128, 8000).ToArray());
-            Add(z, "p1.wav", wav.ToArray());
+            Add(z, "p1.wav", TestApp.Wav(1));
         }
         using (MD5 md5 = MD5.Create()) {
             return string.Concat(md5.ComputeHash(File.ReadAllBytes(zip)).Select(b => b.ToString("x2")));
@@ -397,6 +392,7 @@ public class BookTests {
         GlobalVars.IsOpenMagic = true;
         GlobalVars.BookId = "b2";
         GlobalVars.bookList = new JArray(Edition("b1"), Edition("b2", new { book_zip_hash = md5 }));
+        TestApp.Server.OnRequest = r => System.Threading.Thread.Sleep(200);   // the install may not end the first frame
         SceneManager.LoadScene(GlobalVars.PACKAGE_SCENE);
         EngineHost.Step();
         Assert.NotNull(GameObject.Find("ARCamera").GetComponent<VoidARBehaviour>());

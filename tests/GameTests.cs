@@ -29,15 +29,6 @@ public class GameTests {
         Singleton<PKModel>.Instance.IsInit = false;
     }
 
-    static byte[] Wav(float seconds) {
-        int rate = 8000, n = (int)(rate * seconds) * 2;
-        var ms = new MemoryStream();
-        var w = new BinaryWriter(ms);
-        w.Write(Encoding.ASCII.GetBytes("RIFF")); w.Write(36 + n); w.Write(Encoding.ASCII.GetBytes("WAVEfmt "));
-        w.Write(16); w.Write((short)1); w.Write((short)1); w.Write(rate); w.Write(rate * 2); w.Write((short)2); w.Write((short)16);
-        w.Write(Encoding.ASCII.GetBytes("data")); w.Write(n); w.Write(new byte[n]);
-        return ms.ToArray();
-    }
 
     // installs a book whose page 1 holds `page` (lines one tab deeper each) and book-level nodes `book`, opens page 1
     void Open(string page, string book = "") {
@@ -49,11 +40,11 @@ public class GameTests {
         foreach (var (name, w, h) in new[] { ("b", 100, 100), ("o", 100, 100), ("k", 40, 40) })
             File.WriteAllBytes(Path.Combine(dir, name + ".png"), new Texture2D(w, h).EncodeToPNG());
         foreach (var (name, s) in new[] { ("a.wav", 1f), ("c.wav", 2f), ("w.wav", 0.5f), ("title.mp3", 0.5f) })
-            File.WriteAllBytes(Path.Combine(dir, name), Wav(s));
+            File.WriteAllBytes(Path.Combine(dir, name), TestApp.Wav(s));
         foreach (string pk in new[] { "pkStart", "selectStart", "please", "curright", "monsterFail", "curwrong", "dayanluFail", "lastwin",
                  "lastmonfail", "lastresult", "lastmonwin", "lastdayanfail", "lastdayanping", "lastmonping", "fireworks", "time", "scoredown",
                  "scoreup", "dayanattack", "monsattack" })
-            File.WriteAllBytes(Path.Combine(dir, pk + ".mp3"), Wav(0.3f));
+            File.WriteAllBytes(Path.Combine(dir, pk + ".mp3"), TestApp.Wav(0.3f));
         File.WriteAllText(Path.Combine(dir, "mon"), "#asset mon\nmon: SkeletonGraphic\n");
         GlobalVars.BookId = Id;
         GlobalVars.currReadBook = new BookObject(Id);

@@ -17,7 +17,7 @@ public class MediaTests {
         string dir = Environment.GetEnvironmentVariable("APP_RESOURCES_DIR");
         string wav = Path.Combine(string.IsNullOrEmpty(dir) ? Path.Combine(AppContext.BaseDirectory, "Resources") : dir, "Audio", "MediaTestTone.wav");
         Directory.CreateDirectory(Path.GetDirectoryName(wav));
-        File.WriteAllBytes(wav, Wav(0.5f));
+        File.WriteAllBytes(wav, TestApp.Wav(0.5f));
         try {
             int ended = 0;
             AudioManager audio = SingletonMonoBehaviour<AudioManager>.Instance;
@@ -45,7 +45,7 @@ public class MediaTests {
     // StopAudio and a newer audio drop a pending callback; a failed download calls nothing.
     [Fact]
     public void ServerAudioCallbacksAndStops() {
-        File.WriteAllBytes(Path.Combine(TestApp.Replies, "a.wav"), Wav(0.4f));
+        File.WriteAllBytes(Path.Combine(TestApp.Replies, "a.wav"), TestApp.Wav(0.4f));
         string url = TestApp.Server.BaseUrl + "a.wav";
         AudioManager audio = SingletonMonoBehaviour<AudioManager>.Instance;
         List<string> calls = new List<string>();
@@ -157,14 +157,4 @@ public class MediaTests {
         return go;
     }
 
-    // a silent 8 kHz 8-bit mono WAV of that length
-    static byte[] Wav(float seconds) {
-        int n = (int)(8000 * seconds);
-        MemoryStream m = new MemoryStream();
-        BinaryWriter w = new BinaryWriter(m);
-        w.Write("RIFF".ToCharArray()); w.Write(36 + n); w.Write("WAVEfmt ".ToCharArray());
-        w.Write(16); w.Write((short)1); w.Write((short)1); w.Write(8000); w.Write(8000); w.Write((short)1); w.Write((short)8);
-        w.Write("data".ToCharArray()); w.Write(n); w.Write(new byte[n]);
-        return m.ToArray();
-    }
 }

@@ -25,15 +25,6 @@ public class PageNodeTests {
         GlobalVars.IsEnglishRead = GlobalVars.IsGroupPackage = false;
     }
 
-    static byte[] Wav(float seconds) {
-        int rate = 8000, n = (int)(rate * seconds) * 2;
-        var ms = new MemoryStream();
-        var w = new BinaryWriter(ms);
-        w.Write(Encoding.ASCII.GetBytes("RIFF")); w.Write(36 + n); w.Write(Encoding.ASCII.GetBytes("WAVEfmt "));
-        w.Write(16); w.Write((short)1); w.Write((short)1); w.Write(rate); w.Write(rate * 2); w.Write((short)2); w.Write((short)16);
-        w.Write(Encoding.ASCII.GetBytes("data")); w.Write(n); w.Write(new byte[n]);
-        return ms.ToArray();
-    }
 
     // installs a book whose page 1 holds `page` (its lines one tab deeper each), book-level nodes `book`, and opens page 1
     static void Open(string page, string book = "", string feature = "qualityread", bool bilingual = false) {
@@ -44,8 +35,8 @@ public class PageNodeTests {
             "#Section id=1 flag=1000\nPages\n\tPage index=1 key=p1 image=p1.png\n" + body + "\tPage index=2 key=p2 image=p2.png\n");
         File.WriteAllBytes(Path.Combine(dir, "b.png"), new Texture2D(20, 10).EncodeToPNG());
         File.WriteAllBytes(Path.Combine(dir, "o.png"), new Texture2D(30, 30).EncodeToPNG());
-        File.WriteAllBytes(Path.Combine(dir, "a.wav"), Wav(1));
-        File.WriteAllBytes(Path.Combine(dir, "c.wav"), Wav(2));
+        File.WriteAllBytes(Path.Combine(dir, "a.wav"), TestApp.Wav(1));
+        File.WriteAllBytes(Path.Combine(dir, "c.wav"), TestApp.Wav(2));
         File.WriteAllBytes(Path.Combine(dir, "g.gif"), new byte[] { 71, 73, 70, 56, 57, 97, 4, 0, 2, 0, 0, 0, 0, 0x2C, 0, 0, 0, 0, 4, 0, 2, 0, 0, 2, 0, 0x3B });
         File.WriteAllText(Path.Combine(dir, "m.bundle"), "#asset m\nm: Animation\n  Body:\n");
         File.WriteAllText(Path.Combine(dir, "v.mp4"), "video");

@@ -79,19 +79,10 @@ public class ReadPlanTests : IDisposable {
         string dir = Environment.GetEnvironmentVariable("APP_RESOURCES_DIR");
         string file = Path.Combine(string.IsNullOrEmpty(dir) ? Path.Combine(AppContext.BaseDirectory, "Resources") : dir, path + ".wav");
         Directory.CreateDirectory(Path.GetDirectoryName(file));
-        File.WriteAllBytes(file, Wav(seconds));
+        File.WriteAllBytes(file, TestApp.Wav(seconds));
         Sounds.Add(file);
     }
 
-    static byte[] Wav(float seconds) {
-        int n = (int)(8000 * seconds);
-        var m = new MemoryStream();
-        var w = new BinaryWriter(m);
-        w.Write("RIFF".ToCharArray()); w.Write(36 + n); w.Write("WAVEfmt ".ToCharArray());
-        foreach (int v in new[] { 16, 1 | 1 << 16, 8000, 8000, 1 | 8 << 16 }) w.Write(v);
-        w.Write("data".ToCharArray()); w.Write(n); w.Write(new byte[n]);
-        return m.ToArray();
-    }
 
     // The read tree (47) as its entry opens it; the tree list answers by its page field.
     static ReadTreeView OpenTree(string maintain, params string[] pages) {
@@ -259,7 +250,7 @@ public class ReadPlanTests : IDisposable {
     [InlineData(true)]
     public void AnUnreadBookOfABoughtPlanPlaysItsIntroFilesInTurnThenItsCover(bool video) {
         Plan.bookType = BookType.ReadPlanBook;
-        foreach (string f in new[] { "i1.wav", "i2.wav" }) File.WriteAllBytes(Path.Combine(TestApp.Replies, f), Wav(0.3f));
+        foreach (string f in new[] { "i1.wav", "i2.wav" }) File.WriteAllBytes(Path.Combine(TestApp.Replies, f), TestApp.Wav(0.3f));
         OpenMap(0, List(2, i => MapBook(i, 0, 0, Intro("i1.wav", "i2.wav"), video ? "video" : "audio")), "[" + Box(0, 1) + "]");
         string book = "MapBG/Queue1/BookInfo/Book2";
         var seen = new List<string>();

@@ -32,22 +32,13 @@ public class ReaderTests {
         GlobalVars.CurLoadScene = null;
     }
 
-    static byte[] Wav(float seconds) {
-        int rate = 8000, n = (int)(rate * seconds) * 2;
-        var ms = new MemoryStream();
-        var w = new BinaryWriter(ms);
-        w.Write(Encoding.ASCII.GetBytes("RIFF")); w.Write(36 + n); w.Write(Encoding.ASCII.GetBytes("WAVEfmt "));
-        w.Write(16); w.Write((short)1); w.Write((short)1); w.Write(rate); w.Write(rate * 2); w.Write((short)2); w.Write((short)16);
-        w.Write(Encoding.ASCII.GetBytes("data")); w.Write(n); w.Write(new byte[n]);
-        return ms.ToArray();
-    }
 
     // installs the book as PackageController does, then opens the reader as its ToReader does
     static void Open(string feature, string body, bool bilingual = false, bool offline = false) {
         string dir = Path.Combine(FileManager.PackagePath, Id);
         Directory.CreateDirectory(dir);
         File.WriteAllText(Path.Combine(dir, "book.txt"), string.Format(Head, feature, bilingual ? "true" : "false") + body);
-        foreach (string wav in new[] { "p1.wav", "p2.wav", "cn1.wav", "a.wav" }) File.WriteAllBytes(Path.Combine(dir, wav), Wav(1));
+        foreach (string wav in new[] { "p1.wav", "p2.wav", "cn1.wav", "a.wav" }) File.WriteAllBytes(Path.Combine(dir, wav), TestApp.Wav(1));
         var book = new BookObject(Id);      // the page pictures become markers (<book>/Markers/<image>)
         foreach (string image in book.pageImagesList) File.WriteAllBytes(Path.Combine(dir, image), new byte[] { 0x89, 0x50, 0x4E, 0x47, 13, 10, 26, 10, 0 });
         FileManager.ConvertMarkers(book.pageImagesList, dir, null);

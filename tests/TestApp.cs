@@ -37,6 +37,7 @@ public static class TestApp {
         }
         PlayerPrefs.Reload();
         Server.ClearRequests();
+        Server.OnRequest = null;
         foreach (var (field, value) in startState) field.SetValue(null, value);
         GlobalVars.AUTH_TOKEN = "test-token";
     }
@@ -58,5 +59,16 @@ public static class TestApp {
     public static StubRequest Seen(string url) {
         string path = new Uri(new Uri(Server.BaseUrl), url).AbsolutePath;
         return Server.Requests.FindLast(r => r.Path == path);
+    }
+
+    /// <summary>A silent 8 kHz 16-bit mono WAV of that length (a book's or the app's sound).</summary>
+    public static byte[] Wav(float seconds) {
+        int n = (int)(8000 * seconds) * 2;
+        var ms = new MemoryStream();
+        var w = new BinaryWriter(ms);
+        w.Write("RIFF".ToCharArray()); w.Write(36 + n); w.Write("WAVEfmt ".ToCharArray());
+        w.Write(16); w.Write((short)1); w.Write((short)1); w.Write(8000); w.Write(16000); w.Write((short)2); w.Write((short)16);
+        w.Write("data".ToCharArray()); w.Write(n); w.Write(new byte[n]);
+        return ms.ToArray();
     }
 }

@@ -35,15 +35,6 @@ public class VoiceTests : System.IDisposable {
         Singleton<DubbingManager>.Instance.IsRecordMode = false;
     }
 
-    static byte[] Wav(float seconds) {
-        int rate = 8000, n = (int)(rate * seconds) * 2;
-        var ms = new MemoryStream();
-        var w = new BinaryWriter(ms);
-        w.Write(Encoding.ASCII.GetBytes("RIFF")); w.Write(36 + n); w.Write(Encoding.ASCII.GetBytes("WAVEfmt "));
-        w.Write(16); w.Write((short)1); w.Write((short)1); w.Write(rate); w.Write(rate * 2); w.Write((short)2); w.Write((short)16);
-        w.Write(Encoding.ASCII.GetBytes("data")); w.Write(n); w.Write(new byte[n]);
-        return ms.ToArray();
-    }
 
     // installs a book whose pages hold these nodes (page i: pages[i-1], narration s.wav) and opens page 1
     static void Open(string feature, params string[] pages) {
@@ -54,7 +45,7 @@ public class VoiceTests : System.IDisposable {
             book.Append("\tPage index=" + i + " key=p" + i + " image=p" + i + ".png audio=s.wav\n\t\t" + pages[i - 1] + "\n");
         }
         File.WriteAllText(Path.Combine(dir, "book.txt"), book.ToString());
-        foreach (string s in new[] { "f", "r", "t", "x", "g", "n", "s" }) File.WriteAllBytes(Path.Combine(dir, s + ".wav"), Wav(0.3f));
+        foreach (string s in new[] { "f", "r", "t", "x", "g", "n", "s" }) File.WriteAllBytes(Path.Combine(dir, s + ".wav"), TestApp.Wav(0.3f));
         GlobalVars.BookId = Id;
         GlobalVars.currReadBook = new BookObject(Id);
         SceneManager.LoadScene("BookReader");
@@ -229,7 +220,7 @@ public class VoiceTests : System.IDisposable {
         string folder = Path.Combine(FileManager.DubbingMp3Path, "vo_rec");
         Directory.CreateDirectory(folder);
         File.WriteAllBytes(Path.Combine(folder, "1.mp3"), new byte[] { 1, 2, 3 });
-        File.WriteAllBytes(Path.Combine(folder, "1.wav"), Wav(0.1f));
+        File.WriteAllBytes(Path.Combine(folder, "1.wav"), TestApp.Wav(0.1f));
         TestApp.Reply(GlobalVars.SAVEZIP_URL, "{\"errorcode\":0,\"info\":{\"is_upload\":1,\"voice_id\":9}}");
         GameObject.Find("DubbingAudioManager").SendMessage("GetAudioPath", "vo_rec");
         TestApp.RunUntil(() => TestApp.Seen(GlobalVars.SAVEZIP_URL) != null);
@@ -274,7 +265,7 @@ public class VoiceTests : System.IDisposable {
         Scanner.Fresh();
         Scanner.Load();
         GlobalVars.BookId = "other";
-        File.WriteAllBytes(Path.Combine(TestApp.Replies, "b2.wav"), Wav(0.3f));
+        File.WriteAllBytes(Path.Combine(TestApp.Replies, "b2.wav"), TestApp.Wav(0.3f));
         TestApp.Reply(GlobalVars.GETUSERRECORDAUDIO, "{\"errorcode\":0,\"info\":[{\"book_id\":\"b1\",\"book_name\":\"One\",\"book_audio\":[]}," +
             "{\"book_id\":\"b2\",\"book_name\":\"Two\",\"book_audio\":[{\"audio_url\":\"" + TestApp.Server.BaseUrl + "b2.wav\"}]}]}");
         TestApp.Reply(GlobalVars.DELETEAUDIO, "{\"errorcode\":0,\"msg\":\"gone\"}");
