@@ -457,4 +457,20 @@ public class FamilyTests {
         Assert.False(Shown(35) || Shown(39));
         Assert.True(Singleton<FamilySetModel>.Instance.IsMainEnter);
     }
+
+    [Fact]
+    public void ReturnFromTheHomesEntryLandsOnTheHomeWithTheCameraBack() {
+        EngineHost.RunFrames(3);
+        Tap(1, "FamilyBtn");                                  // the home's entry: matching off
+        Answer(true);
+        TestApp.RunUntil(() => Text(35, BG + "HeadInfo/Name") == "Mimi");
+        CoverScanController scanner = UnityEngine.Object.FindObjectOfType<CoverScanController>();
+        Assert.False(VoidARNative.CloudMatching || scanner.GetComponent<VoidARBehaviour>().enabled);
+        GlobalVars.CameraIsShow = false;
+        scanner.CameraPlane.SetActive(false);
+        Tap(35, BG + "Return");
+        Assert.True(Shown(1) && !Shown(35));
+        Assert.True(GlobalVars.CameraIsShow && scanner.CameraPlane.activeSelf);
+        Assert.True(VoidARNative.CloudMatching && scanner.GetComponent<VoidARBehaviour>().enabled);
+    }
 }

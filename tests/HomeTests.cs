@@ -179,4 +179,20 @@ public class HomeTests {
         var sent = TestApp.Seen(GlobalVars.GETTASKRESULT_URL).Fields;
         Assert.Equal(("new", "1"), (sent["task_type"], sent["task_id"]));
     }
+
+    [Theory]
+    [InlineData("Guide/SuJiao", "http://v/1.mp4", 0)]
+    [InlineData("Guide/ShouJi", "http://v/3.mp4", 1)]     // the phone version: the home's ChangeCamera (index 1, mirrored)
+    public void AGuideVersionPlaysInPanel4AndAtItsEndThePromptShows(string version, string url, int camera) {
+        Scanner.Load();
+        Singleton<TaskModel>.Instance.OpenTaskStart(Newtonsoft.Json.Linq.JArray.Parse(Videos), null);
+        Scanner.Click(68, version);
+        Assert.True(Scanner.Shown(4));
+        Assert.Equal(url, ResManager.GetInstance().GetCompentForID<PlayVideoView>(4).videoPlayer.url);
+        TestApp.RunUntil(() => VoidVideoPlayer.SimulateReady(64, 64, 0) > 0);
+        VoidVideoPlayer.SimulateEnd();
+        Assert.False(Scanner.Shown(4));
+        Assert.True(Scanner.Find(68, "PromptUI").activeSelf && !Scanner.Find(68, "Guide").activeSelf);
+        Assert.Equal((camera, camera, camera == 1), (GlobalVars.CameraDevice_Idx, VoidARNative.CameraIndex, VoidARNative.Mirror));
+    }
 }

@@ -90,7 +90,7 @@ public class VideoGuideView : MonoBehaviour
     {
 		Debug.Log("OnClickSuJiao");
 		IsMobile = false;
-		PlayVideo(SuJiaoName);
+		PlayVideo(SuJiaoURL);
 		Singleton<UserDataManageModel>.Instance.VideoGuild_UserData1("塑胶版");//点击“塑胶版”
 	}
 
@@ -98,7 +98,7 @@ public class VideoGuideView : MonoBehaviour
 	{
 		Debug.Log("OnClickPinCha");
 		IsMobile = false;
-		PlayVideo(PinChaName);
+		PlayVideo(PinChaURL);
 		Singleton<UserDataManageModel>.Instance.VideoGuild_UserData1("拼插版");//点击“拼插版”
 	}
 
@@ -106,7 +106,7 @@ public class VideoGuideView : MonoBehaviour
 	{
 		Debug.Log("OnClickShouJi");
 		IsMobile = true;
-		PlayVideo(ShouJiName);
+		PlayVideo(ShouJiURL);
 		Singleton<UserDataManageModel>.Instance.VideoGuild_UserData1("手机版");//点击“手机版”
 	}
 
