@@ -351,6 +351,7 @@ public class GameTests {
         Until(() => select.isPKStart);
         Until(() => Playing("a"));                                        // the question (tagged pk)
         Until(() => pk.Find("Time").gameObject.activeSelf, 30);               // 10 s after it, the last 6 shown
+        System.Threading.Thread.Sleep(500);                                   // its sound loads in real time, the countdown in frames
         Until(() => Playing("time"));
         Until(() => pk.Find("Time").GetComponent<Text>().text == "时间到！", 30);
         Assert.Same(select.children[2], select.GetSelect());              // a wrong option picked

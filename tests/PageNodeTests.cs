@@ -337,6 +337,10 @@ public class PageNodeTests {
         TestApp.RunUntil(() => Shown("o1").activeSelf);  // all back, o2 with a tick
         Assert.True(ARReadController.Instance.CheckEventOpentionState(1, "o2"));
         Assert.Equal(0, step);                           // the guide option not yet visited
+        Tap("o2");                                       // a second tap: its children run again
+        Assert.False(Shown("o1").activeSelf);
+        TestApp.RunUntil(() => Playing("c"));
+        TestApp.RunUntil(() => Shown("o1").activeSelf);
         Tap("o1");
         TestApp.RunUntil(() => step == 1000);
         Assert.True(ARReadController.Instance.CheckEventOpentionState(1, "o1"));

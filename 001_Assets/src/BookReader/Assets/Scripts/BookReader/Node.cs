@@ -6,7 +6,7 @@ namespace BookReader {
     /// Behaviour-tree node of the reader: built from a line of the book script (public fields from its attributes),
     /// ticked every frame while its page runs. The first Tick runs OnStart, then each Tick runs OnUpdate until it
     /// returns other than Running (or Stop ends the node), then OnStop once; later Ticks give that end status
-    /// until Reset makes the node new again.
+    /// until Reset makes the node new again (or Resume lets it go on).
     /// </summary>
     public class Node {
         public string NodeName;
@@ -75,6 +75,13 @@ namespace BookReader {
             if (started) {
                 OnStop();
             }
+        }
+
+        /// <summary>
+        /// Lets an ended node go on: later Ticks run OnUpdate again (OnStart does not run again).
+        /// </summary>
+        protected void Resume() {
+            status = Status.Running;
         }
 
         /// <summary>

@@ -16,8 +16,13 @@ namespace BookReader {
         public string startEffect;
         public string endEffect;
 
-        //the view node's own part is over (its duration ran out, or its effect ended)
-        protected bool stoped;
+        //the view node's own part is over (its duration ran out, or its effect ended); clearing it re-arms a node
+        //that has ended (a chosen option tapped again): it goes on ticking without starting again
+        protected bool stoped {
+            get { return stopedFlag; }
+            set { stopedFlag = value; if (!value) Resume(); }
+        }
+        private bool stopedFlag;
 
         /// <summary>
         /// With a duration: Running until it has passed, then Success; otherwise lastStatus.
