@@ -1,3 +1,5 @@
+using System;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -17,6 +19,16 @@ public class PanelTests {
     static string Text(int id, string path) => Child(id, path).GetComponent<Text>().text;
     static void Tap(int id, string path) => EngineHost.Tap(Child(id, path));
     static bool Shown(int id) => Panel(id) != null && Panel(id).activeInHierarchy;
+
+    [Fact]
+    public void EveryPanelIdOpensItsLayout() {
+        foreach (int id in Enum.GetValues(typeof(ModuleID)).Cast<int>().Append(999)) {
+            Panels.OpenPanel(id, false, false, false);
+            Assert.True(Panel(id) != null, "panel " + id);
+            Panels.DeletePanel(id);
+            EngineHost.Step();
+        }
+    }
 
     [Fact]
     public void OpenClosePanelKeepsStateDeletePanelOpensAfresh() {
