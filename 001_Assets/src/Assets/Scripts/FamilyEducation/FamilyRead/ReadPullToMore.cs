@@ -3,19 +3,8 @@ using UnityEngine;
 namespace SuperScrollView
 {
     // The reading records of FamilyReadView (61): a FamilyReadItem per record; more = the next page.
-    public class ReadPullToMore : PullToMoreList
+    public class ReadPullToMore : PullToMoreList<FamilyReadView>
     {
-        private FamilyReadView view;
-
-        private FamilyReadView View {
-            get {
-                if (view == null) {
-                    view = GetComponentInParent<FamilyReadView>();
-                }
-                return view;
-            }
-        }
-
         protected override string ItemPrefabName { get { return "ReadItem"; } }
         protected override DataSourceMgr DataSource { get { return View.dataSourceMgr; } }
         protected override bool IsGetData { get { return View.IsGetData; } }

@@ -3,19 +3,8 @@ using UnityEngine;
 namespace SuperScrollView
 {
     // The achievements of EnglishAchievementView (87): an EnglishAchievementItem per book; more = the next page.
-    public class AchievementPullToMore : PullToMoreList
+    public class AchievementPullToMore : PullToMoreList<EnglishAchievementView>
     {
-        private EnglishAchievementView view;
-
-        private EnglishAchievementView View {
-            get {
-                if (view == null) {
-                    view = GetComponentInParent<EnglishAchievementView>();
-                }
-                return view;
-            }
-        }
-
         protected override string ItemPrefabName { get { return "AchievementItem"; } }
         protected override DataSourceMgr DataSource { get { return View.dataSourceMgr; } }
         protected override bool IsGetData { get { return View.IsGetData; } }

@@ -3,19 +3,8 @@ using UnityEngine;
 namespace SuperScrollView
 {
     // The message list of FamilyMsgView (36): a FamilyMsgItem per message; more = the messages after the last one.
-    public class MsgPullToMore : PullToMoreList
+    public class MsgPullToMore : PullToMoreList<FamilyMsgView>
     {
-        private FamilyMsgView view;
-
-        private FamilyMsgView View {
-            get {
-                if (view == null) {
-                    view = GetComponentInParent<FamilyMsgView>();
-                }
-                return view;
-            }
-        }
-
         protected override string ItemPrefabName { get { return "MsgItem"; } }
         protected override DataSourceMgr DataSource { get { return View.dataSourceMgr; } }
         protected override bool IsGetData { get { return View.IsGetData; } }

@@ -4,12 +4,12 @@ using UnityEngine.EventSystems;
 namespace SuperScrollView
 {
     /// <summary>
-    /// What the project's five pull-to-load-more lists (derived from SuperScrollView's PullToLoadMore demo) share:
+    /// What the project's pull-to-load-more lists (derived from SuperScrollView's PullToLoadMore demo) share:
     /// once its view has the first page and enables it, a row per item of the view's data source under
     /// Viewport/Content (made from the content's template row); pulled up past its end, it asks the view for the
     /// next page; when the view has it (IsGetData again, mLoadMoreCount rows more) the rows grow.
     /// </summary>
-    public abstract class PullToMoreList : MonoBehaviour, IDragHandler, IEndDragHandler
+    public abstract class PullToMoreList<TView> : MonoBehaviour, IDragHandler, IEndDragHandler where TView : Component
     {
         // how far the list is pulled up past its end to load more (the demo's loading-tip height)
         private const float LoadMorePull = 100f;
@@ -22,6 +22,17 @@ namespace SuperScrollView
         protected int mPageNo = 1;
         private bool mWaitData;
         private bool mLoadingMore;
+        private TView view;
+
+        // the view the list belongs to (a parent of the list)
+        protected TView View {
+            get {
+                if (view == null) {
+                    view = GetComponentInParent<TView>();
+                }
+                return view;
+            }
+        }
 
         // the template row's name under Viewport/Content
         protected abstract string ItemPrefabName { get; }

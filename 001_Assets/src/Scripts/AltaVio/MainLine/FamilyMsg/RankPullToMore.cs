@@ -5,19 +5,8 @@ using Newtonsoft.Json.Linq;
 namespace SuperScrollView
 {
     // The ranking of FamilyRankView (64): a row per reader (place, name, score); more = the next page (top list only).
-    public class RankPullToMore : PullToMoreList
+    public class RankPullToMore : PullToMoreList<FamilyRankView>
     {
-        private FamilyRankView view;
-
-        private FamilyRankView View {
-            get {
-                if (view == null) {
-                    view = GetComponentInParent<FamilyRankView>();
-                }
-                return view;
-            }
-        }
-
         protected override string ItemPrefabName { get { return "RankItem"; } }
         protected override DataSourceMgr DataSource { get { return View.dataSourceMgr; } }
         protected override bool IsGetData { get { return View.IsGetData; } }

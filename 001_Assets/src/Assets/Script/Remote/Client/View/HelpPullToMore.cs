@@ -3,19 +3,8 @@ using UnityEngine;
 namespace SuperScrollView
 {
     // The article list of FamilyHelpView (44): a FamilyHelpItem per article; more = the articles after the last one.
-    public class HelpPullToMore : PullToMoreList
+    public class HelpPullToMore : PullToMoreList<FamilyHelpView>
     {
-        private FamilyHelpView view;
-
-        private FamilyHelpView View {
-            get {
-                if (view == null) {
-                    view = GetComponentInParent<FamilyHelpView>();
-                }
-                return view;
-            }
-        }
-
         protected override string ItemPrefabName { get { return "HelpItem"; } }
         protected override DataSourceMgr DataSource { get { return View.dataSourceMgr; } }
         protected override bool IsGetData { get { return View.IsGetData; } }

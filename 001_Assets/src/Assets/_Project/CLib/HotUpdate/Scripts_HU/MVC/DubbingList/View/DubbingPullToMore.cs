@@ -3,19 +3,8 @@ using UnityEngine;
 namespace SuperScrollView
 {
     // The list of DubbingListView (75): a DubbingItemInfo per dubbing; more = the next page.
-    public class DubbingPullToMore : PullToMoreList
+    public class DubbingPullToMore : PullToMoreList<DubbingListView>
     {
-        private DubbingListView view;
-
-        private DubbingListView View {
-            get {
-                if (view == null) {
-                    view = GetComponentInParent<DubbingListView>();
-                }
-                return view;
-            }
-        }
-
         protected override string ItemPrefabName { get { return "DubbingItem"; } }
         protected override DataSourceMgr DataSource { get { return View.dataSourceMgr; } }
         protected override bool IsGetData { get { return View.IsGetData; } }
