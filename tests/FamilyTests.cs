@@ -349,8 +349,6 @@ public class FamilyTests {
         TestApp.RunUntil(() => Rows(61).Count == 4);
         Assert.Equal("2", TestApp.Seen(GlobalVars.GETREADINGRECORDSURL).Fields["page_no"]);
 
-        Tap(61, "ReadBaseInfo/ReadRank/details");
-        Assert.True(Shown(63));
         Tap(61, "TitleBG/Return");
         Assert.Null(Panel(61));
     }
@@ -376,6 +374,52 @@ public class FamilyTests {
         Assert.Equal("1", Row(Rows(64)[0], "Rank"));
         Tap(64, "TitleBG/FindSelfBtn");
         Assert.True(FamilyRankModel.Instance.IsFindSelf);
+    }
+
+    static object Rank(int i, string name) => new { id = i.ToString(), ranking = i.ToString(), nickname = name, score = "9" + i };
+
+    [Fact]
+    public void TheRankDetailsAskTheWholeRankAroundTheChildThenTheTopPageByPage() {
+        OpenRecord();
+        Reply(GlobalVars.GETRANKFORALLURL, new { rank_list = new[] { Rank(8, "Mimi") } });
+        Tap(61, "ReadBaseInfo/ReadRank/details");
+        TestApp.RunUntil(() => Shown(63) && Rows(63).Count == 1);
+        Assert.Equal(("1", "self"), (TestApp.Seen(GlobalVars.GETRANKFORALLURL).Fields["page_no"], TestApp.Seen(GlobalVars.GETRANKFORALLURL).Fields["position"]));
+        Assert.Equal(("8", "Mimi", "98"), (Row(Rows(63)[0], "Rank"), Row(Rows(63)[0], "Name"), Row(Rows(63)[0], "Score")));
+        Assert.True(On(63, "TitleBG/FindTotalBtn") && !On(63, "TitleBG/FindSelfBtn"));
+
+        Reply(GlobalVars.GETRANKFORALLURL, new { rank_list = new[] { Rank(1, "Leo"), Rank(2, "Mia") } });
+        Tap(63, "TitleBG/FindTotalBtn");
+        TestApp.RunUntil(() => Shown(63) && Rows(63).Count == 2);
+        Assert.Equal("top", TestApp.Seen(GlobalVars.GETRANKFORALLURL).Fields["position"]);
+        Assert.True(On(63, "TitleBG/FindSelfBtn") && !On(63, "TitleBG/FindTotalBtn"));
+        Reply(GlobalVars.GETRANKFORALLURL, new { rank_list = new[] { Rank(3, "Tom") } });
+        EngineHost.Drag(Child(63, "ScrollView_TopToBottom"), new Vector2(0, 300));
+        TestApp.RunUntil(() => Rows(63).Count == 3);
+        Assert.Equal(("2", "top"), (TestApp.Seen(GlobalVars.GETRANKFORALLURL).Fields["page_no"], TestApp.Seen(GlobalVars.GETRANKFORALLURL).Fields["position"]));
+        Assert.Equal("Tom", Row(Rows(63)[2], "Name"));
+        Tap(63, "TitleBG/Return");
+        Assert.Null(Panel(63));
+        Assert.True(Shown(61));
+    }
+
+    [Fact]
+    public void TheBalancesHistoricalRecordsListTheAccountPageByPage() {
+        OpenFamily();
+        Tap(35, BG + "Diamonds");
+        Func<int, object> record = i => new { id = i.ToString(), title = "Top-up " + i, money = "+" + i, time = "03-0" + i };
+        Reply(GlobalVars.GETACCOUNTDETAILURL, new[] { record(1), record(2) });
+        Tap(54, "HistoricalRecords");
+        TestApp.RunUntil(() => Shown(62) && Rows(62).Count == 2);
+        Assert.Equal(("Top-up 2", "+2", "03-02"), (Row(Rows(62)[1], "Title"), Row(Rows(62)[1], "Money"), Row(Rows(62)[1], "Time")));
+        Reply(GlobalVars.GETACCOUNTDETAILURL, new[] { record(2), record(3) });      // a record already shown is not shown again
+        EngineHost.Drag(Child(62, "ScrollView_TopToBottom"), new Vector2(0, 300));
+        TestApp.RunUntil(() => Rows(62).Count == 3);
+        Assert.Equal("2", TestApp.Seen(GlobalVars.GETACCOUNTDETAILURL).Fields["page_no"]);
+        Assert.Equal("Top-up 3", Row(Rows(62)[2], "Title"));
+        Tap(62, "TitleBG/Return");
+        Assert.Null(Panel(62));
+        Assert.True(Shown(54));
     }
 
     [Fact]
@@ -424,10 +468,14 @@ public class FamilyTests {
     [Fact]
     public void ExitLoginAsksFirstThenForgetsTheUserAndAboutAndCodeOpen() {
         OpenFamily();
+        Reply(GlobalVars.ABOUTME_URL, new { company_desc = "Call us" });
         Tap(35, Base + "AboutMe");
-        Assert.True(Shown(42));
+        TestApp.RunUntil(() => Text(80, "Content") == "Call us");
+        Tap(80, "BGBottom");
         Tap(35, Base + "ActivationCode");
-        Assert.True(Shown(43));
+        Assert.True(Shown(54) && On(54, "InputField") && On(54, "Exchange"));
+        Tap(54, "Return");
+        Assert.True(Shown(35) && !Shown(80) && !Shown(54));
 
         Tap(35, Base + "ExitLogin");
         Assert.True(Shown(32));

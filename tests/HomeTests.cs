@@ -133,9 +133,14 @@ public class HomeTests {
     public void ReadTreeAIChatAndContact() {
         Scanner.Load();
         Scanner.Click(1, "ReadTreeBtn");
-        Assert.True(Scanner.Shown(86));
+        Assert.True(Scanner.Shown(47));
         Assert.Null(GameObject.FindGameObjectWithTag("3D"));
         Assert.False(VoidARNative.CloudMatching);
+        GlobalVars.CameraIsShow = false;
+        Scanner.Click(47, "Return");                         // the home as the family settings' Return leaves it
+        Assert.False(Scanner.Shown(47));
+        Assert.NotNull(GameObject.FindGameObjectWithTag("3D"));
+        Assert.True(GlobalVars.CameraIsShow && VoidARNative.CloudMatching && Scanner.Controller.GetComponent<VoidARBehaviour>().enabled);
         Scanner.Click(1, "ContactInfo");
         Assert.True(Scanner.Shown(80));
         Scanner.Click(1, "AIChatBtn");
@@ -150,6 +155,12 @@ public class HomeTests {
         Assert.False(Active("EveryTask"));
         Scanner.Click(1, "NewTask");
         Assert.True(Scanner.Shown(81));
+        Assert.Equal(("NO.7", "Read two books"), (Scanner.Find(81, "TaskID").GetComponent<Text>().text, Scanner.Find(81, "TaskDesc").GetComponent<Text>().text));
+        Assert.True(Scanner.Find(81, "Undone").activeSelf && !Scanner.Find(81, "Done").activeSelf);
+        ResManager.GetInstance().GetCompentForID<MainView>(1).CloseCloudAI();
+        Scanner.Click(81, "BGBottom");                       // the home's entry: its scanning comes back
+        Assert.False(Scanner.Shown(81));
+        Assert.True(VoidARNative.CloudMatching && Scanner.Controller.GetComponent<VoidARBehaviour>().enabled);
 
         Scanner.Fresh();
         Task(1, "daily");

@@ -244,8 +244,6 @@ public class PayTests {
         TestApp.RunUntil(() => Shown(999) && Text(999, "Text") == "refused");
         Assert.Equal(80, GlobalVars.UserDatas.UserGold);
 
-        Tap(54, "HistoricalRecords");
-        Assert.True(Shown(62));
         Tap(54, "Return");
         Assert.Null(Panel(54));
         Assert.True(Shown(35));

@@ -84,14 +84,14 @@ public class ReadPlanTests : IDisposable {
     }
 
 
-    // The read tree (47) as its entry opens it; the tree list answers by its page field.
+    // The read tree (47) as its entry on the home opens it; the tree list answers by its page field.
     static ReadTreeView OpenTree(string maintain, params string[] pages) {
         TestApp.Reply(GlobalVars.NEWRECOMMENDREADPLAN_URL, "{\"errorcode\":0,\"maintaincode\":\"" + maintain + "\",\"maintain_notice\":\"n\",\"maintain_publisher\":\"p\",\"maintain_publish_time\":\"t\",\"info\":{\"plan_id\":\"P1\",\"plan_intro_video\":\"" + Url("v.mp4") + "\",\"plan_cover\":\"" + Url("c.png") + "\"}}");
         string path = new Uri(GlobalVars.READTREELIST_URL).AbsolutePath;
         TestApp.Server.OnRequest = r => {
             if (r.Path == path) { int p = int.Parse(r.Fields["page"]); TestApp.Reply(GlobalVars.READTREELIST_URL, Ok(p <= pages.Length ? pages[p - 1] : "[]")); }
         };
-        Singleton<PanelManager>.Instance.OpenPanel((int)ModuleID.ReadTreeUI);
+        Click(1, "ReadTreeBtn");
         TestApp.RunUntil(() => Scanner.Shown(48) && Singleton<ReadTreeModel>.Instance.GetReadTreeData(2) != null);
         Idle();
         return ResManager.GetInstance().GetCompentForID<ReadTreeView>(47);
@@ -146,6 +146,22 @@ public class ReadPlanTests : IDisposable {
 
         Click(47, "Return");
         Assert.False(Scanner.Shown(47));
+    }
+
+    [Fact]
+    public void TheTreesPlanCoverLeadsThroughItsVideoToThePlansMap() {
+        File.WriteAllBytes(Path.Combine(TestApp.Replies, "v.mp4"), new byte[64]);
+        TestApp.Reply(GlobalVars.READTREEMAP_URL, "{\"errorcode\":0,\"current_book_page\":1,\"is_diy\":0,\"diy_type\":\"\",\"info\":" + List(2, i => MapBook(i, 0)) + "}");
+        TestApp.Reply(GlobalVars.GETGIFTBOXLISTONMAPURL, Ok("[" + Box(0) + "]"));
+        OpenTree("0", List(1, Leaf));
+        Click(48, "CoverIcon/ReadAll/RightBtn");
+        TestApp.RunUntil(() => VoidVideoPlayer.SimulateReady(64, 64, 300) > 0);
+        VoidVideoPlayer.SimulateEnd();
+        EngineHost.Step();
+        Click(48, "CoverIcon/VideoEnd/LeftBtn");
+        TestApp.RunUntil(() => Scanner.Shown(49) && Find(49, "MapBG/Queue1/BookInfo/Book2/Icon").activeSelf);
+        Assert.Equal("P1", TestApp.Seen(GlobalVars.READTREEMAP_URL).Fields["plan_id"]);
+        Assert.True(On(49, "MapBG/Queue1/BookInfo/Book2/Play"));
     }
 
     [Theory]

@@ -759,7 +759,7 @@ public class MainView : MonoBehaviour {
         CloseCloudAI();
         Camera3D.SetActive(false);
 
-        Singleton<PanelManager>.Instance.OpenPanel(86, false, false, false);
+        Singleton<PanelManager>.Instance.OpenPanel((int)ModuleID.ReadTreeUI, false, false, false);
     }
 
     public void ShowCamera3D()

@@ -514,14 +514,14 @@ public class FamilySetView : MonoBehaviour
     void OnClickAboutMe()
     {
         Singleton<UserDataManageModel>.Instance.Family_UserData9();
-        Singleton<PanelManager>.Instance.OpenPanel(42);
+        Singleton<PanelManager>.Instance.OpenPanel(ResManager.RESOURCE.ABOUTOUR);
     }
 
     //激活码
     void OnClickActivationCode()
     {
         Singleton<UserDataManageModel>.Instance.Family_UserData10();
-        Singleton<PanelManager>.Instance.OpenPanel(43);
+        Singleton<PanelManager>.Instance.OpenPanel((int)UIPlanelID.MyBalanceView);
     }
 
     //帮助于反馈

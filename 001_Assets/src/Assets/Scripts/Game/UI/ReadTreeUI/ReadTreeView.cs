@@ -278,6 +278,10 @@ public class ReadTreeView : MonoBehaviour
     {
         Singleton<UserDataManageModel>.Instance.ReadTree_UserData1();
         Singleton<PanelManager>.Instance.ClosePanel((int)PanelType.ReadTreeUI);
+        SingletonMonoBehaviour<MethodManager>.Instance.MainCameraState(true, false);
+        MainView mainView = ResManager.GetInstance().GetCompentForID<MainView>(1);
+        mainView.OpenCloudAI();
+        mainView.ShowCamera3D();
     }
 
     private void UpClick()  //向上
@@ -374,6 +378,7 @@ public class ReadTreeView : MonoBehaviour
             Singleton<CoverModel>.Instance.PlanId = jObj["info"]["plan_id"].Value<string>();
             Singleton<CoverModel>.Instance.VideoURL = jObj["info"]["plan_intro_video"].Value<string>();
             Singleton<CoverModel>.Instance.IconURL = jObj["info"]["plan_cover"].Value<string>();
+            Singleton<CoverModel>.Instance.IsReadTreeEnter = true;
 
             Singleton<CoverModel>.Instance.OpenCoverUI(CoverType.READALL, jObj["info"]["plan_cover"].Value<string>(), CloseCallType.None, true, false);   //打开展示图
         }
