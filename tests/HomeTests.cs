@@ -74,6 +74,7 @@ public class HomeTests {
     [Fact]
     public void SwitchCameraScaleAndLanguage() {
         Scanner.Load();
+        Assert.True(Active("CameraBG/SwitchCameraBtn") && Active("CameraBG/ScaleBtn") && Scanner.Controller.CameraPlane.activeSelf);   // the first home
         Scanner.Click(1, "CameraBG/SwitchCameraBtn");
         Assert.Equal((1, 1, true), (GlobalVars.CameraDevice_Idx, VoidARNative.CameraIndex, VoidARNative.Mirror));
         Assert.EndsWith("cameraqiancn", Scanner.Voice);

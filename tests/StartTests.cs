@@ -91,6 +91,24 @@ public class StartTests {
         Assert.Empty(UniWebView.LiveViews);
     }
 
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void HiddenH5ChecksTheSavedTokenElseOpensTheLoginPage(bool saved) {
+        TestApp.Reply(GlobalVars.CHECKH5STATE_URL, "{\"errorcode\":0,\"info\":{\"status\":1}}");
+        if (saved) SaveToken(60, 60);
+        Start();
+        if (!saved) {
+            TestApp.RunUntil(() => Shows(GlobalVars.LOGINURL));
+            Assert.Null(TestApp.Seen(GlobalVars.CHECKTOKEN));
+            return;
+        }
+        TestApp.RunUntil(() => InScene(GlobalVars.SCANNER_SCENE) && ResManager.GetInstance().GetGameObject(1) != null);
+        Assert.Equal("a0", TestApp.Seen(GlobalVars.CHECKTOKEN).Fields["access_token"]);
+        Assert.Equal("Mia", GlobalVars.UserDatas.Name);
+        Assert.False(ResManager.GetInstance().GetGameObject(1).transform.Find("FamilyBtn").gameObject.activeSelf);
+    }
+
     [Fact]
     public void AUserWithoutAChildGetsTheAddBabyPageThenGoesOn() {
         TestApp.Reply(GlobalVars.USERDATA_URL, User.Replace("\"has_child\":\"1\"", "\"has_child\":\"0\""));

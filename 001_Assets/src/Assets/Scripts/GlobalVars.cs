@@ -204,7 +204,7 @@ public static class GlobalVars {
     public static JArray levelBookList;
     public static JArray recordList;
     public static int CameraDevice_Idx;
-    public static bool CameraIsShow;
+    public static bool CameraIsShow = true;    // the scanner shows its camera picture from the start
     public static bool FileInit;
     public static bool GuideInit;
     public static bool ReadPlanPromptInit;

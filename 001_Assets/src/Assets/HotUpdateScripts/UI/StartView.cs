@@ -32,10 +32,18 @@ public class StartView : SingletonMonoBehaviour<StartView> {
         view.downCode = jObj["info"]["version_code"].Value<string>();
     }
 
-    //检查用户登录状态
+    //检查用户登录状态 (hidden H5: CheckToken checks GlobalVars.AUTH_TOKEN, the saved token; none saved: the login page)
     public void CheckUserInfo() {
         StopAllCoroutines();
-        Singleton<LoginController>.Instance.CheckToken();
+        LoginController login = Singleton<LoginController>.Instance;
+        if (GlobalVars.IsHideH5 && !PlayerPrefs.HasKey("access_token")) {
+            login.LoginState = LoginStateEnum.NONE;
+        } else {
+            if (GlobalVars.IsHideH5) {
+                GlobalVars.AUTH_TOKEN = PlayerPrefs.GetString("access_token");
+            }
+            login.CheckToken();
+        }
         StartCoroutine(WaitLoginState());
     }
 
