@@ -210,6 +210,18 @@ public class ReaderTests {
         TestApp.RunUntil(() => TestApp.Seen(GlobalVars.READPROCESS_URL) != null);
     }
 
+    [Fact]
+    public void DraggingTheAudioBarSeeksThereAndPlaysOn() {
+        Open("audioread", TwoPages);
+        Pages.OnFind("p1");
+        TestApp.RunUntil(() => Shown((int)ModuleID.PlayProcessUI));
+        Transform bar = Panel((int)ModuleID.PlayProcessUI).transform;
+        TestApp.RunUntil(() => bar.Find("Slider/TotalTime").GetComponent<Text>().text == "0'1''");
+        EngineHost.Drag(bar.Find("Slider").gameObject, new Vector2(30, 0));     // pressed at its middle, let go at 0.8 of the 1 s page
+        Assert.Equal(0.8f, Pages.GetAudioSource().time, 2);
+        Assert.True(Pages.GetAudioSource().isPlaying);
+    }
+
     const string Staged =
         "BookMenu\n\tNode tag=1-1\n\tNode tag=2-2\n" +
         "#Section id=1 flag=1000\nPages\n\tPage index=1 image=p1.png\n\t\tAudioPlayer src=a.wav flag=1001 timeOut=0\n" +

@@ -26,16 +26,22 @@ commands on stdin (or a piped file), one a line:
   screen                   the active UI as text
   click PATH               tap the object (a path from a root, or its end: 'Cancle', 'BG/Cancle')
   type PATH TEXT           set an input field's text and end the edit
-  drag PATH X Y            drag the object by X, Y
+  drag PATH X Y            drag the object by X, Y (a slider is pressed at its middle; its value follows the pointer)
   wait SECONDS             run frames for that long
   scan NAME                the AR camera sees the cover or page marker NAME
   web MESSAGE              the web page sends MESSAGE (uniwebview://path?k=v&...; the scheme may be left out)
   send OBJECT METHOD [ARG] native code calls back: GameObject.Find(OBJECT).SendMessage(METHOD, ARG)
+  pause on|off             the app goes to the background (no frames run) or comes back (OnApplicationPause)
+  network on|off           the phone loses or regains the network
+  video ready [SECONDS]    the video player that opened a video gets it (it then plays; it ends after SECONDS if given)
+  video end                the playing video reaches its end
   quit
-Quote a path that holds spaces: click ""Canvas/My Panel/Ok"".";
+Quote a path that holds spaces: click ""Canvas/My Panel/Ok"". Of several objects a path matches, click takes those with a
+button (a tap handler) and drag those with a drag handler, the last in the screen's order; PATH#N takes the Nth: click cat#2.";
 
     const double FrameSeconds = 1.0 / 30;
     static readonly object OutLock = new object();
+    static bool paused;
 
     public static int Main(string[] args) {
         string serverData = null, dataDir = null, log = null;
@@ -93,7 +99,7 @@ Quote a path that holds spaces: click ""Canvas/My Panel/Ok"".";
                     waitUntil = clock.Elapsed.TotalSeconds + wait;
                 }
             }
-            EngineHost.Step();
+            if (!paused) EngineHost.Step();
             watch.Report();
             nextFrame += FrameSeconds;
             double ahead = nextFrame - clock.Elapsed.TotalSeconds;
@@ -130,13 +136,13 @@ Quote a path that holds spaces: click ""Canvas/My Panel/Ok"".";
                     wait = double.Parse(rest, System.Globalization.CultureInfo.InvariantCulture);
                     break;
                 case "click": {
-                    GameObject go = Resolve(Unquote(rest));
+                    GameObject go = Resolve(Unquote(rest), c => c is IPointerClickHandler || c is IPointerDownHandler);
                     if (go != null) EngineHost.Tap(go);
                     break;
                 }
                 case "type": {
                     string path = FirstWord(ref rest);
-                    GameObject go = Resolve(path);
+                    GameObject go = Resolve(path, c => c is InputField);
                     InputField field = go == null ? null : go.GetComponent<InputField>();
                     if (go != null && field == null) Say("player", path + " is not an input field");
                     if (field != null) {
@@ -150,7 +156,7 @@ Quote a path that holds spaces: click ""Canvas/My Panel/Ok"".";
                     if (parts.Length < 3) { Say("player", "drag PATH X Y"); break; }
                     float x = float.Parse(parts[parts.Length - 2], System.Globalization.CultureInfo.InvariantCulture);
                     float y = float.Parse(parts[parts.Length - 1], System.Globalization.CultureInfo.InvariantCulture);
-                    GameObject go = Resolve(Unquote(string.Join(" ", parts.Take(parts.Length - 2))));
+                    GameObject go = Resolve(Unquote(string.Join(" ", parts.Take(parts.Length - 2))), c => c is IDragHandler);
                     if (go != null) EngineHost.Drag(go, new Vector2(x, y));
                     break;
                 }
@@ -172,8 +178,28 @@ Quote a path that holds spaces: click ""Canvas/My Panel/Ok"".";
                     else go.SendMessage(method);
                     break;
                 }
+                case "pause":
+                case "network": {
+                    bool on = rest == "on";
+                    if (!on && rest != "off") Say("player", cmd + " on|off");
+                    else if (cmd == "network")
+                        Application.internetReachability = on ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable;
+                    else if (on != paused) EngineHost.Pause(paused = on);
+                    break;
+                }
+                case "video": {
+                    string[] parts = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                    if (parts.Length > 0 && parts[0] == "ready") {
+                        double seconds = parts.Length > 1 ? double.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture) : 0;
+                        int n = VoidVideoPlayer.SimulateReady(640, 360, (long)(seconds * 1000));
+                        Say("video", n == 0 ? "no player waits for its video" : "ready, playing");
+                    } else if (rest == "end") {
+                        Say("video", VoidVideoPlayer.SimulateEnd() == 0 ? "nothing is playing" : "ended");
+                    } else Say("player", "video ready [SECONDS] | video end");
+                    break;
+                }
                 default:
-                    Say("player", "unknown command '" + cmd + "' (screen, click, type, drag, wait, scan, web, send, quit)");
+                    Say("player", "unknown command '" + cmd + "' (screen, click, type, drag, wait, scan, web, send, pause, network, video, quit)");
                     break;
             }
         } catch (Exception e) when (e is FormatException || e is OverflowException) {
@@ -204,16 +230,24 @@ Quote a path that holds spaces: click ""Canvas/My Panel/Ok"".";
 
     static string PathOf(Transform t) => t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
 
-    // An active object by its path from a root, or by the end of its path.
-    static GameObject Resolve(string path) {
-        GameObject go = GameObject.Find(path);
-        if (go != null && PathOf(go.transform).EndsWith(path)) return go;
-        List<Transform> found = UnityEngine.Object.FindObjectsOfType<Transform>()
-            .Where(t => PathOf(t) == path || PathOf(t).EndsWith("/" + path)).ToList();
+    // An active object by its path from a root, or by the end of its path. Of several, those with an enabled component
+    // that takes the command (if any has one), in the screen's order: the Nth for PATH#N, else the last (the topmost).
+    static GameObject Resolve(string path, Func<Component, bool> takes) {
+        int hash = path.LastIndexOf('#'), n = 0;
+        if (hash > 0 && int.TryParse(path.Substring(hash + 1), out n)) path = path.Substring(0, hash);
+        List<GameObject> found = Roots().SelectMany(Tree)
+            .Where(t => PathOf(t) == path || PathOf(t).EndsWith("/" + path)).Select(t => t.gameObject).ToList();
+        Func<GameObject, bool> taking = go => go.GetComponents<Component>().Any(c => takes(c) && (!(c is Behaviour b) || b.enabled));
+        if (found.Any(taking)) found = found.Where(taking).ToList();
         if (found.Count == 0) { Say("player", "no active object " + path); return null; }
-        if (found.Count > 1) Say("player", found.Count + " objects match " + path + ", taking " + PathOf(found[found.Count - 1]));
-        return found[found.Count - 1].gameObject;
+        if (n > found.Count || n < 0) { Say("player", found.Count + " objects match " + path + ", none is #" + n); return null; }
+        if (n == 0 && found.Count > 1) Say("player", found.Count + " objects match " + path + ", taking the last (" + path + "#N takes the Nth)");
+        return found[n == 0 ? found.Count - 1 : n - 1];
     }
+
+    // the object and its active descendants, in the screen's order
+    static IEnumerable<Transform> Tree(Transform t) =>
+        t.gameObject.activeInHierarchy ? new[] { t }.Concat(Enumerable.Range(0, t.childCount).SelectMany(i => Tree(t.GetChild(i)))) : Enumerable.Empty<Transform>();
 
     // ---- the screen as text ----
     static string Screen() {
@@ -255,9 +289,10 @@ Quote a path that holds spaces: click ""Canvas/My Panel/Ok"".";
         return parts.Count == 0 ? "" : " " + string.Join(" ", parts);
     }
 
-    // What happened since the last look: the scene, web view pages and scripts, Android calls, opened URLs, errors.
+    // What happened since the last look: the scene, web view pages and scripts, videos opened, Android calls, opened URLs, errors.
     class Watch {
         string scene;
+        readonly Dictionary<VoidVideoPlayer, VoidVideoPlayer.State> videos = new Dictionary<VoidVideoPlayer, VoidVideoPlayer.State>();
         int android, urls, errors;
         readonly Dictionary<UniWebView, (bool shown, string url, int js)> views = new Dictionary<UniWebView, (bool, string, int)>();
 
@@ -271,6 +306,11 @@ Quote a path that holds spaces: click ""Canvas/My Panel/Ok"".";
                 if (!v.Shown && was.shown) Say("web view", "hidden");
                 foreach (string js in v.EvaluatedJavaScript.Skip(was.js)) Say("web view", "runs " + js);
                 views[v] = (v.Shown, v.Url, v.EvaluatedJavaScript.Count);
+            }
+            foreach (VoidVideoPlayer p in VoidVideoPlayer.Players) {
+                videos.TryGetValue(p, out var was);
+                if (p.state == VoidVideoPlayer.State.Preparing && was != p.state) Say("video", "opens " + p.PreparedUrl);
+                videos[p] = p.state;
             }
             string[] calls;
             lock (EngineHost.AndroidLog) calls = EngineHost.AndroidLog.Skip(android).ToArray();

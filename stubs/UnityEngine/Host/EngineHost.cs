@@ -59,6 +59,16 @@ namespace UnityEngine
             OnReset?.Invoke();
         }
 
+        // The app goes to the background (paused) or comes back, told to every script on an active object as the Android
+        // player tells it: OnApplicationFocus(false), OnApplicationPause(true); back: OnApplicationPause(false), OnApplicationFocus(true).
+        // The host runs no frames while it is paused.
+        public static void Pause(bool paused)
+        {
+            if (paused) Lifecycle.Broadcast("OnApplicationFocus", false);
+            Lifecycle.Broadcast("OnApplicationPause", paused);
+            if (!paused) Lifecycle.Broadcast("OnApplicationFocus", true);
+        }
+
         // A key held for the next frame (GetKeyDown/GetKey), released the frame after (GetKeyUp).
         public static void PressKey(KeyCode key)
         {

@@ -1,10 +1,11 @@
-// Stand-in of UnityEngine.UI.Slider: a value kept between minValue and maxValue; a change fires onValueChanged.
+// Stand-in of UnityEngine.UI.Slider: a value kept between minValue and maxValue; a change fires onValueChanged; a press or drag sets it.
 using System;
 using UnityEngine.Events;
+using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    public class Slider : Selectable
+    public class Slider : Selectable, IPointerDownHandler, IDragHandler
     {
         public enum Direction { LeftToRight, RightToLeft, BottomToTop, TopToBottom }
 
@@ -48,6 +49,27 @@ namespace UnityEngine.UI
             if (m_Value == v) return;
             m_Value = v;
             if (sendCallback) m_OnValueChanged.Invoke(v);
+        }
+
+        // As Unity's: a press, then each drag, puts the value where the pointer is along the bar, when it may be dragged.
+        // The bar is the slider's own rectangle (the layouts have no fill or handle area).
+        public virtual void OnPointerDown(PointerEventData eventData) { if (MayDrag(eventData)) UpdateDrag(eventData); }
+
+        public virtual void OnDrag(PointerEventData eventData) { if (MayDrag(eventData)) UpdateDrag(eventData); }
+
+        private bool MayDrag(PointerEventData eventData) =>
+            IsActive() && IsInteractable() && eventData.button == PointerEventData.InputButton.Left;
+
+        private void UpdateDrag(PointerEventData eventData) {
+            if (!(transform is RectTransform area)) return;
+            bool horizontal = m_Direction == Direction.LeftToRight || m_Direction == Direction.RightToLeft;
+            Rect r = area.rect;
+            Vector3 pos = area.position, scale = area.lossyScale;
+            float size = horizontal ? r.width * scale.x : r.height * scale.y;
+            if (size <= 0) return;
+            float start = horizontal ? pos.x + r.x * scale.x : pos.y + r.y * scale.y;
+            float t = Mathf.Clamp01(((horizontal ? eventData.position.x : eventData.position.y) - start) / size);
+            normalizedValue = m_Direction == Direction.RightToLeft || m_Direction == Direction.TopToBottom ? 1f - t : t;
         }
     }
 }
