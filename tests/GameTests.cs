@@ -83,6 +83,12 @@ public class GameTests {
         Assert.Equal(0, step);
         Until(() => step == 1001);
         Assert.Equal(Status.Success, Tagged("s").getStatus());
+        step = 0;
+        Pages.OnFind("p1");                                               // read again: the quiz is new again
+        Until(() => Shown("1")?.activeSelf == true);
+        EngineHost.Tap(Shown("1"));
+        Until(() => step == 1001);
+        Assert.Equal(new[] { true, true }, scores.Select(s => s.pass));
     }
 
     [Fact]
@@ -92,7 +98,7 @@ public class GameTests {
         EngineHost.Tap(Shown("2"));
         Assert.Equal(("Select", false, "1"), scores.Single());
         Until(() => Playing("w"));
-        Assert.False(Shown("1").GetComponent<Button>().interactable);      // locked while onFail runs
+        Assert.Equal((true, false), (Shown("1").activeSelf, Shown("1").GetComponent<Button>().interactable));   // shown, locked while onFail runs
         EngineHost.Tap(Shown("1"));
         Assert.Single(scores);
         Until(() => Shown("1").GetComponent<Button>().interactable);

@@ -222,8 +222,7 @@ public class EventOpention : SuperViewNode, IReadInput, IInputEffect, IReadHide,
 	}
 
 	public override void Reset () {
-		foreach (Node node in children)
-			node.Reset ();
+		base.Reset ();
 		isSelected = false;
 		stoped = false;
 		if (!(parentNode is IReadSelect))

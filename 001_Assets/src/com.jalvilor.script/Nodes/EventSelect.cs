@@ -93,8 +93,8 @@ public class EventSelect : Node, IReadSelect {
 	}
 
 	public override void Reset () {
+		base.Reset ();
 		foreach (Node node in children) {
-			node.Reset ();
 			node.Destroy ();
 			ARReadController.Instance.IsEnterGame = false;
 			ARReadController.Instance.EnterGameIndex = 0;

@@ -45,15 +45,7 @@ namespace BookReader
 
         public override void Reset()
         {
-            foreach (Node n in children)
-            {
-                n.Reset();
-            }
-            
-            if (mainNode != null)
-            {
-                mainNodeStoped = false;
-            }
+            base.Reset();
             isActive = false;
         }
 

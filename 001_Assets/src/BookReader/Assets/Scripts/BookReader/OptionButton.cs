@@ -47,11 +47,11 @@ namespace BookReader
                     {
                         ClickHandler();
                     });
+                    displayObject.SetActive(false);
+                    startTime = Time.time;
                 }
-                displayObject.SetActive(false);
-                startTime = Time.time;
             }
-            else
+            else if (displayObject == null)
             {
                 CreateSynthesisImage();
             }
@@ -206,10 +206,8 @@ namespace BookReader
         public override void Reset()
         {
             DebugLogManager.DebugInfo("OptionButton Reset src=" + src);
-            foreach (Node child in children)
-            {
-                child.Reset();
-            }
+            base.Reset();
+            isCreate = false;
             isSelected = false;
             stoped = false;
             if (!(parentNode is IReadSelect))

@@ -144,9 +144,9 @@ namespace BookReader
         //重置自己和子节点 
         public override void Reset()
         {
+            base.Reset();
             foreach (Node child in children)
             {
-                child.Reset();
                 child.Destroy();
             }
             lastSelectNode = null;

@@ -125,9 +125,9 @@ namespace BookReader
 
 		public override void Reset ()
 		{
+			base.Reset();
 			foreach(Node child in children) 
 			{
-				child.Reset();
 				child.Destroy();
 			}
 			lastSelectNode = null;

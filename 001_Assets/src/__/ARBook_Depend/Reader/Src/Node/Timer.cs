@@ -72,15 +72,7 @@ namespace BookReader
 		public override void Reset()
 		{
             Debug.Log("Timer ["+tag+"] Reset");
-			foreach(Node child in children)
-            {
-				child.Reset();
-			}
-
-            if (mainNode != null)
-            {
-                mainNodeStoped = false;
-            }
+			base.Reset();
             isRun = false;
 			startTime = -1.0f;
 		}
