@@ -231,6 +231,7 @@ public class ReaderTests {
         TestApp.RunUntil(() => Pages.currPageIndex == 2, 20);          // full: the next stage's section
         Assert.Equal(1, ARReadController.Instance.GetReadStep());
         TestApp.RunUntil(() => TestApp.Seen(GlobalVars.SAVESTAGEBOOK_URL2) != null);
+        Assert.Equal("2", Field(GlobalVars.SAVESTAGEBOOK_URL2, "total_stage"));     // both stages full
         Assert.True(ARReadController.Instance.StagesPass());
         TestApp.RunUntil(() => ARReadController.Instance.GetReadStep() == 2);     // its last section read: STAGE_CHANGE
         Assert.Null(TestApp.Seen(GlobalVars.READPROCESS_URL));

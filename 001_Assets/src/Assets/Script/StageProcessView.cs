@@ -82,6 +82,11 @@ public class StageProcessView : MonoBehaviour
         this.Process = p;
         this.Cur = progress.current.ToString();
         this.Total = progress.count.ToString();
+        //满进度即完成该关卡（不等进度效果结束：最后一关的完成与绘本完成同帧）
+        if (p == 1f && GlobalVars.currReadBook.feature != GlobalVars.NEWQUALITYREAD3 && !SingletonMonoBehaviour<PerformanceController>.Instance.CompleteStateList.Contains(stage.ToString()))
+        {
+            SingletonMonoBehaviour<PerformanceController>.Instance.CompleteStateList.Add(stage.ToString());
+        }
         if (this.Process > 0)
         {
             Debug.Log("展示效果");
@@ -205,11 +210,6 @@ public class StageProcessView : MonoBehaviour
         //只有满进度时执行如下操作
         if (Process == 1f)
         {
-            if (!SingletonMonoBehaviour<PerformanceController>.Instance.CompleteStateList.Contains(Stage.ToString()))
-            {
-                SingletonMonoBehaviour<PerformanceController>.Instance.CompleteStateList.Add(Stage.ToString());
-            }
-
             if (!GlobalVars.GetNewQualityType())
             {
                 GetNextStage(CurStageIndex+1);
