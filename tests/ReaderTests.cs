@@ -193,6 +193,7 @@ public class ReaderTests {
     [Fact]
     public void AudioBookPlaysOnItsBarAndEndsWhenAllPlayed() {
         ReplyFinish();
+        TestApp.Reply(GlobalVars.GETNEWREADINGURL, "{\"errorcode\":0,\"info\":{\"is_new_record\":\"0\",\"general_record\":{\"zip_word_num\":\"1\",\"zip_sentence_num\":\"1\",\"current_reading_times\":\"1\"}}}");
         Open("audioread", TwoPages);
         int books = 0;
         ARReadController.Instance.OnReadEvent += (e, d) => { if (e == ReadEvent.BOOK_COMPLETE) books++; };
@@ -207,7 +208,9 @@ public class ReaderTests {
         TestApp.RunUntil(() => Read(1));
         Pages.ReadPage(2, true);
         TestApp.RunUntil(() => books == 1);     // at the bar's end, not at the last page's PAGE_COMPLETE
-        TestApp.RunUntil(() => TestApp.Seen(GlobalVars.READPROCESS_URL) != null);
+        TestApp.RunUntil(() => Shown((int)ModuleID.ReadCompleteUI));
+        Assert.False(EngineHost.RunUntil(() => Shown(53), 1));      // one result screen: no report beside it
+        Assert.Single(TestApp.Server.Requests, r => r.Path.EndsWith("readProcess"));
     }
 
     const string Staged =
@@ -302,5 +305,6 @@ public class ReaderTests {
         Pages.OnPageReadComplete(false);
         TestApp.RunUntil(() => Shown((int)ModuleID.ReadCompleteUI));
         Assert.Equal(2, Stars((int)ModuleID.ReadCompleteUI));
+        Assert.False(EngineHost.RunUntil(() => TestApp.Server.Requests.Count(r => r.Path.EndsWith("predictBookStar")) > 1, 1));   // the book ends once
     }
 }

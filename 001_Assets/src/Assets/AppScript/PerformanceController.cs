@@ -224,7 +224,7 @@ public class PerformanceController : SingletonMonoBehaviour<PerformanceControlle
 
                     default:
                         CurBookReadComplete();
-                        NetManager.Instance.GetSaveReadingRecordsToServer((int)endReadTIme(), 0, "0", GetSaveReadingRecordsToServer);
+                        NetManager.Instance.GetSaveReadingRecordsToServer((int)endReadTIme(), 0, "0", GetTime);
                         break;
                 }
             }

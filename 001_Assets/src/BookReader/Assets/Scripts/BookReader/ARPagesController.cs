@@ -10,7 +10,8 @@ using UnityEngine.UI;
 /// The reader's page side ("PageContent"): builds and ticks the book's node tree, runs the page found or chosen.
 /// A page runs in its section: free pages (Pages isFree) as they are found, the others in turn. A page is read
 /// once (PAGE_COMPLETE with its index); all read gives BOOK_COMPLETE, except for audio and video books, which
-/// end when their player bar has played to the end (PerformanceController.ReadCompleteCheck).
+/// end when their player bar has played to the end (PerformanceController.ReadCompleteCheck), and dubbing books,
+/// which PerformanceController ends at the PAGE_COMPLETE that completes them.
 /// </summary>
 public class ARPagesController : MonoBehaviour {
     private static ARPagesController instance;
@@ -290,7 +291,7 @@ public class ARPagesController : MonoBehaviour {
             return false;
         }
         ARReadController.Instance.DispatchEvent(ReadEvent.PAGE_COMPLETE, pageIndex);
-        if (readPages.Count == GlobalVars.currReadBook.GetBookPageCount() && !ARReadController.Instance.isNormalBook) {
+        if (readPages.Count == GlobalVars.currReadBook.GetBookPageCount() && !ARReadController.Instance.isNormalBook && GlobalVars.currReadBook.feature != GlobalVars.DUBBING) {
             bookComplete = true;
         }
         return true;
