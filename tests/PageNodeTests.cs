@@ -26,13 +26,14 @@ public class PageNodeTests {
     }
 
 
-    // installs a book whose page 1 holds `page` (its lines one tab deeper each), book-level nodes `book`, and opens page 1
-    static void Open(string page, string book = "", string feature = "qualityread", bool bilingual = false) {
+    // installs a book whose page 1 holds `page` (its lines one tab deeper each), page 2 `page2`, book-level nodes `book`, and opens page 1
+    static void Open(string page, string book = "", string feature = "qualityread", bool bilingual = false, string page2 = "") {
         string dir = Path.Combine(FileManager.PackagePath, Id);
         Directory.CreateDirectory(dir);
-        string body = string.Join("", page.Split('\n').Where(l => l.Length > 0).Select(l => "\t\t" + l + "\n"));
+        Func<string, string> Body = nodes => string.Join("", nodes.Split('\n').Where(l => l.Length > 0).Select(l => "\t\t" + l + "\n"));
+        string body = Body(page);
         File.WriteAllText(Path.Combine(dir, "book.txt"), "#Parallel feature=" + feature + " cover=p1.png isBilingual=" + bilingual + " readMode=0\n" + book +
-            "#Section id=1 flag=1000\nPages\n\tPage index=1 key=p1 image=p1.png\n" + body + "\tPage index=2 key=p2 image=p2.png\n");
+            "#Section id=1 flag=1000\nPages\n\tPage index=1 key=p1 image=p1.png\n" + body + "\tPage index=2 key=p2 image=p2.png\n" + Body(page2));
         File.WriteAllBytes(Path.Combine(dir, "b.png"), new Texture2D(20, 10).EncodeToPNG());
         File.WriteAllBytes(Path.Combine(dir, "o.png"), new Texture2D(30, 30).EncodeToPNG());
         File.WriteAllBytes(Path.Combine(dir, "a.wav"), TestApp.Wav(1));
@@ -205,6 +206,18 @@ public class PageNodeTests {
         (Tagged("play") as PlayAnimation).endClip = GlobalVars.DAYANLU_PUTDOWN;
         Tagged("play").Destroy();
         Assert.True(anim.IsPlaying(GlobalVars.DAYANLU_PUTDOWN));
+    }
+
+    [Fact]
+    public void EachMascotPagePlaysItsOwnModelAndLeavingEndsReadMode1() {
+        const string mascot = "Parallel\n\tAnimation3D tag=DaYanLu\n\tPlayAnimation reftag=DaYanLu clip=success endClip=putdown endDelay=1\n";
+        Open(mascot, page2: mascot);
+        GlobalVars.currReadBook.readMode = 1;
+        Pages.ReadPage(2, true);                          // page 1 left: its model goes with it
+        EngineHost.RunFrames(2);
+        Assert.Empty(EngineHost.Errors);
+        Assert.True((Pages.pageTree.GetNodeByTag("DaYanLu") as Animation3D).anim.IsPlaying(GlobalVars.DAYANLU_SUCCESS));
+        TestApp.RunUntil(() => GlobalVars.currReadBook.readMode == 0);
     }
 
     [Fact]

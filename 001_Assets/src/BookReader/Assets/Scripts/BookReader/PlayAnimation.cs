@@ -34,7 +34,8 @@ namespace BookReader
         protected override void OnStart()
         {
             DebugLogManager.DebugInfo("PlayAnimation OnStart clip=" + clip);
-            refObj = ARReadController.Instance.bookTree.GetNodeByTag(reftag) as Animation3D;
+            //本页的模型（各页可有同tag的模型），没有时为绘本级的
+            refObj = (ARPagesController.Instance.pageTree.GetNodeByTag(reftag) ?? ARReadController.Instance.bookTree.GetNodeByTag(reftag)) as Animation3D;
             duration = 0;
 
             if (refObj != null)
@@ -104,11 +105,15 @@ namespace BookReader
             {
                 if (!string.IsNullOrEmpty(endClip))
                 {
-                    duration = anim.GetClip(endClip).length;
-                    startTime = Time.time;
-                    anim.Play(endClip);
+                    //离开页面时本页的模型随页移除：模型还在才播结束动画；离开的页面不再Tick，endDelay后按时结束
+                    if (refObj != null && refObj.displayObject != null)
+                    {
+                        duration = anim.GetClip(endClip).length;
+                        startTime = Time.time;
+                        anim.Play(endClip);
+                    }
                     IsDestroy = true;
-
+                    TimeOut(endDelay, EndClipOver);
                 }
             }
             else
@@ -117,6 +122,16 @@ namespace BookReader
             }
         }
 
+
+        private void EndClipOver()
+        {
+            if (IsDestroy)
+            {
+                base.Destroy();
+                IsDestroy = false;
+                GlobalVars.currReadBook.readMode = 0;
+            }
+        }
 
         //注意:大雁鹭动画名称不能随便改动,根据clip查找对应的动画名称
         //开心 -》 success
