@@ -79,11 +79,13 @@ public class PageNodeTests {
         Open("Parallel\n\tPlayAudio src=a.wav tag=main\n" +
              "\tUIImage src=b.png x=5 y=6 scale=2 alpha=0.5 depth=3 gray=0.3 tag=a\n" +
              "\tUIImage src=b.png mode=1 startEffect=A,1,0.5 loopConfig=S,1.5,0.2|S,1,0.2 tag=b\n" +
-             "\tUIImage src=o.png startEffect=S,1,0.1 endEffect=A,0,0.5 tag=c\n");
+             "\tUIImage src=o.png depth=1 startEffect=S,1,0.1 endEffect=A,0,0.5 tag=c\n");
         Image a = Shown("a").GetComponent<Image>();
         Assert.Equal((20f, 10f), (Picture("a").rect.width, a.sprite.rect.height));
         Assert.Equal((new Vector2(5, -6), new Vector3(2, 2, 2), 0.5f), (a.rectTransform.anchoredPosition, a.rectTransform.localScale, a.color.a));
         Assert.Equal(0.3f, a.material.GetFloat("_GrayFactor"));
+        Picture("c");                                              // depth: the depth material's queue, not the plain images' material
+        Assert.Equal(("UIDepthMaterial", 2001, 2000), (Shown("c").GetComponent<Image>().material.name, Shown("c").GetComponent<Image>().material.renderQueue, Shown("b").GetComponent<Image>().material.renderQueue));
         Assert.Equal(Status.Success, Tagged("a").getStatus());     // mode 0: done at once
         Assert.Equal(Status.Running, Tagged("b").getStatus());     // mode 1: after its start effect
         TestApp.RunUntil(() => Tagged("b").getStatus() == Status.Success);

@@ -1,4 +1,5 @@
-// Stand-in of UnityEngine.Resources: a GameObject comes from the layout `<Resources>/<path>.prefab`, a sound from `<path>.wav|mp3|ogg`; other art asked for by path is a blank placeholder.
+// Stand-in of UnityEngine.Resources: a GameObject comes from the layout `<Resources>/<path>.prefab`, a sound from `<path>.wav|mp3|ogg`; other art asked for by path is a blank placeholder
+// (so is a material shipped as `<path>.mat`, also when asked for untyped).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -27,6 +28,7 @@ namespace UnityEngine
             if (path == null) return null;
             Type type = systemTypeInstance ?? typeof(Object);
             path = path.Replace('\\', '/').Trim('/');
+            if (type == typeof(Object) && File.Exists(Path.Combine(Root, path + ".mat"))) type = typeof(Material);
             if (type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
             {
                 GameObject prefab = LoadPrefab(path);
