@@ -179,14 +179,15 @@ public class GameTests {
     [Fact]
     public void DragCardsLockOnTheirTargetsThenOnPassRuns() {
         Open("DragCardGame click=w.wav success=w.wav fault=c.wav onPass=pass count=2 flag=1001 tag=g\n" +
-             "\tDragCard src=b.png x=100 y=0 endX=300 endY=-300 audio=a.wav tag=d1\n\tDragCard src=o.png x=100 y=400 endX=500 endY=-300 audio=a.wav tag=d2\n",
+             "\tDragCard src=b.png x=100 y=50 endX=300 endY=-300 audio=a.wav tag=d1\n\tDragCard src=o.png x=100 y=400 endX=500 endY=-300 audio=a.wav tag=d2\n",
              "Event tag=pass\n\tPlayAudio src=c.wav\n");
         GameObject d1 = Shown("d1"), d2 = Shown("d2");
-        EngineHost.Drag(d1, new Vector2(150, -250));                      // 70 from its target: back
-        Assert.Equal(new Vector3(100, 0, 0), d1.transform.localPosition);
+        Assert.Equal(new Vector3(100, -50, 0), d1.transform.localPosition);   // placed (x, -y)
+        EngineHost.Drag(d1, new Vector2(150, -200));                      // 70 from its target: back where it was placed
+        Assert.Equal(new Vector3(100, -50, 0), d1.transform.localPosition);
         Until(() => Playing("a"));
         Until(() => Playing("c"));                                        // fault
-        EngineHost.Drag(d1, new Vector2(190, -310));                      // near: locks on the target
+        EngineHost.Drag(d1, new Vector2(190, -260));                      // near: locks on the target
         Assert.Equal(new Vector3(300, -300, 0), d1.transform.localPosition);
         EngineHost.Drag(d1, new Vector2(-200, 0));                        // locked: stays, not counted again
         Assert.Equal(new Vector3(300, -300, 0), d1.transform.localPosition);

@@ -52,7 +52,7 @@ public class DragManager : MonoBehaviour, IDragHandler, IBeginDragHandler, IEndD
         float dis = Vector3.Distance(rect.localPosition, endPos);
         if (dis > dragCard.dis)
         {
-            rect.anchoredPosition3D = new Vector3(dragCard.x, dragCard.y, 0);
+            rect.anchoredPosition3D = new Vector3(dragCard.x, -dragCard.y, 0);//回到放置处（GetCenterData放在x,-y）
             (parentNode as DragCardGame).DragResult(false, dragCard.audio);
         }
         else
