@@ -361,6 +361,7 @@ public class GameTests {
         System.Threading.Thread.Sleep(500);                                   // its sound loads in real time, the countdown in frames
         Until(() => Playing("time"));
         Until(() => pk.Find("Time").GetComponent<Text>().text == "时间到！", 30);
+        Assert.True(pk.Find("Time").gameObject.activeSelf);                  // shown (for a second)
         Assert.Same(select.children[2], select.GetSelect());              // a wrong option picked
         Until(() => pk.Find("HeadInfo/OtherHead/Score").GetComponent<Text>().text == "100");
         Until(() => pk.Find("Result/Fail").gameObject.activeInHierarchy, 30);

@@ -343,9 +343,10 @@ public class PKView : MonoBehaviour
                 curTime = 0;
                 isTime = false;
                 isPlayTime = false;
+                m_Select.TimeSelect();//选错时InitOnTime隐藏倒计时：之后再显示“时间到！”
+                TimeObj.gameObject.SetActive(true);
                 TimeObj.text = "时间到！";
                 StartCoroutine(WaitTime());
-                m_Select.TimeSelect();
             }
         }
     }
