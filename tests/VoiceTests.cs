@@ -90,8 +90,10 @@ public class VoiceTests : System.IDisposable {
         Assert.False(Shown(9));
     }
 
-    [Fact]
-    public void AFailedVoiceTriesAgainAndASecondFailIsLiftedToAPass() {
+    [Theory]
+    [InlineData(30)]
+    [InlineData(75)]
+    public void AFailedVoiceTriesAgainAndTheSecondTryIsScoredAFailLiftedToAPass(int second) {
         var scores = new System.Collections.Generic.List<string>();
         Open("qualityread", "Voice answer=hi audio=s.wav " + Sounds);
         ARReadController.Instance.OnPlayScoreEvent += (n, t, p, d) => scores.Add(p + ":" + d);
@@ -102,12 +104,12 @@ public class VoiceTests : System.IDisposable {
         foreach (string clip in new[] { "r", "f", "s", "t" }) TestApp.RunUntil(() => Playing(clip));
         TestApp.RunUntil(() => Shown(9));
         Assert.Equal(2, Calls("StarRecord"));
-        Engine("OnScore", "30");
+        Engine("OnScore", second.ToString());
         Engine("OnPlayEnd");
         TestApp.RunUntil(() => Find(9, "VoiceBG/VoiceIcon/ScoreBG").activeSelf);
-        int lifted = int.Parse(Text(9, "VoiceBG/VoiceIcon/ScoreBG/Score"));
-        Assert.InRange(lifted, 60, 69);
-        Assert.Equal(new[] { "False:1,40", "True:2," + lifted }, scores);
+        int shown = int.Parse(Text(9, "VoiceBG/VoiceIcon/ScoreBG/Score"));
+        Assert.InRange(shown, 60, second < 60 ? 69 : second);
+        Assert.Equal(new[] { "False:1,40", "True:2," + shown }, scores);
     }
 
     // the narration, then panel 11 records; Stop saves, uploads and reads the page

@@ -115,7 +115,7 @@ namespace BookReader
                     score = Random.Range(60, 70);
                     OnPlayScore(score >= 60);
                 }
-                if (readCount == 1)
+                else//第一次，或第二次已及格
                 {
                     OnPlayScore(score >= 60);
                 }
