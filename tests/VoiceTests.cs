@@ -135,6 +135,18 @@ public class VoiceTests : System.IDisposable {
     }
 
     [Fact]
+    public void ReRecordAndTheMicrophoneRecordAnew() {
+        Recorded();
+        AudioClip first = Pages.GetAudioSource().clip;
+        Click(11, "ResetRecord");
+        Assert.True(Microphone.IsRecording(null));
+        Click(11, "StopRecord");
+        Assert.NotSame(first, Pages.GetAudioSource().clip);           // the new recording saved and played back
+        Click(11, "VoiceBG/VoiceIcon");
+        Assert.True(Microphone.IsRecording(null));
+    }
+
+    [Fact]
     public void DeletingARecordingRemovesItAndRecordsAgainAndExitAsksWhilePagesAreUnrecorded() {
         TestApp.Reply(GlobalVars.DELETEAUDIO, "{\"errorcode\":0,\"msg\":\"deleted\"}");
         Recorded(2);

@@ -2,7 +2,6 @@
 /// The commands the recording panel (RecordingView) sends to the page's AudioRecord.
 /// </summary>
 public enum ReaderCommandEnum {
-    Start,
     Record,
     Stop,
     Delete,

@@ -198,7 +198,7 @@ public class RecordingView : MonoBehaviour
     {
         VoiceProgress.fillAmount = 1;
         IsRecord = true;
-        OnCallBack(ReaderCommandEnum.Start);
+        OnCallBack(ReaderCommandEnum.Record);
     }
 
     void OnClickDeleteRecord()
@@ -219,6 +219,7 @@ public class RecordingView : MonoBehaviour
         ResetRecordBtn.gameObject.SetActive(false);
 
         PlayVoiceEnd();
+        OnCallBack(ReaderCommandEnum.Record);//重新录音：录新的，停止时保存的不再是上一段
     }
 
     void OnClickStopRecord()
