@@ -323,7 +323,11 @@ public class BookTests {
         Assert.Equal("已激活", Text(3, card + "1/Actived"));
         Assert.Equal("Bb4", Text(3, card + "1/BookName"));
         Assert.False(Child(3, card + "2").activeSelf);
+        Tap(3, page1 + "RightBtn");                     // the last page: it stays
+        Assert.Equal("Bb4", Text(3, card + "1/BookName"));
         Tap(3, page1 + "LeftBtn");
+        Tap(3, page1 + "LeftBtn");                      // the first page: it stays
+        Assert.True(Child(3, card + "4").activeSelf);
 
         Tap(3, card + "1");
         Assert.True(Child(3, "BookObj/BookPage2").activeSelf);

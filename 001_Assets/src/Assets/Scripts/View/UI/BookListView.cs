@@ -170,6 +170,7 @@ public class BookListView : MonoBehaviour {
         
         GroupJarray = GlobalVars.bookList;
         UpdateDataObjState(BookDataObj1, GroupJarray.Count - DataPageIndex1 * 4);
+        DataList.Clear();
         DataGroup(GroupJarray);
         for (int i = 0; i < DataList[DataPageIndex1].Count; i++) {
             Transform child = BookDataObj1.transform.GetChild(i);
@@ -190,6 +191,7 @@ public class BookListView : MonoBehaviour {
         }
         
         UpdateDataObjState(BookDataObj2, GroupJarray.Count - DataPageIndex2 * 4, 2);
+        DataList.Clear();
         DataGroup(GroupJarray);
         Debug.Log(DataList.Count);
         for (int i = 0; i < DataList[DataPageIndex2].Count; i++) {
@@ -309,21 +311,25 @@ public class BookListView : MonoBehaviour {
     }
 
     private void OnClickLeftBtn1() {
+        if (DataPageIndex1 == 0) return;//第一页
         DataPageIndex1--;
         UpdateData();
     }
 
     private void OnClickRightBtn1() {
+        if (DataPageIndex1 == DataList.Count - 1) return;//最后一页
         DataPageIndex1++;
         UpdateData();
     }
 
     private void OnClickLeftBtn2() {
+        if (DataPageIndex2 == 0) return;
         DataPageIndex2--;
         UpdateChildData();
     }
 
     private void OnClickRightBtn2() {
+        if (DataPageIndex2 == DataList.Count - 1) return;
         DataPageIndex2++;
         UpdateChildData();
     }
