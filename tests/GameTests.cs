@@ -83,6 +83,12 @@ public class GameTests {
         Assert.Equal(0, step);
         Until(() => step == 1001);
         Assert.Equal(Status.Success, Tagged("s").getStatus());
+        step = 0;
+        Pages.OnFind("p1");                                               // read again: the quiz is new again
+        Until(() => Shown("1")?.activeSelf == true);
+        EngineHost.Tap(Shown("1"));
+        Until(() => step == 1001);
+        Assert.Equal(new[] { true, true }, scores.Select(s => s.pass));
     }
 
     [Fact]
@@ -92,7 +98,7 @@ public class GameTests {
         EngineHost.Tap(Shown("2"));
         Assert.Equal(("Select", false, "1"), scores.Single());
         Until(() => Playing("w"));
-        Assert.False(Shown("1").GetComponent<Button>().interactable);      // locked while onFail runs
+        Assert.Equal((true, false), (Shown("1").activeSelf, Shown("1").GetComponent<Button>().interactable));   // shown, locked while onFail runs
         EngineHost.Tap(Shown("1"));
         Assert.Single(scores);
         Until(() => Shown("1").GetComponent<Button>().interactable);
@@ -173,14 +179,15 @@ public class GameTests {
     [Fact]
     public void DragCardsLockOnTheirTargetsThenOnPassRuns() {
         Open("DragCardGame click=w.wav success=w.wav fault=c.wav onPass=pass count=2 flag=1001 tag=g\n" +
-             "\tDragCard src=b.png x=100 y=0 endX=300 endY=-300 audio=a.wav tag=d1\n\tDragCard src=o.png x=100 y=400 endX=500 endY=-300 audio=a.wav tag=d2\n",
+             "\tDragCard src=b.png x=100 y=50 endX=300 endY=-300 audio=a.wav tag=d1\n\tDragCard src=o.png x=100 y=400 endX=500 endY=-300 audio=a.wav tag=d2\n",
              "Event tag=pass\n\tPlayAudio src=c.wav\n");
         GameObject d1 = Shown("d1"), d2 = Shown("d2");
-        EngineHost.Drag(d1, new Vector2(150, -250));                      // 70 from its target: back
-        Assert.Equal(new Vector3(100, 0, 0), d1.transform.localPosition);
+        Assert.Equal(new Vector3(100, -50, 0), d1.transform.localPosition);   // placed (x, -y)
+        EngineHost.Drag(d1, new Vector2(150, -200));                      // 70 from its target: back where it was placed
+        Assert.Equal(new Vector3(100, -50, 0), d1.transform.localPosition);
         Until(() => Playing("a"));
         Until(() => Playing("c"));                                        // fault
-        EngineHost.Drag(d1, new Vector2(190, -310));                      // near: locks on the target
+        EngineHost.Drag(d1, new Vector2(190, -260));                      // near: locks on the target
         Assert.Equal(new Vector3(300, -300, 0), d1.transform.localPosition);
         EngineHost.Drag(d1, new Vector2(-200, 0));                        // locked: stays, not counted again
         Assert.Equal(new Vector3(300, -300, 0), d1.transform.localPosition);
@@ -354,6 +361,7 @@ public class GameTests {
         System.Threading.Thread.Sleep(500);                                   // its sound loads in real time, the countdown in frames
         Until(() => Playing("time"));
         Until(() => pk.Find("Time").GetComponent<Text>().text == "时间到！", 30);
+        Assert.True(pk.Find("Time").gameObject.activeSelf);                  // shown (for a second)
         Assert.Same(select.children[2], select.GetSelect());              // a wrong option picked
         Until(() => pk.Find("HeadInfo/OtherHead/Score").GetComponent<Text>().text == "100");
         Until(() => pk.Find("Result/Fail").gameObject.activeInHierarchy, 30);
