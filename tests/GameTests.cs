@@ -350,6 +350,17 @@ public class GameTests {
     }
 
     [Fact]
+    public void PKPageReadAgainPlaysBothRoundsAgain() {
+        Open("Sequence\n\tPKSelect answer=1 monsterName=mon\n" + PKOptions + "\tPKSelect answer=1 monsterName=mon\n" + PKOptions,
+             "#Section id=2 flag=2000\nPages\n\tPage index=2 key=p2 image=p2.png\n");           // not the book's last page
+        PlayPK(1, 1);
+        Until(() => Game.getStatus() == Status.Success, 30);
+        Pages.OnFind("p1");                                               // read again: each round is new
+        Assert.Equal("100-0,200-0", string.Join(",", PlayPK(1, 1)));
+        Until(() => Playing("lastwin"));
+    }
+
+    [Fact]
     public void PKTimeoutPicksAWrongOptionAndTheMonsterWins() {
         Open("Sequence\n\tPKSelect answer=1 monsterName=mon\n" + PKOptions);
         Until(() => Open(29));

@@ -150,6 +150,14 @@ public class ReaderTests {
         TestApp.Reply(GlobalVars.READPROCESS_URL, "{\"errorcode\":0,\"info\":{\"is_upgrade\":0,\"progress_info\":{\"upgrade_star_total_num\":10,\"upgrade_star_read_num\":3}}}");
         TestApp.Reply(GlobalVars.BATTLE_URL, "{\"errorcode\":0,\"info\":{\"scene_img_url\":\"\",\"scene_monster\":\"\",\"scene_monster_name\":\"\"}}");
         TestApp.Reply(GlobalVars.SAVERECORDSURL, "{\"errorcode\":0,\"info\":{}}");
+        TestApp.Reply(GlobalVars.GETNEWREADINGURL, "{\"errorcode\":0,\"info\":{\"is_new_record\":\"0\",\"general_record\":{\"zip_word_num\":\"1\",\"zip_sentence_num\":\"1\",\"current_reading_times\":\"1\"}}}");
+    }
+
+    // the book's end: its reading report (53), whose Confirm completes the book
+    static void ConfirmReport() {
+        TestApp.RunUntil(() => Shown(53));
+        Assert.Null(TestApp.Seen(GlobalVars.READPROCESS_URL));
+        Panel(53).transform.Find("Confirm").GetComponent<Button>().onClick.Invoke();
     }
 
     static int Stars(int panel) => Enumerable.Range(0, 3).Count(i => Panel(panel).transform.Find("Star").GetChild(i).Find("state").gameObject.activeSelf);
@@ -161,6 +169,7 @@ public class ReaderTests {
         Pages.OnFind("p1");
         TestApp.RunUntil(() => Read(1));
         Pages.ReadPage(2, true);
+        ConfirmReport();
         TestApp.RunUntil(() => Shown((int)ModuleID.ReadCompleteUI));
         Assert.Equal("100%", Field(GlobalVars.READPROCESS_URL, "progress"));
         Assert.NotNull(TestApp.Seen(GlobalVars.BATTLE_URL));
@@ -182,6 +191,7 @@ public class ReaderTests {
         Pages.OnFind("p1");
         TestApp.RunUntil(() => Read(1));
         Pages.ReadPage(2, true);
+        ConfirmReport();
         TestApp.RunUntil(() => Shown((int)ModuleID.ReadCompleteUI));
         Panel((int)ModuleID.ReadCompleteUI).transform.Find("Confirm").GetComponent<Button>().onClick.Invoke();
         TestApp.RunUntil(() => TestApp.Seen(GlobalVars.GETBOOK_URL) != null);
@@ -193,7 +203,6 @@ public class ReaderTests {
     [Fact]
     public void AudioBookPlaysOnItsBarAndEndsWhenAllPlayed() {
         ReplyFinish();
-        TestApp.Reply(GlobalVars.GETNEWREADINGURL, "{\"errorcode\":0,\"info\":{\"is_new_record\":\"0\",\"general_record\":{\"zip_word_num\":\"1\",\"zip_sentence_num\":\"1\",\"current_reading_times\":\"1\"}}}");
         Open("audioread", TwoPages);
         int books = 0;
         ARReadController.Instance.OnReadEvent += (e, d) => { if (e == ReadEvent.BOOK_COMPLETE) books++; };
@@ -208,9 +217,10 @@ public class ReaderTests {
         TestApp.RunUntil(() => Read(1));
         Pages.ReadPage(2, true);
         TestApp.RunUntil(() => books == 1);     // at the bar's end, not at the last page's PAGE_COMPLETE
+        ConfirmReport();
         TestApp.RunUntil(() => Shown((int)ModuleID.ReadCompleteUI));
-        Assert.False(EngineHost.RunUntil(() => Shown(53), 1));      // one result screen: no report beside it
-        Assert.Single(TestApp.Server.Requests, r => r.Path.EndsWith("readProcess"));
+        foreach (string sent in new[] { "saveRecords", "getNewReading", "readProcess", "battle" })
+            Assert.Single(TestApp.Server.Requests, r => r.Path.EndsWith(sent));
     }
 
     [Fact]

@@ -235,8 +235,12 @@ public class ResultTests : System.IDisposable {
         Singleton<BuyBookZIPModel>.Instance.bookType = type;
         GlobalVars.UserDatas.UserGold = 7;
         Singleton<CoverModel>.Instance.IconURL = null;
+        TestApp.Reply(GlobalVars.SAVERECORDSURL, "{\"errorcode\":0,\"info\":{}}");
+        TestApp.Reply(GlobalVars.GETNEWREADINGURL, Record("0", "{}"));
         Open("interactread", Plain);
         Finished();
+        TestApp.RunUntil(() => Shown(53));                                 // the report, whose Confirm completes the book
+        Click(53, "Confirm");
         TestApp.RunUntil(() => Shown(40));
         Assert.False(SingletonMonoBehaviour<PerformanceController>.Instance.CameraObj.activeSelf);
         Assert.Equal((5, 12, 5), (GlobalVars.UserDatas.UserLevel, GlobalVars.UserDatas.UserTotalProcess, GlobalVars.UserDatas.UserCurProcess));

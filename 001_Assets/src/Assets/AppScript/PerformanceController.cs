@@ -223,8 +223,7 @@ public class PerformanceController : SingletonMonoBehaviour<PerformanceControlle
                         break;
 
                     default:
-                        CurBookReadComplete();
-                        NetManager.Instance.GetSaveReadingRecordsToServer((int)endReadTIme(), 0, "0", GetTime);
+                        NetManager.Instance.GetSaveReadingRecordsToServer((int)endReadTIme(), 0, "0", GetSaveReadingRecordsToServer);
                         break;
                 }
             }

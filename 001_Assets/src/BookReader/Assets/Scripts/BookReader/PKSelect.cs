@@ -151,6 +151,8 @@ namespace BookReader
             }
             lastSelectNode = null;
             success = false;
+            isPKStart = false;
+            pkEnd = false;
         }
 
         public override void Destroy()
