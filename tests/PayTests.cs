@@ -118,7 +118,38 @@ public class PayTests {
         Assert.True(Shown(54));
         Assert.Equal(198, View<MyBalanceView>(54).payValue); // ceil((19800 - 12) / 100) yuan
         Assert.Equal("12", Text(54, "Money"));
+        TestApp.RunUntil(() => Text(54, "PayBtn/Label") == "立即支付198元");   // the custom row chosen, holding it
+        Assert.Equal("￥198=鹿币19800", Text(54, "CustomUI/ShowContent"));
+        Assert.True(On(54, "VIPPayInfo/Custom/StateBG"));
         Assert.Null(TestApp.Seen(GlobalVars.CREATEORDER_URL));
+    }
+
+    [Fact]
+    public void MyBalanceListsTheServedPackageThenTheCustomRowAndPaysTheChosenOne() {
+        Panels.OpenPanel(54);
+        TestApp.RunUntil(() => Text(54, "PayBtn/Label") == "立即支付6元");       // the recommended package chosen
+        Assert.Equal(("600", "¥6"), (Text(54, "VIPPayInfo/Pay1/Pay"), Text(54, "VIPPayInfo/Pay1/Money/Text")));
+        Tap(54, "PayBtn");
+        Assert.True(On(54, "PayObj"));
+        Tap(54, "PayObj/ZhiFuBao");
+        TestApp.RunUntil(() => Shown(32) && Text(32, "Desc") == "交易失败，请重新尝试");   // no order: unpaid
+        Assert.Equal(("recharge", "11", "6"), (TestApp.Seen(GlobalVars.CREATEORDER_URL).Fields["package_type"], TestApp.Seen(GlobalVars.CREATEORDER_URL).Fields["package_id"], TestApp.Seen(GlobalVars.CREATEORDER_URL).Fields["pay_amount"]));
+        Tap(54, "PayObj");
+
+        Tap(54, "VIPPayInfo/Custom");
+        Assert.True(On(54, "CustomUI") && !On(54, "VIPPayInfo/Pay1/StateBG"));
+        Tap(54, "CustomUI/Confirm");                         // no amount: no pay choices
+        Assert.False(On(54, "CustomUI") || On(54, "PayObj"));
+        Type(54, "VIPPayInfo/Custom/InputField", "3");
+        Type(54, "VIPPayInfo/Custom/InputField", "");      // typed in the row, then cleared
+        Tap(54, "PayBtn");
+        Assert.Equal("请输入有效充值金额！", Text(999, "Text"));
+        Assert.False(On(54, "PayObj"));
+        Tap(54, "VIPPayInfo/Custom");
+        Type(54, "CustomUI/InputField", "5");
+        Assert.Equal(("￥5=鹿币500", "立即支付5元"), (Text(54, "CustomUI/ShowContent"), Text(54, "PayBtn/Label")));
+        Tap(54, "CustomUI/Confirm");
+        Assert.True(On(54, "PayObj"));
     }
 
     [Fact]

@@ -50,6 +50,16 @@ public class MyBalanceView : MonoBehaviour{
         var VipPayInfo = transform.Find("VIPPayInfo");
         
         PayItemList = new List<PayViewItem>();
+        foreach (Transform childTrans in VipPayInfo)
+        {
+            PayViewItem item = childTrans.gameObject.AddComponent<PayViewItem>();
+            item.Init(1, this);
+            PayItemList.Add(item);
+            item.OnSelect = OnSelect;
+        }
+        Button PayBtn = transform.Find("PayBtn").GetComponent<Button>();
+        PayBtn.onClick.AddListener(OnClickPay);
+        PayBtnLabel = PayBtn.GetComponentInChildren<Text>();
         transform.Find("Money").GetComponent<Text>().text = GlobalVars.UserDatas.UserGold + string.Empty;
         Return.onClick.AddListener(OnClickReturn);
         PayCloseBG.onClick.AddListener(OnClickPayClose);
@@ -249,6 +259,14 @@ public class MyBalanceView : MonoBehaviour{
         var userVipInfo = jobj["info"]["user_vip"].Value<JObject>();
         var vipPackage = (JArray) jobj["info"]["vip_package"].Value<JArray>();
         var rechargePackage = (JArray) jobj["info"]["recharge_package"].Value<JArray>();
+        for (var i = 0; i < rechargePackage.Count && i < PayItemList.Count; i++) {
+            var isRecom = rechargePackage[i]["is_recommend"].Value<string>();
+            PayItemList[i].SetRechargeData(rechargePackage[i]["package_id"].Value<string>(), rechargePackage[i]["package_name"].Value<string>(),
+                rechargePackage[i]["package_rmb_price"].Value<string>(), rechargePackage[i]["package_deer_price"].Value<string>(), isRecom);
+            if (isRecom == "1") {
+                OnSelect(PayItemList[i]);
+            }
+        }
         if (PayItemList.Count > rechargePackage.Count)
         {
             for (var index = rechargePackage.Count; index < PayItemList.Count; index++) {
@@ -285,6 +303,9 @@ public class MyBalanceView : MonoBehaviour{
     }
 
     void UpdatePayLabel(){
+        if (currSelectItem != null) {
+            PayBtnLabel.text = "立即支付" + currSelectItem.RMB + "元";
+        }
     }
 
     bool hasQueryOrder = false;
