@@ -52,6 +52,19 @@ public class HomeTests {
     }
 
     [Fact]
+    public void WithoutGuideVideosTheTaskPanelsCloseGoesOnToTheActivity() {
+        GlobalVars.ReadPlanPromptInit = false;
+        TestApp.Reply(GlobalVars.USERHELP_URL, "{\"errorcode\":0,\"info\":[]}");
+        TestApp.Reply(GlobalVars.ACTIVITY_URL, "{\"errorcode\":0,\"info\":{\"img\":{\"img_url\":\"\",\"skip_url\":\"http://a/act\",\"btn\":\"Join\"}}}");
+        Scanner.Load();
+        TestApp.RunUntil(() => Scanner.Shown(81));
+        EngineHost.RunFrames(30);
+        Assert.False(Scanner.Shown(67));
+        Scanner.Click(81, "BGBottom");
+        TestApp.RunUntil(() => Scanner.Shown(67));
+    }
+
+    [Fact]
     public void ANonJsonReplySkipsItsPopUpAndHiddenH5ShowsNoneAndNoEntries() {
         GlobalVars.ReadPlanPromptInit = false;
         foreach (string url in new[] { GlobalVars.REGISTERPROMPT_URL, GlobalVars.USERHELP_URL, GlobalVars.ACTIVITY_URL }) TestApp.Reply(url, "<html>down</html>");

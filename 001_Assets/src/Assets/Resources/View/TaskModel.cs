@@ -85,7 +85,7 @@ public class TaskModel : Singleton<TaskModel> {
 
     /// <summary>
     /// The task's start: with the guide videos (info) the video guide (68), which runs callback when it is done;
-    /// without, the task panel (81).
+    /// without, the task panel (81), which runs it when it is closed.
     /// </summary>
     public void OpenTaskStart(JArray info, Action callback) {
         if (info != null && info.Count > 0) {
@@ -94,6 +94,7 @@ public class TaskModel : Singleton<TaskModel> {
             view.SetInfo(info, callback, mMainView);
         } else {
             Singleton<PanelManager>.Instance.OpenPanel((int)ModuleID.TaskUI, true, false, false);
+            ResManager.GetInstance().GetCompentForID<TaskView>((int)ModuleID.TaskUI).SetCloseCallBack(callback);
         }
     }
 

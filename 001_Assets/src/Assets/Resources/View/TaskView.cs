@@ -4,7 +4,7 @@ using UnityEngine.UI;
 /// <summary>
 /// Today's task (panel 81, from the home's task entries): its number, its text and whether it is done, as
 /// TaskModel holds them; a tap closes it, and when the home opened it (TaskModel.IsClickMainEnter) the home's
-/// scanning comes back.
+/// scanning comes back; the start-up chain's callback (SetCloseCallBack) runs then.
 /// </summary>
 public class TaskView : MonoBehaviour {
 
@@ -12,6 +12,7 @@ public class TaskView : MonoBehaviour {
     Text TaskDesc;
     GameObject Done;
     GameObject Undone;
+    System.Action CloseCallBack;
 
     private void Awake()
     {
@@ -31,6 +32,11 @@ public class TaskView : MonoBehaviour {
         Undone.SetActive(task.CurTaskState != 1);
     }
 
+    public void SetCloseCallBack(System.Action closeCallBack)
+    {
+        CloseCallBack = closeCallBack;
+    }
+
     private void OnClickBG()
     {
         Singleton<PanelManager>.Instance.ClosePanel((int)ModuleID.TaskUI);
@@ -39,6 +45,10 @@ public class TaskView : MonoBehaviour {
         {
             task.IsClickMainEnter = false;
             task.mMainView.OpenCloudAI();
+        }
+        if (CloseCallBack != null)
+        {
+            CloseCallBack();
         }
     }
 }
