@@ -52,6 +52,8 @@ public class NetTests {
         Panel(28).SetActive(false);
         EngineHost.RunFrames(90);
         Assert.False(Shown(28));
+        UnityEngine.Object.Destroy(Panel(28).gameObject);      // gone with its scene: shown again
+        TestApp.RunUntil(() => Shown(28));
         Assert.False(called);
         Assert.Empty(TestApp.Server.Requests);
         Assert.Empty(EngineHost.Errors);
