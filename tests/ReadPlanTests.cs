@@ -274,7 +274,10 @@ public class ReadPlanTests : IDisposable {
         Func<bool> play = () => {
             string now = Scanner.Shown(46) ? "46" : On(49, book + "/Playing") ? "Playing" : Scanner.Shown(4) ? "4" : null;
             if (now != null && now != seen.LastOrDefault()) seen.Add(now);
-            if (video && Scanner.Shown(4)) { VoidVideoPlayer.SimulateReady(64, 64, 300); VoidVideoPlayer.SimulateEnd(); }
+            if (video && Scanner.Shown(4)) {
+                Assert.All(VoidVideoPlayer.Players, p => Assert.Matches("^file:///.*/i[12].wav$", p.url));     // the saved file, file:// once
+                VoidVideoPlayer.SimulateReady(64, 64, 300); VoidVideoPlayer.SimulateEnd();
+            }
             return Scanner.Shown(48);
         };
         Click(49, book);

@@ -217,7 +217,8 @@ public class ReadTreeModel : Singleton<ReadTreeModel>
         PlayVideoView script = ResManager.GetInstance().GetCompentForID<PlayVideoView>(PanelType.PlayVideo);
         if (MultipleIndex<PlayURLList.Count)
         {
-            script.PlayVideo(PlayURLList[MultipleIndex], 0, MultipleVideoEnd,true);
+            //PlayVideo 自己加 file://
+            script.PlayVideo(PlayURLList[MultipleIndex].Substring(GlobalVars.LOCAL_FILE_STARTWITH.Length), 0, MultipleVideoEnd,true);
         }
     }
 
