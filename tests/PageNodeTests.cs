@@ -363,6 +363,43 @@ public class PageNodeTests {
     }
 
     [Fact]
+    public void OptionsStartedBeforeTheGuideWasOnShowAgain() {
+        Open("Parallel\n\tUIButton src=b.png inPackage=1 onClick=ex tag=b\n\tEvent tag=ex\n\t\tEventSelect guildTag=o1\n\t\t\tEventOpention src=o.png tag=o1\n");
+        Picture("b");
+        Tap("b");                                          // no EventContent: no guide when the option starts
+        EngineHost.RunFrames(2);
+        ARReadController.Instance.IsRightEvent = true;
+        ARReadController.Instance.IsEnterGame = true;
+        EngineHost.Step();
+        ARReadController.Instance.IsEnterGame = false;
+        EngineHost.Step();
+        Assert.Empty(EngineHost.Errors);
+        Assert.True(Shown("o1").activeSelf);
+    }
+
+    [Fact]
+    public void FramedOptionsPlayTheirClickEffect() {
+        Open("Parallel\n\tOptionButton src=b.png frameSrc=o.png,100,100 tag=1\n\tEventOpention src=b.png frameSrc=o.png,100,100 tag=2\n");
+        foreach (string tag in new[] { "1", "2" }) {
+            (Tagged(tag) as IInputEffect).ClickEffect();      // as PKSelect marks the right answer
+            TestApp.RunUntil(() => Shown(tag).transform.localScale.x > 1.2f);
+        }
+    }
+
+    [Fact]
+    public void OptionsLeftInReadMode1WithoutAnEndEffectGo() {
+        Open("Parallel\n\tEventContent eventName=ex\n\tOptionButton src=b.png delay=0 tag=1\n\tEventOpention src=o.png tag=2\n");
+        Assert.Contains(Pages.transform.Cast<Transform>(), t => t.name == "guildImg");
+        GlobalVars.currReadBook.readMode = 1;
+        Tagged("1").Destroy();
+        Tagged("2").Destroy();
+        EngineHost.Step();
+        Assert.Equal((null, null), (Shown("1"), Shown("2")));
+        Assert.DoesNotContain(Pages.transform.Cast<Transform>(), t => t.name == "guildImg" || t.name == "rightImg");
+        Assert.False(ARReadController.Instance.IsRightEvent);
+    }
+
+    [Fact]
     public void MissingPicturesEventsAndModelsLeaveThePageRunning() {
         Open("Parallel\n\tUIImage src=none.png mode=1 startEffect=A,1,0.2 tag=i\n\tUIButton src=b.png inPackage=1 onClick=noevent tag=b\n" +
              "\tAnimation3D src=m2.bundle inPackage=1 playMode=end tag=m\n\tUIText text=ok\n");

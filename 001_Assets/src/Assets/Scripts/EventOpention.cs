@@ -128,10 +128,19 @@ public class EventOpention : SuperViewNode, IReadInput, IInputEffect, IReadHide,
 
 	public override void Destroy () {
 		if (GlobalVars.currReadBook.readMode == 1) {
+			DestroyGuild ();
+			ARReadController.Instance.IsRightEvent = false;
 			if (!string.IsNullOrEmpty (endEffect)) {
 				ImageEffectManager.Instance.GetImageEffect (frameImage, endEffect);
 				if (ImageEffectManager.Instance.sequence != null)
 					ImageEffectManager.Instance.sequence.OnComplete (OnEffectEnd);
+				else {
+					base.Destroy ();
+					DestoryFrame ();
+				}
+			} else {
+				base.Destroy ();
+				DestoryFrame ();
 			}
 		} else {
 			base.Destroy ();
@@ -192,7 +201,7 @@ public class EventOpention : SuperViewNode, IReadInput, IInputEffect, IReadHide,
 			ImageEffectManager.Instance.GetCenterData (center, frameRect, x, y);
 			Button m_this = ARReadController.Instance.AddUIButton (src, true, GetImageData);
 			displayObject = m_this.gameObject;
-			RectTransform m_rect = m_this.GetComponent<RectTransform> ();
+			RectTransform m_rect = trans = m_this.GetComponent<RectTransform> ();
 			m_rect.transform.SetParent (frameImage.transform);
 			ImageEffectManager.Instance.GetCenterData (center, m_rect, x, y);
 			m_rect.anchoredPosition3D = Vector3.zero;
@@ -271,7 +280,7 @@ public class EventOpention : SuperViewNode, IReadInput, IInputEffect, IReadHide,
 				if (newObj != null)
 					newObj.SetActive (true);
 				//判断guildTag为true开启光效
-				if (ARReadController.Instance.IsRightEvent) {
+				if (ARReadController.Instance.IsRightEvent && guildObj != null) {
 					if (parentNode != null)
 						(parentNode as EventSelect).UpdateObjState (guildObj, tag);
 					if (guildObj.activeInHierarchy) {

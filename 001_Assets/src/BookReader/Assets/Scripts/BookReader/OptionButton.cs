@@ -99,6 +99,16 @@ namespace BookReader
                     {
                         SingletonMonoBehaviour<ImageEffectManager>.Instance.sequence.OnComplete(OnEffectEnd);
                     }
+                    else
+                    {
+                        base.Destroy();
+                        DestoryFrame();
+                    }
+                }
+                else
+                {
+                    base.Destroy();
+                    DestoryFrame();
                 }
             }
             else
@@ -164,7 +174,7 @@ namespace BookReader
                 SingletonMonoBehaviour<ImageEffectManager>.Instance.GetCenterData(center, tt, x, y);
                 Button button = ARReadController.Instance.AddUIButton(src, true, GetImageData);
                 displayObject = button.gameObject;
-                RectTransform trans = button.GetComponent<RectTransform>();
+                trans = button.GetComponent<RectTransform>();
                 trans.transform.SetParent(frameImage.transform);
                 
                 SingletonMonoBehaviour<ImageEffectManager>.Instance.GetCenterData(center, trans, x, y);
