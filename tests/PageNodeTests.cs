@@ -223,6 +223,18 @@ public class PageNodeTests {
     }
 
     [Fact]
+    public void LeavingInReadMode1PlaysTheEndClipWithoutAClipAndTakesOffANodeWithoutOne() {
+        Open("Parallel\n\tAnimation3D tag=DaYanLu\n\tPlayAnimation reftag=DaYanLu endClip=putdown tag=end\n\tPlayAnimation reftag=DaYanLu clip=success tag=play\n\t\tUIText text=hi\n");
+        TestApp.RunUntil(() => Pages.GetComponentsInChildren<Text>().Length == 1);
+        GlobalVars.currReadBook.readMode = 1;
+        Tagged("end").Destroy();                          // no clip of its own: the model still plays its end clip
+        Assert.True((Tagged("DaYanLu") as Animation3D).anim.IsPlaying("putdown"));
+        Tagged("play").Destroy();                         // no end clip: it goes at once, with its children
+        EngineHost.Step();
+        Assert.Empty(Pages.GetComponentsInChildren<Text>());
+    }
+
+    [Fact]
     public void AudioPlayerNarratesThenOffersReplayAndChoice() {
         Open("AudioPlayer src=a.wav timeOut=1 flag=1001 tag=ap\n\tUIButton src=b.png inPackage=1 tag=replay\n\tUIButton src=o.png inPackage=1 tag=more\n\t\tPlayAudio src=c.wav\n",
              "Event tag=pageturn\n\tNode\n");
@@ -297,6 +309,15 @@ public class PageNodeTests {
         VoidVideoPlayer.SimulateReady(640, 320, 0);
         VoidVideoPlayer.SimulateEnd();
         Assert.True(ended);
+    }
+
+    [Fact]
+    public void PlayVideoFitsATallVideoToTheScreenAndEndsAfterAnyEndEffect() {
+        Open("PlayVideo src=v.mp4 skiptime=2 endEffect=S,1,0.5 tag=v\n");
+        VoidVideoPlayer.SimulateReady(320, 640, 10000);
+        Assert.Equal(new Vector2(960, 1920), Panel(4).transform.Find("RawImage").GetComponent<RawImage>().rectTransform.sizeDelta);   // the 1080x1920 screen's height
+        VoidVideoPlayer.SimulateEnd();
+        TestApp.RunUntil(() => Tagged("v").getStatus() == Status.Success);
     }
 
     [Theory]

@@ -101,6 +101,10 @@ public class PlayVideoView : SingletonMonoBehaviour<PlayVideoView>
                 string[] dd = endEffect.Split(',');
                 AlphaEffect(dd, 1, OnEndNode);
             }
+            else
+            {
+                OnEndNode();
+            }
         }
         else
         {
@@ -255,10 +259,10 @@ public class PlayVideoView : SingletonMonoBehaviour<PlayVideoView>
 
         IsInitSet = true;
 
-        rawImage.rectTransform.sizeDelta = new Vector2(SingletonMonoBehaviour<CanvasSizeManager>.Instance.GetCanvasWidth(), SingletonMonoBehaviour<CanvasSizeManager>.Instance.GetCanvasWidth());
+        rawImage.rectTransform.sizeDelta = new Vector2(SingletonMonoBehaviour<CanvasSizeManager>.Instance.GetCanvasWidth(), SingletonMonoBehaviour<CanvasSizeManager>.Instance.GetCanvasHeight());
 
         float currScreenWidth = SingletonMonoBehaviour<CanvasSizeManager>.Instance.GetCanvasWidth();
-        float currScreenHeight = SingletonMonoBehaviour<CanvasSizeManager>.Instance.GetCanvasWidth();
+        float currScreenHeight = SingletonMonoBehaviour<CanvasSizeManager>.Instance.GetCanvasHeight();
         float f;
         float f1 = (float)videoWithd;
         float f2 = (float)videoHeight;

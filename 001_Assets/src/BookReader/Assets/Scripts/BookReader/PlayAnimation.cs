@@ -108,12 +108,16 @@ namespace BookReader
                     //离开页面时本页的模型随页移除：模型还在才播结束动画；离开的页面不再Tick，endDelay后按时结束
                     if (refObj != null && refObj.displayObject != null)
                     {
-                        duration = anim.GetClip(endClip).length;
+                        duration = refObj.anim.GetClip(endClip).length;
                         startTime = Time.time;
-                        anim.Play(endClip);
+                        refObj.anim.Play(endClip);
                     }
                     IsDestroy = true;
                     TimeOut(endDelay, EndClipOver);
+                }
+                else
+                {
+                    base.Destroy();
                 }
             }
             else
