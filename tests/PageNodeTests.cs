@@ -102,6 +102,14 @@ public class PageNodeTests {
     }
 
     [Fact]
+    public void UIImagesOfOtherDepthsKeepTheirOwnDrawOrder() {
+        Open("Parallel\n\tUIImage src=b.png depth=1 tag=a\n\tUIImage src=o.png depth=3 tag=b\n");
+        Picture("a");
+        Picture("b");
+        Assert.Equal((2001, 2003), (Shown("a").GetComponent<Image>().material.renderQueue, Shown("b").GetComponent<Image>().material.renderQueue));
+    }
+
+    [Fact]
     public void UIButtonRunsItsMethodOrEventAndPlaysItsAudio() {
         Open("Parallel\n\tUIButton src=b.png inPackage=1 onClick=Exit audio=a.wav tag=exit\n\tUIButton src=b.png inPackage=1 onClick=ev tag=go\n" +
              "\tUIButton src=b.png inPackage=1 mode=1 tag=off\n\tUIButton src=images/Return.png tag=ret\n",
@@ -211,18 +219,6 @@ public class PageNodeTests {
     }
 
     [Fact]
-    public void EachMascotPagePlaysItsOwnModelAndLeavingEndsReadMode1() {
-        const string mascot = "Parallel\n\tAnimation3D tag=DaYanLu\n\tPlayAnimation reftag=DaYanLu clip=success endClip=putdown endDelay=1\n";
-        Open(mascot, page2: mascot);
-        GlobalVars.currReadBook.readMode = 1;
-        Pages.ReadPage(2, true);                          // page 1 left: its model goes with it
-        EngineHost.RunFrames(2);
-        Assert.Empty(EngineHost.Errors);
-        Assert.True((Pages.pageTree.GetNodeByTag("DaYanLu") as Animation3D).anim.IsPlaying(GlobalVars.DAYANLU_SUCCESS));
-        TestApp.RunUntil(() => GlobalVars.currReadBook.readMode == 0);
-    }
-
-    [Fact]
     public void LeavingInReadMode1PlaysTheEndClipWithoutAClipAndTakesOffANodeWithoutOne() {
         Open("Parallel\n\tAnimation3D tag=DaYanLu\n\tPlayAnimation reftag=DaYanLu endClip=putdown tag=end\n\tPlayAnimation reftag=DaYanLu clip=success tag=play\n\t\tUIText text=hi\n");
         TestApp.RunUntil(() => Pages.GetComponentsInChildren<Text>().Length == 1);
@@ -232,6 +228,18 @@ public class PageNodeTests {
         Tagged("play").Destroy();                         // no end clip: it goes at once, with its children
         EngineHost.Step();
         Assert.Empty(Pages.GetComponentsInChildren<Text>());
+    }
+
+    [Fact]
+    public void EachMascotPagePlaysItsOwnModelAndLeavingEndsReadMode1() {
+        const string mascot = "Parallel\n\tAnimation3D tag=DaYanLu\n\tPlayAnimation reftag=DaYanLu clip=success endClip=putdown endDelay=1\n";
+        Open(mascot, page2: mascot);
+        GlobalVars.currReadBook.readMode = 1;
+        Pages.ReadPage(2, true);                          // page 1 left: its model goes with it
+        EngineHost.RunFrames(2);
+        Assert.Empty(EngineHost.Errors);
+        Assert.True((Pages.pageTree.GetNodeByTag("DaYanLu") as Animation3D).anim.IsPlaying(GlobalVars.DAYANLU_SUCCESS));
+        TestApp.RunUntil(() => GlobalVars.currReadBook.readMode == 0);
     }
 
     [Fact]
@@ -271,6 +279,14 @@ public class PageNodeTests {
         bar.Find("Play").GetComponent<Button>().onClick.Invoke();
         Assert.Equal(1.5f, Audio.time, 2);
         TestApp.RunUntil(() => Tagged("pa").getStatus() == Status.Success, 2);
+    }
+
+    [Fact]
+    public void AudioRecordLeftWhileRecordingEndsTheMicrophone() {
+        Open("AudioRecord src=a.wav\n");
+        TestApp.RunUntil(() => Microphone.IsRecording(null));      // after its narration
+        Pages.ReadPage(2, true);
+        Assert.False(Microphone.IsRecording(null));
     }
 
     [Fact]

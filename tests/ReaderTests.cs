@@ -263,6 +263,28 @@ public class ReaderTests {
     }
 
     [Fact]
+    public void AStageReadToItsEndIsFullWithoutSteps() {
+        ReplyFinish();
+        Open("qualityread", Staged.Replace("AudioPlayer src=a.wav flag=2001 timeOut=0", "PlayAudio src=a.wav"));     // stage 2: no step to count
+        TestApp.RunUntil(() => Shown((int)ModuleID.StageProcessUI));
+        Panel((int)ModuleID.StageProcessUI).transform.Find("StageObj/Stage1/lockIcon").GetComponent<Button>().onClick.Invoke();
+        TestApp.RunUntil(() => ARReadController.Instance.GetReadStep() == 2, 20);   // its section read: STAGE_CHANGE fills it
+        Assert.True(ARReadController.Instance.StagesPass());
+    }
+
+    [Fact]
+    public void BookMenuStartedAgainCountsAStepOnce() {
+        Open("newqualityread3", Staged);
+        TestApp.RunUntil(() => Shown((int)ModuleID.StageProcessUI));
+        ARReadController.Instance.bookMenu.Reset();
+        EngineHost.Step();
+        ARReadController.Instance.DispatchEvent(ReadEvent.STEP_COMPLETE, 1001);
+        TestApp.RunUntil(() => StageText(0) != "0/1");
+        EngineHost.RunFrames(60);                                       // the progress effect played out
+        Assert.Equal("1/1", StageText(0));
+    }
+
+    [Fact]
     public void QuitAsksThenReportsProgress() {
         TestApp.Reply(GlobalVars.SAVERECORDSURL, "{\"errorcode\":0,\"info\":{}}");
         TestApp.Reply(GlobalVars.READPROCESS_URL, "{\"errorcode\":0,\"info\":{\"is_upgrade\":0,\"child_level\":2,\"progress_info\":{}}}");

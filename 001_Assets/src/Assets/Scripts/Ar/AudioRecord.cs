@@ -57,6 +57,7 @@ namespace BookReader
 		protected override void OnStop() {
 			DebugLogManager.DebugInfo("AudioRecord OnStop");
             base.OnStop();
+			Microphone.End(Microphone.devices[0]);
 
 			Singleton<PanelManager>.Instance.ClosePanel(11);
 		}

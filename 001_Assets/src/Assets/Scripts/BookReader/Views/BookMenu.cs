@@ -50,6 +50,7 @@ namespace BookReader
             }
             view.OnSelectCallback = OnSelectItem;
             ARReadController.Instance.SetReadRange(children[0].tag);
+            ARReadController.Instance.OnReadEvent -= OnReadEvent;
             ARReadController.Instance.OnReadEvent += OnReadEvent;
         }
 
@@ -60,6 +61,7 @@ namespace BookReader
                 Debug.Log("===============================STAGE_CHANGE ==="+data);
                 Progress sProgress = stageProgressList[currentStagtId];
                 sProgress.current = sProgress.count;
+                stageProgressList[currentStagtId] = sProgress;
                 view.UpdateStageProgress(currentStagtId, sProgress);
                 if (data <children.Count)
                 {
@@ -170,6 +172,7 @@ namespace BookReader
         public override void Destroy()
         {
             base.Destroy();
+            ARReadController.Instance.OnReadEvent -= OnReadEvent;
             Singleton<PanelManager>.Instance.ClosePanel(60);
         }
 

@@ -90,15 +90,15 @@ public class QuestionView : MonoBehaviour
             }
         }
 
-        if (Input.GetKey(KeyCode.B))
+        if (Input.GetKeyDown(KeyCode.B))
         {
             VoiceOnCallBack("cat");
         }
-        if (Input.GetKey(KeyCode.N))
+        if (Input.GetKeyDown(KeyCode.N))
         {
             VoiceOnCallBack("dog");
         }
-        if (Input.GetKey(KeyCode.M))
+        if (Input.GetKeyDown(KeyCode.M))
         {
             VoiceOnCallBack("son");
         }

@@ -98,7 +98,7 @@ namespace BookReader
 			}
             if (depth != -1)
             {
-                img.material = Resources.Load("UIDepthMaterial") as Material;
+                img.material = new Material(Resources.Load("UIDepthMaterial") as Material);
                 img.material.renderQueue = 2000 + depth;
                 img.raycastTarget = depth > 0;
             }
