@@ -428,6 +428,41 @@ public class PayTests {
     }
 
     [Fact]
+    public void ThePetTabTappedBeforeTheGoodsCameShowsThePetsOnceTheyCome() {
+        Reply(GlobalVars.GETPROPLIST, new { user_money = 30, props_equip = new[] { Prop("1", "Hat", "20", "0") }, props_pet = new object[0] });
+        Panels.OpenPanel(15);
+        Tap(15, "BG1/PetBtn");
+        TestApp.RunUntil(() => Text(15, "GoldBG/Text") == "30");
+        Assert.True(On(15, "BG1/PetClickBtn") && On(15, "PromptText"));
+        Assert.False(On(15, Cell(0)));
+        Assert.Empty(EngineHost.Errors);
+    }
+
+    // a blank icon for that goods id: served, or already downloaded
+    static void ServeIcon(string id) {
+        Directory.CreateDirectory(Path.Combine(TestApp.Replies, "icons"));
+        File.WriteAllBytes(Path.Combine(TestApp.Replies, "icons", id + ".png"), new Texture2D(8, 8).EncodeToPNG());
+    }
+    static Sprite Cached(string id) {
+        Sprite icon = Sprite.Create(new Texture2D(8, 8), new Rect(0, 0, 8, 8), Vector2.zero);
+        Singleton<EquipmentInfoModel>.Instance.AddDataToDic(id, icon);
+        return icon;
+    }
+
+    [Fact]
+    public void AShopIconThatCameAfterItsCellMovedToAnotherTabIsKeptForItsOwnGoods() {
+        Sprite cape = Cached("49");
+        ServeIcon("41");
+        Reply(GlobalVars.GETPROPLIST, new { user_money = 30, props_equip = new[] { Prop("41", "Hat", "20", "0") }, props_pet = new[] { Prop("49", "Cape", "15", "0") } });
+        Panels.OpenPanel(15);
+        TestApp.RunUntil(() => Text(15, "GoldBG/Text") == "30");   // the hat's icon is on its way
+        Tap(15, "BG1/PetBtn");
+        TestApp.RunUntil(() => Singleton<EquipmentInfoModel>.Instance.GetDicKey("41") != null);
+        Assert.Same(cape, Singleton<EquipmentInfoModel>.Instance.GetDicKey("49"));
+        Assert.Same(cape, Child(15, Cell(0) + "/Icon").GetComponent<Image>().sprite);
+    }
+
+    [Fact]
     public void ThePayPromptClosesGoesToMyBalanceThroughTheCheckOrTakesACodeAndTheUpsellOpensVip() {
         int closed = 0, activated = 0;
         Panels.OpenPanel(55);
@@ -472,6 +507,20 @@ public class PayTests {
 
     static object Owned(string id, string slot, string spine, string worn) => new { props_no = id, body_part = slot, spine_name = spine, dress_status = worn,
         props_icon = TestApp.Server.BaseUrl + "icons/" + id + ".png" };
+
+    [Fact]
+    public void AWardrobeIconThatCameAfterItsCellMovedToAnotherTabIsKeptForItsOwnProp() {
+        Sprite crown = Cached("59");
+        ServeIcon("51");
+        Reply(GlobalVars.GETUSERPACK, new { props_equip = new[] { Owned("51", "head", "hat", "0") }, props_pet = new[] { Owned("59", "head", "crown", "0") } });
+        Panels.OpenPanel(17);
+        EquipmentInfoModel model = Singleton<EquipmentInfoModel>.Instance;
+        TestApp.RunUntil(() => model.UserInfo != null);                // the hat's icon is on its way
+        Tap(17, "BG1/PetBtn");
+        TestApp.RunUntil(() => model.GetDicKey("51") != null);
+        Assert.Same(crown, model.GetDicKey("59"));
+        Assert.Same(crown, Child(17, Cell(0) + "/Icon").GetComponent<Image>().sprite);
+    }
 
     [Fact]
     public void TheWardrobeMarksWornPropsAndATapTriesOneOnAndSendsTheDress() {

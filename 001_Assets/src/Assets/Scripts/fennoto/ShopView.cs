@@ -93,8 +93,11 @@ public class ShopView : MonoBehaviour {
 
         PetBtn.gameObject.SetActive(false);
         PetClickBtn.gameObject.SetActive(true);
-        ShowPropListInfo(Singleton<EquipmentInfoModel>.Instance.ShopInfo, curIsEqu);
-        UpdateShowProp();
+        if (Singleton<EquipmentInfoModel>.Instance.ShopInfo != null)
+        {
+            ShowPropListInfo(Singleton<EquipmentInfoModel>.Instance.ShopInfo, curIsEqu);
+            UpdateShowProp();
+        }
     }
 
     void ShowPropListInfo(JObject propInfo,bool isEquip=true)

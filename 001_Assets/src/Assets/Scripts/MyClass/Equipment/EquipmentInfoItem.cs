@@ -78,7 +78,8 @@ public class EquipenmtInfoItem : UILoopGridItem {
         }
         else
         {
-            StartCoroutine(SingletonMonoBehaviour<WWWManager>.Instance.FastWWW(IconURL, WWWCallBack));
+            string goodsId = GoodsId;
+            StartCoroutine(SingletonMonoBehaviour<WWWManager>.Instance.FastWWW(IconURL, www => WWWCallBack(www, goodsId)));
         }
         if (EquState == "1")
         {
@@ -90,15 +91,19 @@ public class EquipenmtInfoItem : UILoopGridItem {
             State.SetActive(false);
         }
     }
-    void WWWCallBack(WWW www)
+    //goodsId的图片：物品仍显示它时才替换
+    void WWWCallBack(WWW www, string goodsId)
     {
         Texture2D texture = www.texture;
         Sprite spr = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(Icon.rectTransform.sizeDelta.x, Icon.rectTransform.sizeDelta.y));
-        Icon.sprite = spr;
-        SingletonMonoBehaviour<ImageEffectManager>.Instance.GetImageData(Icon, InitWidth, InitHeight);
-        Icon.gameObject.SetActive(true);
+        if (goodsId == GoodsId)
+        {
+            Icon.sprite = spr;
+            SingletonMonoBehaviour<ImageEffectManager>.Instance.GetImageData(Icon, InitWidth, InitHeight);
+            Icon.gameObject.SetActive(true);
+        }
         www.Dispose();
-        Singleton<EquipmentInfoModel>.Instance.AddDataToDic(GoodsId,spr);
+        Singleton<EquipmentInfoModel>.Instance.AddDataToDic(goodsId,spr);
     }
     void OnClick()
     {

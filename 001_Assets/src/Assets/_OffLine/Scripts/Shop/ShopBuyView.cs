@@ -55,6 +55,7 @@ public class ShopBuyView : MonoBehaviour
         {
             GoodsIcon.sprite = Singleton<EquipmentInfoModel>.Instance.GetDicKey(goodsId);
             GlodPrice.text = price;
+            GoodsName.text = name;
         }
         else
         {

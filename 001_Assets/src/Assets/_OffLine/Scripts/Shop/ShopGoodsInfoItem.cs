@@ -107,7 +107,8 @@ public class ShopGoodsInfoItem : UILoopGridItem
         }
         else
         {
-            StartCoroutine(SingletonMonoBehaviour<WWWManager>.Instance.FastWWW(IconURL, WWWCallBack));
+            string goodsId = GoodsId;
+            StartCoroutine(SingletonMonoBehaviour<WWWManager>.Instance.FastWWW(IconURL, www => WWWCallBack(www, goodsId)));
         }
 
         if (BuyStateStr == "1")
@@ -136,15 +137,19 @@ public class ShopGoodsInfoItem : UILoopGridItem
         }
     }
 
-    void WWWCallBack(WWW www)
+    //goodsId的图片：物品仍显示它时才替换
+    void WWWCallBack(WWW www, string goodsId)
     {
         Texture2D tex = www.texture;
         Sprite _sprite = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(Icon.rectTransform.sizeDelta.x, Icon.rectTransform.sizeDelta.y));
-        Icon.sprite = _sprite;
-        SingletonMonoBehaviour<ImageEffectManager>.Instance.GetImageData(Icon, InitWidth, InitHeight);
-        Icon.gameObject.SetActive(true);
+        if (goodsId == GoodsId)
+        {
+            Icon.sprite = _sprite;
+            SingletonMonoBehaviour<ImageEffectManager>.Instance.GetImageData(Icon, InitWidth, InitHeight);
+            Icon.gameObject.SetActive(true);
+        }
         www.Dispose();
-        Singleton<EquipmentInfoModel>.Instance.AddDataToDic(GoodsId, _sprite);
+        Singleton<EquipmentInfoModel>.Instance.AddDataToDic(goodsId, _sprite);
     }
 
     //购买状态
