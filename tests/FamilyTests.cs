@@ -127,6 +127,11 @@ public class FamilyTests {
         TestApp.RunUntil(() => Singleton<FamilySetModel>.Instance.CurServerHead != null && icon.sprite == Singleton<FamilySetModel>.Instance.CurServerHead);
         Sprite head = icon.sprite;
         Assert.Equal(64, head.texture.width);
+
+        // a well-formed address is kept as sent
+        Tap(35, BG + "HeadInfo/Edit");
+        UniWebView.SimulateMessage("uniwebview://exit?data=" + Uri.EscapeDataString(data.Replace("http127", "http://127")));
+        Assert.Equal(TestApp.Server.BaseUrl + "avatar.png", GlobalVars.UserDatas.Avatar);
     }
 
     [Fact]

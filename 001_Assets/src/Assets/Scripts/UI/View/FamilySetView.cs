@@ -105,7 +105,7 @@ public class FamilySetView : MonoBehaviour
         RenewBtn = VIPInfo.transform.Find("RenewBtn").GetComponent<Button>();
         RenewDesc = RenewBtn.transform.Find("Desc").GetComponent<Text>();
         OpenMember = VIPInfo.transform.Find("OpenMember").GetComponent<Button>();
-        OpenMemberDesc = RenewBtn.transform.Find("Desc").GetComponent<Text>();
+        OpenMemberDesc = OpenMember.transform.Find("Desc").GetComponent<Text>();
 
         BaseInfo = BG.transform.Find("BaseInfo").gameObject;
         BaseInfoRect = BaseInfo.GetComponent<RectTransform>();
@@ -266,7 +266,7 @@ public class FamilySetView : MonoBehaviour
         if (!string.IsNullOrEmpty(url))
         {
             string head = url.StartsWith("https") ? "https" : "http";
-            GlobalVars.UserDatas.Avatar = head + "://" + url.Substring(head.Length);
+            GlobalVars.UserDatas.Avatar = head + "://" + url.Substring(head.Length).TrimStart(':', '/');
             Debug.Log("GlobalVars.UserDatas.Avatar = " + GlobalVars.UserDatas.Avatar);     
         }
 
