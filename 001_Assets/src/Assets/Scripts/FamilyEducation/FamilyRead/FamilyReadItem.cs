@@ -87,7 +87,7 @@ public class FamilyReadItem : MonoBehaviour
         int hour = (int)(time / 3600);
         int min = (int)((time - hour*3600)/60);
         int sec = time - (hour * 3600) - (min * 60);
-        return min + "'" + sec + "''";
+        return (hour * 60 + min) + "'" + sec + "''";
 
     }
 

@@ -216,7 +216,7 @@ public class UserDataManageModel : Singleton<UserDataManageModel> {
     }
 
     public void Score_UserData5(string name, string value = null) {
-        Record("Score_UserData5", name, null);
+        Record("Score_UserData5", name, value);
     }
 
     public void Score_UserData6(string value) {

@@ -269,6 +269,19 @@ public class FamilyMsgView : MonoBehaviour
             }
             
         }
+        //没有显示的消息也选中
+        for (int i = 0; i < FamilyMsgModel.Instance.MsgInfoList.Count; i++)
+        {
+            ItemData itemData = DataSourceMgr.Get.GetItemDataByIndex(i);
+            if (itemData != null)
+            {
+                itemData.mChecked = true;
+            }
+            if (!FamilyMsgModel.Instance.MsgDeleteDataList.Contains(FamilyMsgModel.Instance.MsgInfoList[i]))
+            {
+                FamilyMsgModel.Instance.MsgDeleteDataList.Add(FamilyMsgModel.Instance.MsgInfoList[i]);
+            }
+        }
         mLoopListView.RefreshAllShownItem();
     }
 

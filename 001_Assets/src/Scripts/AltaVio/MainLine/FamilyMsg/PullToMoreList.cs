@@ -102,7 +102,8 @@ namespace SuperScrollView
         // pulled up far enough past the end (the list shows its last row): the next page, unless one is on its way
         public void OnEndDrag(PointerEventData eventData)
         {
-            if (eventData.position.y - eventData.pressPosition.y < LoadMorePull || !IsGetData) {
+            if (eventData.position.y - eventData.pressPosition.y < LoadMorePull || !IsGetData
+                || mLoopListView.GetShownItemByItemIndex(mLoopListView.ItemTotalCount - 1) == null) {
                 return;
             }
             mLoadingMore = true;
