@@ -57,7 +57,7 @@ public class PageNumView : MonoBehaviour
                 {
                     if (SrcollY < TargetY)
                     {
-                        SrcollY += 10f;
+                        SrcollY = Mathf.Min(SrcollY + 10f, TargetY);
                         ContentObj.localPosition = new Vector3(ContentObj.localPosition.x, SrcollY, ContentObj.localPosition.z);
                         AddTime = 0;
                     }
@@ -77,7 +77,7 @@ public class PageNumView : MonoBehaviour
                 {
                     if (SrcollY > TargetY)
                     {
-                        SrcollY -= 10f;
+                        SrcollY = Mathf.Max(SrcollY - 10f, TargetY);
                         ContentObj.localPosition = new Vector3(ContentObj.localPosition.x, SrcollY, ContentObj.localPosition.z);
                         AddTime = 0;
                     }

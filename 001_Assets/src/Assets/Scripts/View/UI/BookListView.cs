@@ -251,12 +251,16 @@ public class BookListView : MonoBehaviour {
                 if (layer == 1)
                 {
                     LeftBtn1.gameObject.SetActive(true);
+                    LeftBtn1State.SetActive(false);
                     RightBtn1.gameObject.SetActive(true);
+                    RightBtn1State.SetActive(false);
                 }
                 else
                 {
                     LeftBtn2.gameObject.SetActive(true);
+                    LeftBtn2State.SetActive(false);
                     RightBtn2.gameObject.SetActive(true);
+                    RightBtn2State.SetActive(false);
                 }  
             }
 			else
