@@ -254,6 +254,38 @@ public class AIChatTests {
         Assert.Equal(("2", "5"), (Seen("getNextResource2").Fields["position"], Seen("getNextResource2").Fields["cat_order"]));
     }
 
+    // the iOS scene's two scripts, not started (only the fields these cases use are built), and its category list
+    static IOSPopuLateGrid Ios() {
+        IOSMainScript main = new GameObject("Ucamera").AddComponent<IOSMainScript>();
+        IOSMainScoreResult ui = new GameObject("Canvas").AddComponent<IOSMainScoreResult>();
+        main.enabled = ui.enabled = false;
+        main.orderIndexArray = new System.Collections.Generic.List<int>();
+        main.resourceIcon = new GameObject("ResourceIcon", typeof(Image));
+        (ui.Ucamera, ui.CategoryType, ui.Icon, ui.btnCheck) = (main.gameObject, 1, new GameObject("Icon", typeof(Image)), new GameObject("CheckBtn"));
+        ui.buttonView = ui.ImageGui = ui.ScrollView = new GameObject("Views");
+        IOSPopuLateGrid grid = (ui.content = new GameObject("Content")).AddComponent<IOSPopuLateGrid>();
+        (grid.prefab, grid.Canvas, grid.Ucamera) = (Resources.Load<GameObject>("Prefab/AICategoryItem"), ui.gameObject, main.gameObject);
+        return grid;
+    }
+
+    [Fact]
+    public void OnIOSTheOrderListIsTheLastModesAndBackReloadsTheCurrentCategoryByItsOrder() {
+        IOSPopuLateGrid grid = Ios();
+        IOSMainScript main = grid.Ucamera.GetComponent<IOSMainScript>();
+        main.getOrderIndex("1");
+        TestApp.RunUntil(() => main.orderIndexArray.Count == 2);
+        Reply("getCategoryList2", "{\"errorcode\":0,\"info\":[{\"cat_order\":5},{\"cat_order\":6}]}");
+        main.getOrderIndex("2");
+        TestApp.RunUntil(() => main.orderIndexArray.Contains(5));
+        Assert.Equal(new[] { 5, 6 }, main.orderIndexArray);   // mended: [1, 2, 5, 6]
+
+        Reply("getNextResource2", "{\"errorcode\":1}");
+        (main.currentPosition, main.currentId, main.currentOrder) = ("2", 26, 6);
+        grid.Canvas.GetComponent<IOSMainScoreResult>().gotoBack();
+        TestApp.RunUntil(() => Seen("getNextResource2") != null);
+        Assert.Equal("6", Seen("getNextResource2").Fields["cat_order"]);   // mended: the category id, 26
+    }
+
     [Fact]
     public void TheCheckButtonListsTheCategoriesOnceConnectedAndACardOpensItsCategory() {
         Open();
@@ -287,6 +319,7 @@ public class AIChatTests {
         TestApp.RunUntil(() => cards.childCount == 2);
         Ui.btnBack.GetComponent<Button>().onClick.Invoke();
         TestApp.RunUntil(() => Asked("getNextResource2") == 2);
+        Assert.Equal("1", Seen("getNextResource2").Fields["cat_order"]);   // mended: the category id, 11
         EngineHost.RunFrames(2);
         Assert.Equal(0, cards.childCount);
         Assert.True(Ui.buttonView.activeSelf && !Ui.ScrollView.activeSelf);

@@ -264,9 +264,9 @@ public class MainScoreResult : MonoBehaviour {
         }
 
         if(CategoryType ==0){
-            Ucamera.GetComponent<MainScript>().getUnlockedResource(Ucamera.GetComponent<MainScript>().currentReadId);
+            Ucamera.GetComponent<MainScript>().getUnlockedResource(Ucamera.GetComponent<MainScript>().currentCategoryOrder);
         }else{
-            Ucamera.GetComponent<MainScript>().getUnlockedResource(Ucamera.GetComponent<MainScript>().currentReadId);
+            Ucamera.GetComponent<MainScript>().getUnlockedResource(Ucamera.GetComponent<MainScript>().currentCategoryOrder);
         }
         Ucamera.GetComponent<MainScript>().resourceIcon.SetActive(false);
         buttonView.SetActive(true);

@@ -1090,6 +1090,7 @@ public class IOSMainScript : MonoBehaviour
             {
                 JObject oJO = JsonConvert.DeserializeObject<JObject>(jsonStr);
                 JArray jsonArray = oJO["info"].Value<JArray>();
+                orderIndexArray.Clear();   // this mode's order only
                 for (int i = 0; i < jsonArray.Count; i++)
                 {
                     JObject jsonData = JsonConvert.DeserializeObject<JObject>(jsonArray[i].ToString());

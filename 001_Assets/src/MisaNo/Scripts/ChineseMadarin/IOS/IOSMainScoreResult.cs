@@ -319,7 +319,7 @@ public class IOSMainScoreResult : MonoBehaviour
         {
             GameObject.Destroy(content.transform.GetChild(j).gameObject);
         }
-        Ucamera.GetComponent<IOSMainScript>().getUnlockedResource(Ucamera.GetComponent<IOSMainScript>().currentId);
+        Ucamera.GetComponent<IOSMainScript>().getUnlockedResource(Ucamera.GetComponent<IOSMainScript>().currentOrder);
         Ucamera.GetComponent<IOSMainScript>().resourceIcon.SetActive(false);
         buttonView.SetActive(true);
         ImageGui.SetActive(false);
