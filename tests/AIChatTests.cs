@@ -209,6 +209,31 @@ public class AIChatTests {
         Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "apple.png")));
     }
 
+    // a picture the server does not have (404) is not cached, so the next load asks for it again and caches it then
+    static void AFailedPictureIsAskedAgain(string name, System.Action<string> load, System.Func<Image> image) {
+        string url = TestApp.Server.BaseUrl + "img/" + name + ".png";
+        for (int i = 1; i <= 2; i++) {
+            load(url);
+            TestApp.RunUntil(() => TestApp.Server.Requests.Count(r => r.Path == "/img/" + name + ".png") == i && image() != null && image().enabled);
+            Assert.Equal(i == 2, File.Exists(Path.Combine(Application.persistentDataPath, name + ".png")));   // mended: the 404's placeholder was cached
+            TestApp.Reply("img/" + name + ".png", "not-a-png");
+        }
+    }
+
+    [Fact]
+    public void AWordPictureACategoryIconOrACardPictureThatFailsIsAskedForAgain() {
+        Open();
+        AFailedPictureIsAskedAgain("pear", url => Main.drawReouceIcon(url), () => Main.resourceIcon.GetComponent<Image>());
+        AFailedPictureIsAskedAgain("plum", url => Ui.drawIcon(url, Ui.Icon), () => Ui.Icon.GetComponent<Image>());
+        Transform cards = Ui.content.transform;
+        Send("Ucamera", "setConnect");
+        AFailedPictureIsAskedAgain("kiwi", url => {
+            Ui.gotoBack2();
+            Reply("getCategoryList2", List.Replace("{server}img/fruit.png", url));
+            Ui.gotoChack();
+        }, () => cards.childCount == 2 ? cards.GetChild(0).GetChild(1).GetComponent<Image>() : null);
+    }
+
     [Fact]
     public void ACategoryDoneSendsItsScoresAndLoadsTheNextWithTheUnlockPopUp() {
         Open();
@@ -284,6 +309,21 @@ public class AIChatTests {
         grid.Canvas.GetComponent<IOSMainScoreResult>().gotoBack();
         TestApp.RunUntil(() => Seen("getNextResource2") != null);
         Assert.Equal("6", Seen("getNextResource2").Fields["cat_order"]);   // mended: the category id, 26
+    }
+
+    [Fact]
+    public void OnIOSAWordPictureACategoryIconOrACardPictureThatFailsIsAskedForAgain() {
+        IOSPopuLateGrid grid = Ios();
+        IOSMainScript main = grid.Ucamera.GetComponent<IOSMainScript>();
+        IOSMainScoreResult ui = grid.Canvas.GetComponent<IOSMainScoreResult>();
+        AFailedPictureIsAskedAgain("pear", url => main.drawReouceIcon(url), () => main.resourceIcon.GetComponent<Image>());
+        AFailedPictureIsAskedAgain("plum", url => ui.drawIcon(url, ui.Icon), () => ui.Icon.GetComponent<Image>());
+        Transform cards = ui.content.transform;
+        AFailedPictureIsAskedAgain("kiwi", url => {
+            ui.gotoBack2();
+            Reply("getCategoryList2", List.Replace("{server}img/fruit.png", url));
+            grid.Init();
+        }, () => cards.childCount == 2 ? cards.GetChild(0).GetChild(1).GetComponent<Image>() : null);
     }
 
     [Fact]

@@ -178,7 +178,7 @@ public class MainScoreResult : MonoBehaviour {
         yield return www;
         Texture2D tex2d = www.texture;
         
-        if (!local) {
+        if (!local && string.IsNullOrEmpty(www.error)) {
             string locpath = GetLocalImagePath(url);
             byte[] bytes = tex2d.EncodeToPNG();
             File.WriteAllBytes(locpath, bytes);

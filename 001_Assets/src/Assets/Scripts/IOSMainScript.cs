@@ -849,7 +849,7 @@ public class IOSMainScript : MonoBehaviour
 
         //获取纹理数据
         Texture2D tex2d = www.texture;
-        if (!local)
+        if (!local && string.IsNullOrEmpty(www.error))
         {
             string iconPath1 = GetLocalImagePath(url);
             byte[] bytes = tex2d.EncodeToPNG();

@@ -144,7 +144,7 @@ public class PopuLateGrid: MonoBehaviour
 
         Texture2D tex2d = www.texture;
 
-        if (!local)
+        if (!local && string.IsNullOrEmpty(www.error))
         {
 
 

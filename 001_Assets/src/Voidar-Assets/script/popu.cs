@@ -127,7 +127,7 @@ public class IOSPopuLateGrid : MonoBehaviour
         yield return www;
         Texture2D tex2d = www.texture;
         
-        if (!local) {
+        if (!local && string.IsNullOrEmpty(www.error)) {
             string locpath = GetLocalImagePath(url);
             byte[] bytes = tex2d.EncodeToPNG();
             File.WriteAllBytes(locpath, bytes);

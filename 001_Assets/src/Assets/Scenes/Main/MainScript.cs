@@ -418,7 +418,7 @@ public class MainScript : MonoBehaviour
 
         Texture2D tex2d = www.texture;
 
-        if (!local)
+        if (!local && string.IsNullOrEmpty(www.error))
         {
             string filePath = GetLocalImagePath(url);
 

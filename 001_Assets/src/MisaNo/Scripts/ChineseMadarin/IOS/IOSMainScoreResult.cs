@@ -193,7 +193,7 @@ public class IOSMainScoreResult : MonoBehaviour
         yield return www;
         var tex2d = www.texture;
 
-        if (!local)
+        if (!local && string.IsNullOrEmpty(www.error))
         {
             string path = GetLocalImagePath(url);
             byte[] bytes = tex2d.EncodeToPNG();
