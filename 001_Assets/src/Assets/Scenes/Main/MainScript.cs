@@ -224,6 +224,13 @@ public class MainScript : MonoBehaviour
     //下载完成函数，在这里启动解压等等
     void client_DownloadFileCompleted(object sender, AsyncCompletedEventArgs e)
     {
+        if (e.Error != null || e.Cancelled)
+        {
+            Debug.Log("下载失败..." + e.Error);
+            downing.text = "下载失败，请检查网络后重新进入";
+            QuitBtn.gameObject.SetActive(true);
+            return;
+        }
 
         Debug.Log("下载完成..." + Application.persistentDataPath);
         extractZipProgress.text = string.Empty;
