@@ -209,6 +209,31 @@ public class AIChatTests {
         Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "apple.png")));
     }
 
+    // a picture the server does not have (404) is not cached, so the next load asks for it again and caches it then
+    static void AFailedPictureIsAskedAgain(string name, System.Action<string> load, System.Func<Image> image) {
+        string url = TestApp.Server.BaseUrl + "img/" + name + ".png";
+        for (int i = 1; i <= 2; i++) {
+            load(url);
+            TestApp.RunUntil(() => TestApp.Server.Requests.Count(r => r.Path == "/img/" + name + ".png") == i && image() != null && image().enabled);
+            Assert.Equal(i == 2, File.Exists(Path.Combine(Application.persistentDataPath, name + ".png")));   // mended: the 404's placeholder was cached
+            TestApp.Reply("img/" + name + ".png", "not-a-png");
+        }
+    }
+
+    [Fact]
+    public void AWordPictureACategoryIconOrACardPictureThatFailsIsAskedForAgain() {
+        Open();
+        AFailedPictureIsAskedAgain("pear", url => Main.drawReouceIcon(url), () => Main.resourceIcon.GetComponent<Image>());
+        AFailedPictureIsAskedAgain("plum", url => Ui.drawIcon(url, Ui.Icon), () => Ui.Icon.GetComponent<Image>());
+        Transform cards = Ui.content.transform;
+        Send("Ucamera", "setConnect");
+        AFailedPictureIsAskedAgain("kiwi", url => {
+            Ui.gotoBack2();
+            Reply("getCategoryList2", List.Replace("{server}img/fruit.png", url));
+            Ui.gotoChack();
+        }, () => cards.childCount == 2 ? cards.GetChild(0).GetChild(1).GetComponent<Image>() : null);
+    }
+
     [Fact]
     public void ACategoryDoneSendsItsScoresAndLoadsTheNextWithTheUnlockPopUp() {
         Open();
@@ -254,6 +279,53 @@ public class AIChatTests {
         Assert.Equal(("2", "5"), (Seen("getNextResource2").Fields["position"], Seen("getNextResource2").Fields["cat_order"]));
     }
 
+    // the iOS scene's two scripts, not started (only the fields these cases use are built), and its category list
+    static IOSPopuLateGrid Ios() {
+        IOSMainScript main = new GameObject("Ucamera").AddComponent<IOSMainScript>();
+        IOSMainScoreResult ui = new GameObject("Canvas").AddComponent<IOSMainScoreResult>();
+        main.enabled = ui.enabled = false;
+        main.orderIndexArray = new System.Collections.Generic.List<int>();
+        main.resourceIcon = new GameObject("ResourceIcon", typeof(Image));
+        (ui.Ucamera, ui.CategoryType, ui.Icon, ui.btnCheck) = (main.gameObject, 1, new GameObject("Icon", typeof(Image)), new GameObject("CheckBtn"));
+        ui.buttonView = ui.ImageGui = ui.ScrollView = new GameObject("Views");
+        IOSPopuLateGrid grid = (ui.content = new GameObject("Content")).AddComponent<IOSPopuLateGrid>();
+        (grid.prefab, grid.Canvas, grid.Ucamera) = (Resources.Load<GameObject>("Prefab/AICategoryItem"), ui.gameObject, main.gameObject);
+        return grid;
+    }
+
+    [Fact]
+    public void OnIOSTheOrderListIsTheLastModesAndBackReloadsTheCurrentCategoryByItsOrder() {
+        IOSPopuLateGrid grid = Ios();
+        IOSMainScript main = grid.Ucamera.GetComponent<IOSMainScript>();
+        main.getOrderIndex("1");
+        TestApp.RunUntil(() => main.orderIndexArray.Count == 2);
+        Reply("getCategoryList2", "{\"errorcode\":0,\"info\":[{\"cat_order\":5},{\"cat_order\":6}]}");
+        main.getOrderIndex("2");
+        TestApp.RunUntil(() => main.orderIndexArray.Contains(5));
+        Assert.Equal(new[] { 5, 6 }, main.orderIndexArray);   // mended: [1, 2, 5, 6]
+
+        Reply("getNextResource2", "{\"errorcode\":1}");
+        (main.currentPosition, main.currentId, main.currentOrder) = ("2", 26, 6);
+        grid.Canvas.GetComponent<IOSMainScoreResult>().gotoBack();
+        TestApp.RunUntil(() => Seen("getNextResource2") != null);
+        Assert.Equal("6", Seen("getNextResource2").Fields["cat_order"]);   // mended: the category id, 26
+    }
+
+    [Fact]
+    public void OnIOSAWordPictureACategoryIconOrACardPictureThatFailsIsAskedForAgain() {
+        IOSPopuLateGrid grid = Ios();
+        IOSMainScript main = grid.Ucamera.GetComponent<IOSMainScript>();
+        IOSMainScoreResult ui = grid.Canvas.GetComponent<IOSMainScoreResult>();
+        AFailedPictureIsAskedAgain("pear", url => main.drawReouceIcon(url), () => main.resourceIcon.GetComponent<Image>());
+        AFailedPictureIsAskedAgain("plum", url => ui.drawIcon(url, ui.Icon), () => ui.Icon.GetComponent<Image>());
+        Transform cards = ui.content.transform;
+        AFailedPictureIsAskedAgain("kiwi", url => {
+            ui.gotoBack2();
+            Reply("getCategoryList2", List.Replace("{server}img/fruit.png", url));
+            grid.Init();
+        }, () => cards.childCount == 2 ? cards.GetChild(0).GetChild(1).GetComponent<Image>() : null);
+    }
+
     [Fact]
     public void TheCheckButtonListsTheCategoriesOnceConnectedAndACardOpensItsCategory() {
         Open();
@@ -287,6 +359,7 @@ public class AIChatTests {
         TestApp.RunUntil(() => cards.childCount == 2);
         Ui.btnBack.GetComponent<Button>().onClick.Invoke();
         TestApp.RunUntil(() => Asked("getNextResource2") == 2);
+        Assert.Equal("1", Seen("getNextResource2").Fields["cat_order"]);   // mended: the category id, 11
         EngineHost.RunFrames(2);
         Assert.Equal(0, cards.childCount);
         Assert.True(Ui.buttonView.activeSelf && !Ui.ScrollView.activeSelf);

@@ -178,7 +178,7 @@ public class MainScoreResult : MonoBehaviour {
         yield return www;
         Texture2D tex2d = www.texture;
         
-        if (!local) {
+        if (!local && string.IsNullOrEmpty(www.error)) {
             string locpath = GetLocalImagePath(url);
             byte[] bytes = tex2d.EncodeToPNG();
             File.WriteAllBytes(locpath, bytes);
@@ -264,9 +264,9 @@ public class MainScoreResult : MonoBehaviour {
         }
 
         if(CategoryType ==0){
-            Ucamera.GetComponent<MainScript>().getUnlockedResource(Ucamera.GetComponent<MainScript>().currentReadId);
+            Ucamera.GetComponent<MainScript>().getUnlockedResource(Ucamera.GetComponent<MainScript>().currentCategoryOrder);
         }else{
-            Ucamera.GetComponent<MainScript>().getUnlockedResource(Ucamera.GetComponent<MainScript>().currentReadId);
+            Ucamera.GetComponent<MainScript>().getUnlockedResource(Ucamera.GetComponent<MainScript>().currentCategoryOrder);
         }
         Ucamera.GetComponent<MainScript>().resourceIcon.SetActive(false);
         buttonView.SetActive(true);

@@ -849,7 +849,7 @@ public class IOSMainScript : MonoBehaviour
 
         //获取纹理数据
         Texture2D tex2d = www.texture;
-        if (!local)
+        if (!local && string.IsNullOrEmpty(www.error))
         {
             string iconPath1 = GetLocalImagePath(url);
             byte[] bytes = tex2d.EncodeToPNG();
@@ -1090,6 +1090,7 @@ public class IOSMainScript : MonoBehaviour
             {
                 JObject oJO = JsonConvert.DeserializeObject<JObject>(jsonStr);
                 JArray jsonArray = oJO["info"].Value<JArray>();
+                orderIndexArray.Clear();   // this mode's order only
                 for (int i = 0; i < jsonArray.Count; i++)
                 {
                     JObject jsonData = JsonConvert.DeserializeObject<JObject>(jsonArray[i].ToString());

@@ -193,7 +193,7 @@ public class IOSMainScoreResult : MonoBehaviour
         yield return www;
         var tex2d = www.texture;
 
-        if (!local)
+        if (!local && string.IsNullOrEmpty(www.error))
         {
             string path = GetLocalImagePath(url);
             byte[] bytes = tex2d.EncodeToPNG();
@@ -319,7 +319,7 @@ public class IOSMainScoreResult : MonoBehaviour
         {
             GameObject.Destroy(content.transform.GetChild(j).gameObject);
         }
-        Ucamera.GetComponent<IOSMainScript>().getUnlockedResource(Ucamera.GetComponent<IOSMainScript>().currentId);
+        Ucamera.GetComponent<IOSMainScript>().getUnlockedResource(Ucamera.GetComponent<IOSMainScript>().currentOrder);
         Ucamera.GetComponent<IOSMainScript>().resourceIcon.SetActive(false);
         buttonView.SetActive(true);
         ImageGui.SetActive(false);
