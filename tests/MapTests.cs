@@ -146,6 +146,25 @@ public class MapTests {
     }
 
     [Fact]
+    public void ACachedMapWhoseReplyComesAfterTheBarStoppedAt90PercentStillOpens() {
+        Scanner.Load();
+        Model.CurGameId = "G1";
+        Model.AddMapDic(Sprite.Create(new Texture2D(600, 1000), new Rect(0, 0, 600, 1000), new Vector2(.5f, .5f)));
+        var slowReply = new System.Threading.ManualResetEventSlim();
+        TestApp.Server.OnRequest = r => { if (r.Path == new Uri(GlobalVars.GETMAP_URL).AbsolutePath) slowReply.Wait(5000); };
+        try {
+            Singleton<PanelManager>.Instance.OpenPanel(0);
+            EngineHost.RunFrames(30 * 4);
+            Assert.Equal(0.9f, Panel(0).Find("Slider").GetComponent<Slider>().value, 1);
+        } finally {
+            slowReply.Set();
+            TestApp.Server.OnRequest = null;
+        }
+        TestApp.RunUntil(() => Scanner.Shown(8));
+        Assert.False(Scanner.Shown(0));
+    }
+
+    [Fact]
     public void AMapWithAnErrorShowsTheMessageAndNoMap() {
         TestApp.Reply(GlobalVars.GETMAP_URL, "{\"errorcode\":3,\"msg\":\"地图不存在\"}");
         Scanner.Load();

@@ -75,7 +75,7 @@ public class LoadingView : MonoBehaviour
     void ShowProgressInfo(uint pro)
     {
         progress.value = pro/100f;
-        progressInfo.text = "资源正在为您加载，请稍后..." + Progress+"%";
+        progressInfo.text = "资源正在为您加载，请稍后..." + pro+"%";
         if (pro == 100)
         {
             Singleton<PanelManager>.Instance.ClosePanel(0);
@@ -126,6 +126,7 @@ public class LoadingView : MonoBehaviour
             DebugLogManager.DebugInfo("关卡地图从缓存中加载");
             Singleton<MapModel>.Instance.MapSprite = Singleton<MapModel>.Instance.GetCacheMapDic();
             speed = 0.7f;
+            isUpdate = true;
         }
         else
         {
