@@ -302,6 +302,33 @@ public class ReadPlanTests : IDisposable {
         Assert.False(Scanner.Shown(48));
     }
 
+    [Theory]
+    [InlineData("i1.wav")]
+    [InlineData("i2.wav")]
+    public void AnIntroWithOneFileSavedDownloadsTheOtherAndPlaysEachOnce(string saved) {
+        Plan.bookType = BookType.ReadPlanBook;
+        foreach (string f in new[] { "i1.wav", "i2.wav" }) File.WriteAllBytes(Path.Combine(TestApp.Replies, f), TestApp.Wav(0.3f));
+        OpenMap(0, List(2, i => MapBook(i, 0, 0, Intro("i1.wav", "i2.wav"))), "[" + Box(0, 1) + "]");
+        Directory.CreateDirectory(FileManager.ReadAchievementPath);
+        File.Copy(Path.Combine(TestApp.Replies, saved), Path.Combine(FileManager.ReadAchievementPath, saved));
+        Ear ear = Ear.Listen();
+        Click(49, "MapBG/Queue1/BookInfo/Book2");
+        TestApp.RunUntil(() => Scanner.Shown(48));
+        Assert.Equal("i1,i2", string.Join(",", ear.Heard.Skip(1).TakeWhile(v => v != "2")));
+        Assert.Equal((0, 2), (Asked(Url(saved)), Singleton<ReadTreeModel>.Instance.PlayAudioNum));    // two files, each once
+    }
+
+    [Fact]
+    public void AnIntroFileThatFailsToDownloadClosesTheWaitAndSaysSo() {
+        Plan.bookType = BookType.ReadPlanBook;
+        File.WriteAllBytes(Path.Combine(TestApp.Replies, "i1.wav"), TestApp.Wav(0.3f));     // i2.wav is not served
+        OpenMap(0, List(2, i => MapBook(i, 0, 0, Intro("i1.wav", "i2.wav"))), "[" + Box(0, 1) + "]");
+        Click(49, "MapBG/Queue1/BookInfo/Book2");
+        TestApp.RunUntil(() => Scanner.Error != null);
+        Assert.Equal("资源下载出错，请重试", Scanner.Error);
+        Assert.False(Scanner.Shown(46) || Scanner.Shown(48));
+    }
+
     [Fact]
     public void ANotBoughtPlansUnreadBooksShowNoPlayAndATapPlaysNothing() {
         Plan.bookType = BookType.NOBUY;
@@ -400,6 +427,17 @@ public class ReadPlanTests : IDisposable {
         Assert.Null(Panel(48));
         watch();
         Assert.Equal(1, Asked(Url("v.mp4")));
+    }
+
+    [Fact]
+    public void ThePlanIntroThatFailsToDownloadClosesTheWaitAndSaysSo() {
+        CoverModel cover = Singleton<CoverModel>.Instance;
+        cover.PlanId = "P1"; cover.VideoURL = Url("v.mp4"); cover.IconURL = Url("c.png");     // v.mp4 is not served
+        cover.OpenCoverUI(CoverType.READALL, cover.IconURL, CloseCallType.None, true, false);
+        Click(48, "CoverIcon/ReadAll/RightBtn");
+        TestApp.RunUntil(() => Scanner.Error != null);
+        Assert.Equal("资源下载出错，请重试", Scanner.Error);
+        Assert.False(Scanner.Shown(46) || Scanner.Shown(4));
     }
 
     [Fact]

@@ -82,6 +82,8 @@ public class ReadTreeModel : Singleton<ReadTreeModel>
                 else if (!string.IsNullOrEmpty(response.ErrorText))
                 {
                     Debug.Log("下载错误  =" + response.ErrorText);
+                    Singleton<PanelManager>.Instance.DeletePanel(46);
+                    SingletonMonoBehaviour<MethodManager>.Instance.OpenErrorInfo("资源下载出错，请重试");
                 }
                 else
                 {
@@ -150,6 +152,8 @@ public class ReadTreeModel : Singleton<ReadTreeModel>
                else if (!string.IsNullOrEmpty(response.ErrorText))
                {
                    Debug.Log("下载错误  =" + response.ErrorText);
+                   Singleton<PanelManager>.Instance.DeletePanel(46);
+                   SingletonMonoBehaviour<MethodManager>.Instance.OpenErrorInfo("资源下载出错，请重试");
                }
                else
                {
@@ -159,7 +163,7 @@ public class ReadTreeModel : Singleton<ReadTreeModel>
                        IsInitPrompt = true;
                    }
                    Debug.Log("下载中  =" + Mathf.Ceil(response.progress*100)+"%");
-                   SingletonMonoBehaviour<MethodManager>.Instance.SetProcess("正在下载资源，请稍后..." + Mathf.Ceil(response.progress * 100f*0.33f+index*33) + "%", true, response.progress * 0.33f +index*0.33f);
+                   SingletonMonoBehaviour<MethodManager>.Instance.SetProcess("正在下载资源，请稍后..." + Mathf.Ceil((response.progress + index) * 100f / CurInfo.Count) + "%", true, (response.progress + index) / CurInfo.Count);
                }
 
            });
@@ -369,13 +373,18 @@ public class ReadTreeModel : Singleton<ReadTreeModel>
             }
             else
             {
-                for (int i = 0; i < CurInfo.Count; i++)
+                for (int i = index; i < CurInfo.Count; i++)
                 {
                     string currentfilename = CurInfo[i].Value<JObject>()["file_name"].Value<string>();
                     if (!IsInsideFolder(FileManager.ReadAchievementPath, FileManager.ReadAchievementPath + "/" + currentfilename))
                     {
                         Debug.Log("文件名无效  =" + currentfilename);
                         continue;
+                    }
+                    if (!FileManager.FileExists(FileManager.ReadAchievementPath + "/" + currentfilename))
+                    {
+                        MultipleAssetsDeal(i);
+                        return;
                     }
                     string currentFilePath = GlobalVars.LOCAL_FILE_STARTWITH + FileManager.ReadAchievementPath + "/" + currentfilename;
                     PlayURLList.Add(currentFilePath);

@@ -214,13 +214,14 @@ public class ReadTreeMapItem : MonoBehaviour {
             }
             else
             {
-                //1/3 is Show jump yellow
-                float progress = (Time.realtimeSinceStartup - Singleton<ReadTreeModel>.Instance.ProcessStartTime) / AudioManager.Instance.AudioLengh()*0.33f;
-                if (progress >= (Singleton<ReadTreeModel>.Instance.MultipleIndex + 1) * 0.33f)
+                //each file fills its share of the bar
+                float share = 1f / Singleton<ReadTreeModel>.Instance.PlayAudioNum;
+                float progress = (Time.realtimeSinceStartup - Singleton<ReadTreeModel>.Instance.ProcessStartTime) / AudioManager.Instance.AudioLengh()*share;
+                if (progress >= (Singleton<ReadTreeModel>.Instance.MultipleIndex + 1) * share)
                 {
-                    progress = (Singleton<ReadTreeModel>.Instance.MultipleIndex + 1) * 0.33f;
+                    progress = (Singleton<ReadTreeModel>.Instance.MultipleIndex + 1) * share;
                 }
-                PlayProcess.fillAmount = progress + Singleton<ReadTreeModel>.Instance.MultipleIndex * 0.33f;
+                PlayProcess.fillAmount = progress + Singleton<ReadTreeModel>.Instance.MultipleIndex * share;
             }
         }
     }
