@@ -149,6 +149,30 @@ public class ReadPlanTests : IDisposable {
     }
 
     [Fact]
+    public void APageAnsweredAfterTheTreeMovedKeepsItsOwnBooks() {
+        ReadTreeView tree = OpenTree("0", List(4, Leaf), List(2, Leaf), List(1, Leaf));
+        var replies = TestApp.Server.OnRequest;
+        var late = new[] { "2", "3" }.ToDictionary(p => p, p => new System.Threading.ManualResetEventSlim());
+        TestApp.Server.OnRequest = r => { if (r.Fields.TryGetValue("page", out string p) && late.ContainsKey(p)) late[p].Wait(5000); replies(r); };
+        Click(47, "UpBtn");                                          // page 2 asks for page 3: late
+        EngineHost.RunFrames(40);
+        Click(47, "UpBtn");                                          // not before page 3 is there
+        Assert.Equal(2, tree.CurTreeIndex);
+        Click(47, "DownBtn");                                        // page 1 asks for page 2 again: late too
+        EngineHost.RunFrames(40);
+        late["3"].Set();                                             // page 3's books while page 1 shows
+        Idle();
+        Click(47, "UpBtn");
+        EngineHost.RunFrames(40);
+        late["2"].Set();                                             // page 2's while page 2 shows
+        Idle();
+        Click(47, "UpBtn");
+        EngineHost.RunFrames(40);
+        Assert.Equal(3, tree.CurTreeIndex);
+        Assert.True(On(47, "TreeBG/Queue1/BookInfo/Leaf1") && !On(47, "TreeBG/Queue1/BookInfo/Leaf2"));
+    }
+
+    [Fact]
     public void TheTreesPlanCoverLeadsThroughItsVideoToThePlansMap() {
         File.WriteAllBytes(Path.Combine(TestApp.Replies, "v.mp4"), new byte[64]);
         TestApp.Reply(GlobalVars.READTREEMAP_URL, "{\"errorcode\":0,\"current_book_page\":1,\"is_diy\":0,\"diy_type\":\"\",\"info\":" + List(2, i => MapBook(i, 0)) + "}");

@@ -286,7 +286,7 @@ public class ReadTreeView : MonoBehaviour
 
     private void UpClick()  //向上
     {
-        if (isClick && isCanUpDrag)
+        if (isClick && isCanUpDrag && Singleton<ReadTreeModel>.Instance.GetReadTreeData(CurTreeIndex + 1) != null)
         {
             Singleton<UserDataManageModel>.Instance.ReadTree_UserData2();
             GetTreePos(true);
@@ -320,18 +320,24 @@ public class ReadTreeView : MonoBehaviour
 
     private void UpdateNextData()  //获取下一页
     {
-        SingletonMonoBehaviour<NetManager>.Instance.GeReadTreeListToServer((CurTreeIndex+1).ToString(), NextDataCallBack);
+        int page = CurTreeIndex + 1;
+        SingletonMonoBehaviour<NetManager>.Instance.GeReadTreeListToServer(page.ToString(), str => NextDataCallBack(str, page));
     }
 
-    private void NextDataCallBack(string str)
+    private void NextDataCallBack(string str, int page)
     {
         Debug.Log("下一页数据="+str+"===CurTreeIndex="+CurTreeIndex);
         JObject jObj = SingletonMonoBehaviour<MethodManager>.Instance.ToJObject(str);
+        NextDataCount = 0;
         if(jObj != null)
         {
             Debug.Log("数据数量="+jObj["info"].Value<JArray>().Count);
             NextDataCount = jObj["info"].Value<JArray>().Count;
-            Singleton<ReadTreeModel>.Instance.SetReadTreeData(CurTreeIndex+1, jObj["info"].Value<JArray>());
+            Singleton<ReadTreeModel>.Instance.SetReadTreeData(page, jObj["info"].Value<JArray>());
+        }
+        if (page != CurTreeIndex + 1)  //翻页后才到的数据：不是当前页的下一页
+        {
+            return;
         }
 
         if (NextDataCount > 0)  //树展示全了的同时还有数据
