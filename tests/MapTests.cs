@@ -215,6 +215,35 @@ public class MapTests {
         Assert.True(Scanner.Shown(8));
     }
 
+    [Fact]
+    public void APassedBooksLateThumbnailLeavesTheNextLevelsOne() {
+        OpenMap();
+        Png("img/t2.png", 40, 40);
+        var slowThumb = new System.Threading.ManualResetEventSlim();
+        TestApp.Server.OnRequest = r => { if (r.Path.EndsWith("/t.png")) slowThumb.Wait(5000); };
+        Singleton<PanelManager>.Instance.OpenPanel(PanelType.MapPass, true);
+        MapPassView view = ResManager.GetInstance().GetCompentForID<MapPassView>(PanelType.MapPass);
+        Image icon = Panel(25).Find("Scroll View/Viewport/Content").GetChild(0).Find("Icon").GetComponent<Image>();
+        try {
+            view.ShowPassInfo(Newtonsoft.Json.Linq.JArray.Parse("[{\"book_name\":\"Frog\",\"thumb\":\"" + Url("img/t.png") + "\",\"page_no\":12}]"));
+            view.ShowPassInfo(Newtonsoft.Json.Linq.JArray.Parse("[{\"book_name\":\"Cat\",\"thumb\":\"file://" + Path.Combine(TestApp.Replies, "img/t2.png") + "\",\"page_no\":3}]"));
+            TestApp.RunUntil(() => icon.sprite != null);
+        } finally {
+            slowThumb.Set();
+            TestApp.Server.OnRequest = null;
+        }
+        EngineHost.RunUntil(() => false, 0.5f);                                       // the first level's picture comes late
+        Assert.Equal(new Vector2(40, 40), icon.rectTransform.sizeDelta);
+    }
+
+    [Fact]
+    public void ABoxWithMorePropsThanSlotsShowsThemAll() {
+        OpenMap();
+        Tab("unpass_box", "[" + string.Join(",", Enumerable.Repeat("{\"prop_icon\":\"" + Url("img/t.png") + "\"}", 5)) + "]");
+        Level(2).GetComponent<Button>().onClick.Invoke();
+        TestApp.RunUntil(() => Scanner.Shown(24) && Panel(24).Find("Grid").Cast<Transform>().Count(t => t.gameObject.activeSelf && t.GetComponent<Image>().sprite != null) == 5);
+    }
+
     static string PageFinish(string action, int upgrade = 0, int pass = 0) =>
         "{\"errorcode\":0,\"info\":{\"action\":\"" + action + "\",\"game_info\":{\"game_id\":\"G1\",\"before_level_no\":\"2\",\"after_level_no\":\"" + (upgrade == 1 ? "3" : "2")
         + "\",\"upgrade_tips\":\"你升到了第3关！\",\"after_level_icon\":\"" + Url("img/cur.png") + "\",\"game_pass\":" + pass + ",\"first_entry\":0,\"open_box\":0,\"is_upgrade\":" + upgrade + "},"

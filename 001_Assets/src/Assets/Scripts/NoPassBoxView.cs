@@ -34,9 +34,9 @@ public class NoPassBoxView : MonoBehaviour {
         }
         this.GridRect.sizeDelta = new Vector2(Singleton<MapModel>.Instance.NoPassInfo.Count * (mGridObj.cellSize.x + mGridObj.spacing.x), GridRect.sizeDelta.y);
         this.GridRect.anchoredPosition3D = new Vector3(Singleton<MapModel>.Instance.NoPassInfo.Count * (mGridObj.cellSize.x + mGridObj.spacing.x), this.GridRect.anchoredPosition3D.y, this.GridRect.anchoredPosition3D.z);
-        if (Singleton<MapModel>.Instance.NoPassInfo.Count <= childCount) {
+        if (childCount > 0) {
             for (int index = 0; index < Singleton<MapModel>.Instance.NoPassInfo.Count; index++) {
-                var trans = this.mGridObj.transform.GetChild(index);
+                var trans = index < childCount ? this.mGridObj.transform.GetChild(index) : Instantiate(this.mGridObj.transform.GetChild(0), this.mGridObj.transform);
                 var equipInfo = trans.GetComponent<BoxEquItemInfo>();
                 if (equipInfo == null) {
                     equipInfo = trans.gameObject.AddComponent<BoxEquItemInfo>();

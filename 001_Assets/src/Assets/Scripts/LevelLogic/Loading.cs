@@ -158,7 +158,7 @@ public class Loading : MonoBehaviour
             }
             else
             {
-                ProcessIcon.fillAmount += value/10f;
+                ProcessIcon.fillAmount = 0.9f + value/10f;
                 DownloadingProcess.text = ((int)(ProcessIcon.fillAmount * 100)).ToString() + "%";
             }
             

@@ -10,6 +10,7 @@ public class MapPassItemInfo : UILoopGridItem
 	private Text Page;
 	private bool IsInit;
 	int Index;
+	string Thumb;
 
     TextManager textManager;
 
@@ -38,6 +39,7 @@ public class MapPassItemInfo : UILoopGridItem
 		JObject json = (JObject)MapModel.Instance.PassInfo[i];
         textManager.SetInfo(json["book_name"].Value<string>());
 		string thumb = json["thumb"].Value<string>();
+		Thumb = thumb;
         if (json["page_no"].Value<int>() == 0)
         {
             Page.gameObject.SetActive(false);
@@ -47,7 +49,7 @@ public class MapPassItemInfo : UILoopGridItem
             Page.gameObject.SetActive(true);
             Page.text = json["page_no"].Value<string>()+"页";
         }
-		StartCoroutine(WWWManager.Instance.FastWWW (thumb,WWWCallBack));
+		StartCoroutine(WWWManager.Instance.FastWWW (thumb,www => { if (thumb == Thumb) WWWCallBack(www); }));
 
 	}
 
