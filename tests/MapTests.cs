@@ -146,6 +146,25 @@ public class MapTests {
     }
 
     [Fact]
+    public void ACachedMapWhoseReplyComesAfterTheBarStoppedAt90PercentStillOpens() {
+        Scanner.Load();
+        Model.CurGameId = "G1";
+        Model.AddMapDic(Sprite.Create(new Texture2D(600, 1000), new Rect(0, 0, 600, 1000), new Vector2(.5f, .5f)));
+        var slowReply = new System.Threading.ManualResetEventSlim();
+        TestApp.Server.OnRequest = r => { if (r.Path == new Uri(GlobalVars.GETMAP_URL).AbsolutePath) slowReply.Wait(5000); };
+        try {
+            Singleton<PanelManager>.Instance.OpenPanel(0);
+            EngineHost.RunFrames(30 * 4);
+            Assert.Equal(0.9f, Panel(0).Find("Slider").GetComponent<Slider>().value, 1);
+        } finally {
+            slowReply.Set();
+            TestApp.Server.OnRequest = null;
+        }
+        TestApp.RunUntil(() => Scanner.Shown(8));
+        Assert.False(Scanner.Shown(0));
+    }
+
+    [Fact]
     public void AMapWithAnErrorShowsTheMessageAndNoMap() {
         TestApp.Reply(GlobalVars.GETMAP_URL, "{\"errorcode\":3,\"msg\":\"地图不存在\"}");
         Scanner.Load();
@@ -194,6 +213,35 @@ public class MapTests {
         EngineHost.RunFrames(30 * 5 + 2);
         Assert.False(Scanner.Shown(19));
         Assert.True(Scanner.Shown(8));
+    }
+
+    [Fact]
+    public void APassedBooksLateThumbnailLeavesTheNextLevelsOne() {
+        OpenMap();
+        Png("img/t2.png", 40, 40);
+        var slowThumb = new System.Threading.ManualResetEventSlim();
+        TestApp.Server.OnRequest = r => { if (r.Path.EndsWith("/t.png")) slowThumb.Wait(5000); };
+        Singleton<PanelManager>.Instance.OpenPanel(PanelType.MapPass, true);
+        MapPassView view = ResManager.GetInstance().GetCompentForID<MapPassView>(PanelType.MapPass);
+        Image icon = Panel(25).Find("Scroll View/Viewport/Content").GetChild(0).Find("Icon").GetComponent<Image>();
+        try {
+            view.ShowPassInfo(Newtonsoft.Json.Linq.JArray.Parse("[{\"book_name\":\"Frog\",\"thumb\":\"" + Url("img/t.png") + "\",\"page_no\":12}]"));
+            view.ShowPassInfo(Newtonsoft.Json.Linq.JArray.Parse("[{\"book_name\":\"Cat\",\"thumb\":\"file://" + Path.Combine(TestApp.Replies, "img/t2.png") + "\",\"page_no\":3}]"));
+            TestApp.RunUntil(() => icon.sprite != null);
+        } finally {
+            slowThumb.Set();
+            TestApp.Server.OnRequest = null;
+        }
+        EngineHost.RunUntil(() => false, 0.5f);                                       // the first level's picture comes late
+        Assert.Equal(new Vector2(40, 40), icon.rectTransform.sizeDelta);
+    }
+
+    [Fact]
+    public void ABoxWithMorePropsThanSlotsShowsThemAll() {
+        OpenMap();
+        Tab("unpass_box", "[" + string.Join(",", Enumerable.Repeat("{\"prop_icon\":\"" + Url("img/t.png") + "\"}", 5)) + "]");
+        Level(2).GetComponent<Button>().onClick.Invoke();
+        TestApp.RunUntil(() => Scanner.Shown(24) && Panel(24).Find("Grid").Cast<Transform>().Count(t => t.gameObject.activeSelf && t.GetComponent<Image>().sprite != null) == 5);
     }
 
     static string PageFinish(string action, int upgrade = 0, int pass = 0) =>

@@ -149,6 +149,30 @@ public class ReadPlanTests : IDisposable {
     }
 
     [Fact]
+    public void APageAnsweredAfterTheTreeMovedKeepsItsOwnBooks() {
+        ReadTreeView tree = OpenTree("0", List(4, Leaf), List(2, Leaf), List(1, Leaf));
+        var replies = TestApp.Server.OnRequest;
+        var late = new[] { "2", "3" }.ToDictionary(p => p, p => new System.Threading.ManualResetEventSlim());
+        TestApp.Server.OnRequest = r => { if (r.Fields.TryGetValue("page", out string p) && late.ContainsKey(p)) late[p].Wait(5000); replies(r); };
+        Click(47, "UpBtn");                                          // page 2 asks for page 3: late
+        EngineHost.RunFrames(40);
+        Click(47, "UpBtn");                                          // not before page 3 is there
+        Assert.Equal(2, tree.CurTreeIndex);
+        Click(47, "DownBtn");                                        // page 1 asks for page 2 again: late too
+        EngineHost.RunFrames(40);
+        late["3"].Set();                                             // page 3's books while page 1 shows
+        Idle();
+        Click(47, "UpBtn");
+        EngineHost.RunFrames(40);
+        late["2"].Set();                                             // page 2's while page 2 shows
+        Idle();
+        Click(47, "UpBtn");
+        EngineHost.RunFrames(40);
+        Assert.Equal(3, tree.CurTreeIndex);
+        Assert.True(On(47, "TreeBG/Queue1/BookInfo/Leaf1") && !On(47, "TreeBG/Queue1/BookInfo/Leaf2"));
+    }
+
+    [Fact]
     public void TheTreesPlanCoverLeadsThroughItsVideoToThePlansMap() {
         File.WriteAllBytes(Path.Combine(TestApp.Replies, "v.mp4"), new byte[64]);
         TestApp.Reply(GlobalVars.READTREEMAP_URL, "{\"errorcode\":0,\"current_book_page\":1,\"is_diy\":0,\"diy_type\":\"\",\"info\":" + List(2, i => MapBook(i, 0)) + "}");
@@ -302,6 +326,33 @@ public class ReadPlanTests : IDisposable {
         Assert.False(Scanner.Shown(48));
     }
 
+    [Theory]
+    [InlineData("i1.wav")]
+    [InlineData("i2.wav")]
+    public void AnIntroWithOneFileSavedDownloadsTheOtherAndPlaysEachOnce(string saved) {
+        Plan.bookType = BookType.ReadPlanBook;
+        foreach (string f in new[] { "i1.wav", "i2.wav" }) File.WriteAllBytes(Path.Combine(TestApp.Replies, f), TestApp.Wav(0.3f));
+        OpenMap(0, List(2, i => MapBook(i, 0, 0, Intro("i1.wav", "i2.wav"))), "[" + Box(0, 1) + "]");
+        Directory.CreateDirectory(FileManager.ReadAchievementPath);
+        File.Copy(Path.Combine(TestApp.Replies, saved), Path.Combine(FileManager.ReadAchievementPath, saved));
+        Ear ear = Ear.Listen();
+        Click(49, "MapBG/Queue1/BookInfo/Book2");
+        TestApp.RunUntil(() => Scanner.Shown(48));
+        Assert.Equal("i1,i2", string.Join(",", ear.Heard.Skip(1).TakeWhile(v => v != "2")));
+        Assert.Equal((0, 2), (Asked(Url(saved)), Singleton<ReadTreeModel>.Instance.PlayAudioNum));    // two files, each once
+    }
+
+    [Fact]
+    public void AnIntroFileThatFailsToDownloadClosesTheWaitAndSaysSo() {
+        Plan.bookType = BookType.ReadPlanBook;
+        File.WriteAllBytes(Path.Combine(TestApp.Replies, "i1.wav"), TestApp.Wav(0.3f));     // i2.wav is not served
+        OpenMap(0, List(2, i => MapBook(i, 0, 0, Intro("i1.wav", "i2.wav"))), "[" + Box(0, 1) + "]");
+        Click(49, "MapBG/Queue1/BookInfo/Book2");
+        TestApp.RunUntil(() => Scanner.Error != null);
+        Assert.Equal("资源下载出错，请重试", Scanner.Error);
+        Assert.False(Scanner.Shown(46) || Scanner.Shown(48));
+    }
+
     [Fact]
     public void ANotBoughtPlansUnreadBooksShowNoPlayAndATapPlaysNothing() {
         Plan.bookType = BookType.NOBUY;
@@ -400,6 +451,17 @@ public class ReadPlanTests : IDisposable {
         Assert.Null(Panel(48));
         watch();
         Assert.Equal(1, Asked(Url("v.mp4")));
+    }
+
+    [Fact]
+    public void ThePlanIntroThatFailsToDownloadClosesTheWaitAndSaysSo() {
+        CoverModel cover = Singleton<CoverModel>.Instance;
+        cover.PlanId = "P1"; cover.VideoURL = Url("v.mp4"); cover.IconURL = Url("c.png");     // v.mp4 is not served
+        cover.OpenCoverUI(CoverType.READALL, cover.IconURL, CloseCallType.None, true, false);
+        Click(48, "CoverIcon/ReadAll/RightBtn");
+        TestApp.RunUntil(() => Scanner.Error != null);
+        Assert.Equal("资源下载出错，请重试", Scanner.Error);
+        Assert.False(Scanner.Shown(46) || Scanner.Shown(4));
     }
 
     [Fact]
