@@ -166,6 +166,35 @@ public class BookTests {
     }
 
     [Fact]
+    public void AFailedInstallAsksForARetryAndTheRetryThatInstallsReadsTheBook() {
+        string md5 = ServeBook("b1");
+        string dir = Path.Combine(FileManager.PackagePath, "b1");
+        File.WriteAllText(dir, "");                         // a file where the book's folder goes: the unzip throws
+        OpenPackage(Edition("b1", new { book_zip_hash = md5 }), Edition("b2"));
+        Tap(84, Slot(1));
+        TestApp.RunUntil(() => Prompt("下载异常，请重试"));
+        Assert.Equal("资源安装失败 原因：安装失败", Text(2, "ProcessBG/Process"));
+        File.Delete(dir);
+        Tap(32, "CenterBtn");
+        TestApp.RunUntil(() => GlobalVars.CurLoadScene != null);
+        Assert.Equal("BookReader", GlobalVars.CurLoadScene);
+    }
+
+    [Fact]
+    public void TheAIsBookRetriedAfterAFailedDownloadStillGoesBackToTheScanner() {
+        string md5 = ServeBook("b2"), zip = Path.Combine(TestApp.Replies, "books", "b2.zip");
+        File.Move(zip, zip + ".off");                       // not served at first
+        GlobalVars.IsShowBookList = false;
+        GlobalVars.BookId = "b2";
+        OpenPackage(Edition("b1"), Edition("b2", new { book_zip_hash = md5 }));
+        TestApp.RunUntil(() => Prompt("下载异常，请重试"));
+        File.Move(zip + ".off", zip);
+        Tap(32, "CenterBtn");
+        TestApp.RunUntil(() => GlobalVars.CurLoadScene != null);
+        Assert.Equal(GlobalVars.SCANNER_SCENE, GlobalVars.CurLoadScene);
+    }
+
+    [Fact]
     public void DetailsShowTheBookAndDownloadStartsItReturnCloses() {
         OpenPackage(Edition("b1", new { book_star = 3 }), Edition("b2"));
         Tap(84, Slot(1) + "/Details");

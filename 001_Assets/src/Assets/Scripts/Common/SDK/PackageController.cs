@@ -321,6 +321,7 @@ public class PackageController : MonoBehaviour
             catch (Exception)
             {
                 packageResult = "安装失败";
+                packageBookID = downlaodPackage.bookID;
             }
         }
         else
@@ -357,6 +358,7 @@ public class PackageController : MonoBehaviour
             }
 
             packageBookID = string.Empty;
+            packageResult = string.Empty;
             downlaodPackage.step = 0; //mend: the step's progress no longer overwrites 100% (or the failure)
         }
 
@@ -475,7 +477,7 @@ public class PackageController : MonoBehaviour
     {
 
         Singleton<UserDataManageModel>.Instance.Book_UserData30();
-        SelectBook(CurURL, CurBookId, CurBookName, CurZipVersion);
+        SelectBook(CurURL, CurBookId, CurBookName, CurZipVersion, isAIDownLoad);
     }
 
     /// <summary>
