@@ -1,4 +1,6 @@
+using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -134,6 +136,36 @@ public class ScannerTests {
     }
 
     [Fact]
+    public void OfflineABookWithoutACacheMayBeScannedAgain() {
+        FileManager.Init();
+        CacheManager.Init();
+        FileManager.SaveFile(Path.Combine(FileManager.CoverPath, "B7.jpg"), new byte[] { 1 });
+        Application.internetReachability = NetworkReachability.NotReachable;
+        Scanner.Load();
+        for (int i = 0; i < 2; i++) {
+            VoidARNative.Scan("B7");
+            TestApp.RunUntil(() => Scanner.Error == "您已处于断网状态，没有缓存过这本书！");
+            ResManager.GetInstance().GetGameObject(999).SetActive(false);
+            VoidARNative.LookAway();
+            EngineHost.RunFrames(2);
+        }
+    }
+
+    [Fact]
+    public void ATrackedMarkerLeavesTheOtherMarkersSizes() {
+        Scanner.Load();
+        BookMarker[] markers = { new BookMarker("a", null) { Size = new Vector2(5, 5) }, new BookMarker("b", null) };
+        foreach (BookMarker m in markers) {
+            m.SetPath(Path.Combine(Application.persistentDataPath, m.markerKey + ".jpg"));
+            File.WriteAllBytes(m.GetPath(), new byte[] { 1 });
+            VoidAR.GetInstance().addTargetNew(m);
+        }
+        VoidARNative.Scan("b");
+        EngineHost.RunFrames(2);
+        Assert.Equal(new Vector2(5, 5), markers[0].Size);
+    }
+
+    [Fact]
     public void PauseClosesTheCameraResumeReopensItAndTheNativeSpeakCallBackFetchesTheBook() {
         TestApp.Reply(GlobalVars.GETBOOK_URL, Book);
         Scanner.Load();
@@ -147,6 +179,17 @@ public class ScannerTests {
         camera.SendMessage("SpeakCallBack");
         TestApp.RunUntil(() => GlobalVars.CurLoadScene == GlobalVars.PACKAGE_SCENE);
         Assert.Equal("B1", TestApp.Seen(GlobalVars.GETBOOK_URL).Fields["book_id"]);
+    }
+
+    [Fact]
+    public void TheNativeCallbackStillReachesTheSdkAfterAGarbageCollection() {
+        Scanner.Load();
+        VoidAR.mMessageList.Clear();
+        GC.Collect();
+        GC.WaitForPendingFinalizers();
+        GC.Collect();
+        Assert.True(VoidARNative.SendNativeMessage("CAMERA_READY", "0"));
+        Assert.Equal("CAMERA_READY", VoidAR.mMessageList.Single()[0]);
     }
 
     [Fact]

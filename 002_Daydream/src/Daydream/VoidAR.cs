@@ -95,6 +95,10 @@ public class VoidAR
 	[UnmanagedFunctionPointer(CallingConvention.Cdecl)]
 	public delegate void MyDelegate(string str);
 	
+	//nativeに渡したdelegate。GCに回収されないように保持する。
+	private static NativeCallback nativeCallback;
+	private static MyDelegate debugCallback;
+	
 	private Dictionary<string, MarkerMap> mMarkers = new Dictionary<string, MarkerMap>();
 	
     private VoidAR()
@@ -130,7 +134,7 @@ public class VoidAR
     public void SetNativeCallback()
     {
         Debug.Log("NativeCallback 11");
-        NativeCallback nativeCallback = OnNativeMessageReceived;
+        nativeCallback = OnNativeMessageReceived;
         Debug.Log("NativeCallback 22");
         IntPtr nativeCallbackPtr = Marshal.GetFunctionPointerForDelegate(nativeCallback);
         Debug.Log("NativeCallback 33 = " + nativeCallbackPtr);
@@ -163,8 +167,9 @@ public class VoidAR
         Camera.main.fieldOfView = fov * 180 / (float)Math.PI;
         if (Application.isEditor)
         {
+            debugCallback = CallBackFunction;
             IntPtr debugCallbackDelegatePtr
-                = Marshal.GetFunctionPointerForDelegate((MyDelegate)CallBackFunction);
+                = Marshal.GetFunctionPointerForDelegate(debugCallback);
             (helper as VoidARDefaultHelper).SetDebugLog(debugCallbackDelegatePtr);
         }
         
@@ -509,9 +514,9 @@ public class VoidAR
 
                     	int.TryParse(results[1], out markX);
 	                    int.TryParse(results[2], out markY);
-	                    k.Value.marker.Size = new Vector2(markX, markY);
 	                    if (System.String.Equals(k.Key.Trim(), markName.Trim()))
 	                    {
+	                        k.Value.marker.Size = new Vector2(markX, markY);
 	                        k.Value.find = true;					
 						if(k.Value.gameObject != null)
 						{

@@ -294,6 +294,7 @@ public class CoverScanController : MonoBehaviour
             if (!FileManager.DirectoryExists(bookPath)) {
                 //无本地缓存且无网络时
                 SingletonMonoBehaviour<MethodManager>.Instance.OpenErrorInfo("您已处于断网状态，没有缓存过这本书！");
+                ResetScan();
             } else {
                 //无网络且有本地缓存,判断是否音频式阅读
                 var packageSet = CacheManager.GetBookPackageCacheSet(GlobalVars.BookId);
@@ -301,6 +302,7 @@ public class CoverScanController : MonoBehaviour
                     SingletonMonoBehaviour<MethodManager>.Instance.LoadSceneManager("BookReader", true);
                 } else {
                     SingletonMonoBehaviour<MethodManager>.Instance.OpenErrorInfo("您已处于断网状态，这本书不能离线阅读！");
+                    ResetScan();
                 }
             }
         }
