@@ -90,7 +90,7 @@ public class VoidARBase : VoidAREventBehaviour
 				}
 				else
 				{
-					Uri url = privateCloud ? new Uri(cloudURL) : null;
+					Uri url = privateCloud ? new Uri(cloudURL, UriKind.RelativeOrAbsolute) : null;
 					VoidAR.GetInstance().setUser(accessKey, secretKey, is_use_cloud,
 												(url != null && url.IsAbsoluteUri) ? url : null);
 				}

@@ -1464,7 +1464,7 @@ public class NetManager : SingletonMonoBehaviour<NetManager>
     /// <param name="callBack"></param>
     public void getSaveAppDebugToServer(string info, Action<string> callBack = null)
     {
-        callBack = APPDebug;
+        callBack = callBack ?? APPDebug;
         if (!GlobalVars.IsAppDebug)
         {
             return;

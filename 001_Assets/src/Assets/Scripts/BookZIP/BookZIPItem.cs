@@ -66,6 +66,7 @@ public class BookZIPItem : MonoBehaviour
         BookVersion = JObj["book_version"].Value<string>();
         URL = JObj["book_zip"].Value<string>();
         BookName = JObj["book_name"].Value<string>();
+        groupId = 0;
         if (jObj["quality_union_id"] != null)
         {
             groupId = jObj["quality_union_id"].Value<int>();

@@ -307,6 +307,7 @@ public class BookListInfoItem : UILoopGridItem
             ChannelObj.SetActive(false);
         }
         Debug.LogError(Info["quality_union_id"]);
+        GroupId = 0;
         if (Info["quality_union_id"] != null)
         {
             GroupId = Info["quality_union_id"].Value<int>();
