@@ -226,6 +226,20 @@ public class StartTests {
         Assert.NotNull(TestApp.Seen(GlobalVars.CHECKTOKEN));
     }
 
+    [Theory]
+    [InlineData("api/v1/checkToken", 60)]
+    [InlineData("api/v1/refreshToken", 7000)]
+    [InlineData("api/V3/user/userData", 60)]
+    [InlineData("api/V3/user/defaultChild", 60)]
+    public void ANetworkErrorWhileLoggingInShowsTheRetryPrompt(string call, int accessAge) {
+        System.IO.File.Delete(System.IO.Path.Combine(TestApp.Replies, call + ".json"));   // the server answers 404
+        SaveToken(accessAge, accessAge);
+        Start();
+        TestApp.RunUntil(() => Shown(32));
+        Assert.Equal(LoginStateEnum.WWWERROR, Singleton<LoginController>.Instance.LoginState);
+        Assert.Equal("登录失败，请重试", PromptText);
+    }
+
     [Fact]
     public void LoadSceneManagerGoesThroughTheLoadingSceneWithItsBarAndDownloadRing() {
         Singleton<LoadingModel>.Instance.FileIsExit = true;

@@ -127,6 +127,7 @@ public class LoginController : Singleton<LoginController>
 			if (!string.IsNullOrEmpty(response.ErrorText))
 			{
 				Debug.Log("RefreshToken Error = " + response.ErrorText);
+				this.LoginState = LoginStateEnum.WWWERROR;
 				return;
 			}
 			string data = response.getData<string>();
@@ -179,6 +180,7 @@ public class LoginController : Singleton<LoginController>
 				if (!string.IsNullOrEmpty(response.ErrorText))
 				{
 					Debug.Log("CheckTokenInfo Error = " + response.ErrorText);
+					this.LoginState = LoginStateEnum.WWWERROR;
 					return;
 				}
 				string data = response.getData<string>();
@@ -240,6 +242,7 @@ public class LoginController : Singleton<LoginController>
 							if (!string.IsNullOrEmpty(response.ErrorText))
 							{
 								Debug.Log("CheckTokenInfo Error = " + response.ErrorText);
+								this.LoginState = LoginStateEnum.WWWERROR;
 								return;
 							}
 							string data = response.getData<string>();
@@ -287,6 +290,7 @@ public class LoginController : Singleton<LoginController>
 			if (!string.IsNullOrEmpty(response.ErrorText))
 			{
 				Debug.Log("GetInitUserInfo Error = " + response.ErrorText);
+				this.LoginState = LoginStateEnum.WWWERROR;
 				return;
 			}
 			string data = response.getData<string>();
@@ -396,6 +400,7 @@ public class LoginController : Singleton<LoginController>
 						if (!string.IsNullOrEmpty(response.ErrorText))
 						{
 							Debug.Log("GetDefaultChildInfo Error = " + response.ErrorText);
+							this.LoginState = LoginStateEnum.WWWERROR;
 							return;
 						}
 						string data = response.getData<string>();
