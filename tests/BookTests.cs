@@ -102,6 +102,20 @@ public class BookTests {
     }
 
     [Fact]
+    public void AFullListShownAgainAfterAShortOneGetsItsWholeHeightBack() {
+        JObject[] six = Enumerable.Range(1, 6).Select(i => Edition("b" + i)).ToArray();
+        OpenPackage(six);
+        RectTransform content = (RectTransform)Child(84, "Scroll View/Viewport/Content").transform;
+        float full = content.sizeDelta.y;
+        foreach (JObject[] list in new[] { six.Take(2).ToArray(), six }) {
+            Singleton<PanelManager>.Instance.ClosePanel(84);
+            GlobalVars.bookList = new JArray(list);
+            Singleton<PanelManager>.Instance.OpenPanel(84, false, false, false);
+        }
+        Assert.Equal(full, content.sizeDelta.y);
+    }
+
+    [Fact]
     public void AFreeEditionIsDownloadedInstalledAndReadAndOnceCachedNotDownloadedAgain() {
         string md5 = ServeBook("b1");
         OpenPackage(Edition("b1", new { book_zip_hash = md5, book_star = 1 }), Edition("b2"));

@@ -79,6 +79,10 @@ public class BookZIPView : MonoBehaviour
             Debug.Log(InitContentHeight+"=="+ItemHeigh+"=="+Num);
             ContentRect.sizeDelta = new Vector2(ContentRect.sizeDelta.x, InitContentHeight - ItemHeigh * Num);
         }
+        else
+        {
+            ContentRect.sizeDelta = new Vector2(ContentRect.sizeDelta.x, InitContentHeight);
+        }
     }
 
     void ShowUpdate(JArray info)
