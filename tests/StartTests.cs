@@ -165,6 +165,18 @@ public class StartTests {
     }
 
     [Fact]
+    public void APageNotLoadedInTenSecondsIsClosedALoadedOneStays() {
+        Start();
+        TestApp.RunUntil(() => Shows(GlobalVars.LOGINURL));
+        EngineHost.RunFrames(11 * 30);
+        Assert.Null(Page);
+        Singleton<LoginController>.Instance.WebLogin();
+        UniWebView.SimulatePageFinished();
+        EngineHost.RunFrames(11 * 30);
+        Assert.True(Shows(GlobalVars.LOGINURL));
+    }
+
+    [Fact]
     public void WeChatLoginWithoutWeChatTellsThePage() {
         Start();
         TestApp.RunUntil(() => Shows(GlobalVars.LOGINURL));

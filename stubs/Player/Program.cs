@@ -100,6 +100,8 @@ button (a tap handler) and drag those with a drag handler, the last in the scree
                 }
             }
             if (!paused) EngineHost.Step();
+            // a shown page loads, as on the phone; offline it stays loading
+            if (Application.internetReachability != NetworkReachability.NotReachable) UniWebView.SimulatePageFinished();
             watch.Report();
             nextFrame += FrameSeconds;
             double ahead = nextFrame - clock.Elapsed.TotalSeconds;

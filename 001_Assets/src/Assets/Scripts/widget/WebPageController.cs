@@ -81,7 +81,7 @@ public class WebPageController : MonoBehaviour {
 		instance = null;
 	}
 
-	void OnUpdate () {
+	void Update () {
 		if (mWaitTime > 0 && Time.time - mWaitTime > 10.0f) {
 			mWaitTime = 0;
 			CloseWebView(false);
