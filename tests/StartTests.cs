@@ -165,6 +165,18 @@ public class StartTests {
     }
 
     [Fact]
+    public void APageNotLoadedInTenSecondsIsClosedALoadedOneStays() {
+        Start();
+        TestApp.RunUntil(() => Shows(GlobalVars.LOGINURL));
+        EngineHost.RunFrames(11 * 30);
+        Assert.Null(Page);
+        Singleton<LoginController>.Instance.WebLogin();
+        UniWebView.SimulatePageFinished();
+        EngineHost.RunFrames(11 * 30);
+        Assert.True(Shows(GlobalVars.LOGINURL));
+    }
+
+    [Fact]
     public void WeChatLoginWithoutWeChatTellsThePage() {
         Start();
         TestApp.RunUntil(() => Shows(GlobalVars.LOGINURL));
@@ -224,6 +236,20 @@ public class StartTests {
         Tap(32, "CenterBtn");
         TestApp.RunUntil(() => InScene(GlobalVars.SCANNER_SCENE));
         Assert.NotNull(TestApp.Seen(GlobalVars.CHECKTOKEN));
+    }
+
+    [Theory]
+    [InlineData("api/v1/checkToken", 60)]
+    [InlineData("api/v1/refreshToken", 7000)]
+    [InlineData("api/V3/user/userData", 60)]
+    [InlineData("api/V3/user/defaultChild", 60)]
+    public void ANetworkErrorWhileLoggingInShowsTheRetryPrompt(string call, int accessAge) {
+        System.IO.File.Delete(System.IO.Path.Combine(TestApp.Replies, call + ".json"));   // the server answers 404
+        SaveToken(accessAge, accessAge);
+        Start();
+        TestApp.RunUntil(() => Shown(32));
+        Assert.Equal(LoginStateEnum.WWWERROR, Singleton<LoginController>.Instance.LoginState);
+        Assert.Equal("登录失败，请重试", PromptText);
     }
 
     [Fact]
