@@ -86,6 +86,12 @@ public class ReaderTests {
     }
 
     [Fact]
+    public void ScriptLinesTakeDoubledSpacesAndAValueWithASpace() {
+        NodeDesc node = ReaderParse3.Parse("\t\tUIText text=Hi there  x=5 ")[0];
+        Assert.Equal(("UIText", "Hi there", "5"), (node.typeName, node.attributes["text"], node.attributes["x"]));
+    }
+
+    [Fact]
     public void ScannedPageRunsAndIsReadOnce() {
         Open("qualityread", TwoPages);
         int completes = 0;

@@ -147,6 +147,14 @@ public class VoiceTests : System.IDisposable {
     }
 
     [Fact]
+    public void ReRecordStopsItselfAtTheTimeLimit() {
+        Recorded();
+        Click(11, "ResetRecord");
+        TestApp.RunUntil(() => Find(11, "ResetRecord").activeSelf, GlobalVars.VOICE_TIMEOUT);
+        Assert.False(Microphone.IsRecording(null));
+    }
+
+    [Fact]
     public void DeletingARecordingRemovesItAndRecordsAgainAndExitAsksWhilePagesAreUnrecorded() {
         TestApp.Reply(GlobalVars.DELETEAUDIO, "{\"errorcode\":0,\"msg\":\"deleted\"}");
         Recorded(2);
@@ -305,6 +313,27 @@ public class VoiceTests : System.IDisposable {
         Click(13, "ReturnBtn");
         Assert.True(GlobalVars.CameraIsShow && scanner.CameraPlane.activeSelf && Object.FindObjectOfType<VoidARBehaviour>().enabled);
         Assert.False(Shown(13));
+    }
+
+    [Fact]
+    public void AStoppedRecordingWaitsAndPlayOnGoesToTheNext() {
+        Scanner.Fresh();
+        Scanner.Load();
+        TestApp.Reply(GlobalVars.GETUSERRECORDAUDIO, "{\"errorcode\":0,\"info\":[{\"book_id\":\"b1\",\"book_name\":\"One\",\"book_audio\":[]}]}");
+        Directory.CreateDirectory(Path.Combine(FileManager.RecordPath, "b1"));
+        foreach (string n in new[] { "1", "2" })
+            File.WriteAllBytes(Path.Combine(FileManager.RecordPath, "b1", n + ".mp3"), ReaderUtils.ConvertAudioClipToMp3(AudioClip.Create("m", 8000, 1, 8000, false)));
+        Singleton<PanelManager>.Instance.OpenPanel(13);
+        TestApp.RunUntil(() => Find(13, "Grid/RecordItem").activeSelf);
+        AudioManager audio = SingletonMonoBehaviour<AudioManager>.Instance;
+        Click(13, "Grid/RecordItem/PlayBtn");
+        TestApp.RunUntil(() => audio.IsPlaying());
+        string first = audio.GetPlayName();
+        Click(13, "Grid/RecordItem/StopBtn");
+        EngineHost.RunFrames(60);                                      // past the 1 s recording's end: it waits, paused
+        Assert.True(audio.GetAudioPlay() && !audio.IsPlaying() && audio.GetPlayName() == first);
+        Click(13, "Grid/RecordItem/PlayBtn");
+        TestApp.RunUntil(() => audio.IsPlaying() && audio.GetPlayName() != first);
     }
 
     [Fact]

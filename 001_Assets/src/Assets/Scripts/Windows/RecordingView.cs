@@ -219,7 +219,7 @@ public class RecordingView : MonoBehaviour
         ResetRecordBtn.gameObject.SetActive(false);
 
         PlayVoiceEnd();
-        OnCallBack(ReaderCommandEnum.Record);//重新录音：录新的，停止时保存的不再是上一段
+        OnClickRecord();//重新录音：录新的，停止时保存的不再是上一段
     }
 
     void OnClickStopRecord()

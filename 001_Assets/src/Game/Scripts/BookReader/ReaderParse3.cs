@@ -24,7 +24,7 @@ namespace BookReader{
             foreach (var item in heads)
             {
                 string lineText = item.Replace("\t", string.Empty).Replace("\r", string.Empty);
-                string[] str = lineText.Split(' ');
+                string[] str = lineText.Split(new char[] { ' ' }, System.StringSplitOptions.RemoveEmptyEntries);
                 string type = str[0];
                 NodeDesc node = new NodeDesc();
                 bool isGroup = type.StartsWith("#");
@@ -41,11 +41,20 @@ namespace BookReader{
                     node.depth++;
                 if(list.Count!=0)
                     node.depth++;
+                string key = null;
                 for (int i = 1; i < str.Length; i++)
                 {
                     Debug.Log(str[i]);
-                    string[] strArr2 = str[i].Split('=');
-                    node.attributes.Add(strArr2[0], strArr2[1]);
+                    string[] strArr2 = str[i].Split(new char[] { '=' }, 2);
+                    if (strArr2.Length < 2)
+                    {
+                        //没有等号：上一个属性值里的空格之后的部分
+                        if (key != null)
+                            node.attributes[key] += " " + str[i];
+                        continue;
+                    }
+                    key = strArr2[0];
+                    node.attributes.Add(key, strArr2[1]);
                 }
                 list.Add(node);
             }

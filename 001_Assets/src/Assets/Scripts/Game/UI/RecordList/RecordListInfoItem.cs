@@ -179,6 +179,7 @@ public class RecordListInfoItem : UILoopGridItem
         float time = SingletonMonoBehaviour<AudioManager>.Instance.AudioLengh();
         DebugLogManager.DebugInfo("等待时间="+time);
         yield return new WaitForSeconds(time);
+        yield return new WaitUntil(() => !SingletonMonoBehaviour<AudioManager>.Instance.GetAudioPlay());//暂停时等继续播放完
         PlayServerAudio();
     }
 
@@ -187,6 +188,7 @@ public class RecordListInfoItem : UILoopGridItem
         float time = SingletonMonoBehaviour<AudioManager>.Instance.AudioLengh();
         DebugLogManager.DebugInfo("等待时间=" + time);
         yield return new WaitForSeconds(time);
+        yield return new WaitUntil(() => !SingletonMonoBehaviour<AudioManager>.Instance.GetAudioPlay());//暂停时等继续播放完
         PlayLocalAudio(filePath);
     }
 
