@@ -200,6 +200,14 @@ public class GameTests {
     }
 
     [Fact]
+    public void DragCardsPlayNoFaultWhenTheTitleEndsBeforeADrag() {
+        Open("DragCardGame click=w.wav success=w.wav fault=c.wav onPass=pass count=1 flag=1001 tag=g\n" +
+             "\tDragCard src=b.png x=100 y=50 endX=300 endY=-300 audio=a.wav tag=d1\n", "Event tag=pass\n\tPlayAudio src=c.wav\n");
+        Until(() => Playing("title"));
+        Assert.False(EngineHost.RunUntil(() => Playing("c"), 2));
+    }
+
+    [Fact]
     public void LinkCardsLinkPairsAndLockWhileAFaultPlays() {
         Open("LinkCardGame success=w.wav fault=c.wav successDialog=k.png|a.wav flag=1001 tag=g\n" +
              "\tLinkCard src=b.png x=0 y=0 audio=a.wav tag=A\n\tLinkCard src=b.png x=400 y=0 tag=A\n" +
@@ -345,7 +353,7 @@ public class GameTests {
         Until(() => Playing(end));
         if (end == "lastwin") Until(() => Panel(29).Find("EffectCamera/Effect").gameObject.activeSelf, 30);   // fireworks
         Until(() => Game.getStatus() == Status.Success, 30);
-        Assert.False(Open(29));
+        Assert.False(Open(29) || Open(30));                              // the score panel closed too
         Assert.False(Singleton<PKModel>.Instance.IsInit);
     }
 

@@ -166,7 +166,7 @@ public class PerformanceController : SingletonMonoBehaviour<PerformanceControlle
             }
 
             //修改-- 翻页完成及阅读进度帮点上报
-            if (GlobalVars.currReadBook.feature == GlobalVars.DUBBING && Singleton<PageNumModel>.Instance.PageCompleteStateDic.Count == GlobalVars.currReadBook.GetBookPageCount())
+            if (GlobalVars.currReadBook.feature == GlobalVars.DUBBING && Singleton<PageNumModel>.Instance.PageCompleteStateDic.Count == GlobalVars.currReadBook.GetBookPageCount() && !BookIsComplete)
             {
                 BookIsComplete = true;
                 GetDubbingStarNum();
@@ -196,8 +196,11 @@ public class PerformanceController : SingletonMonoBehaviour<PerformanceControlle
 
             if (GlobalVars.currReadBook.feature == GlobalVars.DUBBING)
             {
-                BookIsComplete = true;
-                GetDubbingStarNum();
+                if (!BookIsComplete)
+                {
+                    BookIsComplete = true;
+                    GetDubbingStarNum();
+                }
             }
             else
             {

@@ -82,7 +82,7 @@ public class UnitScoreView : MonoBehaviour
         int hour = (int)SingletonMonoBehaviour<PerformanceController>.Instance.endReadTIme() / 3600;
         int minute = (int)(SingletonMonoBehaviour<PerformanceController>.Instance.endReadTIme() - hour * 3600) / 60;
         int second = (int)(SingletonMonoBehaviour<PerformanceController>.Instance.endReadTIme() - hour * 3600 - minute * 60);
-        return (minute) + "'" + second + "''";
+        return (hour * 60 + minute) + "'" + second + "''";
     }
 
     //继续阅读

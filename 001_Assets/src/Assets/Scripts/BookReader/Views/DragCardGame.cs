@@ -52,7 +52,7 @@ public class DragCardGame : Node,IPlay
         if (audioDuration > 0f && ElapsedTime > audioDuration)
         {
             audioDuration = 0f;
-            if (curPlayAudio== CurCardAudio)
+            if (CurCardAudio != null && curPlayAudio== CurCardAudio)
             {
                 if (IsSuccess)
                 {

@@ -251,7 +251,7 @@ namespace BookReader
             trans.SetPivotAndAnchors(Vector2.zero);
             trans.localScale = new Vector3(0.5f,0.5f,0.5f);
             trans.anchoredPosition = new Vector2(startPosX,SingletonMonoBehaviour<CanvasSizeManager>.Instance.GetCanvasHeight()-posY);
-            int fallTime = UnityEngine.Random.Range(fallTimes[0],fallTimes[1]);
+            int fallTime = UnityEngine.Random.Range(fallTimes[0],fallTimes[1] + 1);
             trans.DOAnchorPosY(-trans.sizeDelta.y,fallTime).SetEase(Ease.Linear);
             startTime = Time.time;
             nextCardTime = UnityEngine.Random.Range(interval-0.5f,interval+0.5f);

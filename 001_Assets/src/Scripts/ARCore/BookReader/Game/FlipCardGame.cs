@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.Assertions;
@@ -212,8 +213,8 @@ namespace BookReader
                 sequenceIndex++;
                 string[] arr = CurCard.effect.Split(',');
                 string[] eff1 = arr[0].Split('/');
-                float time = float.Parse(arr[1]);
-                Vector3 to = new Vector3(float.Parse(eff1[0]),float.Parse(eff1[1]),float.Parse(eff1[2]));
+                float time = float.Parse(arr[1], CultureInfo.InvariantCulture);
+                Vector3 to = new Vector3(float.Parse(eff1[0], CultureInfo.InvariantCulture),float.Parse(eff1[1], CultureInfo.InvariantCulture),float.Parse(eff1[2], CultureInfo.InvariantCulture));
                 PlayAudio(cardEfAudio);
                 CurCard.mImage.rectTransform.DOLocalMove(to,time).OnComplete(()=>{
                    GetCardData();

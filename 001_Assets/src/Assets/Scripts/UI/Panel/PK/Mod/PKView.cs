@@ -603,9 +603,9 @@ public class PKView : MonoBehaviour
     /// </summary>
     public void DataInit()
     {
+        Init();
         Singleton<PanelManager>.Instance.ClosePanel(PanelType.PKScore);
         Singleton<PanelManager>.Instance.ClosePanel(PanelType.PK);
-        Init();
         InitOnTime();
         Singleton<PKModel>.Instance.IsInit = false;
         Singleton<PKModel>.Instance.PKSelectIndex = 0;
