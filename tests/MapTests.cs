@@ -284,6 +284,13 @@ public class MapTests {
     }
 
     [Fact]
+    public void TheBKeyCompletesNoStageOnThePhone() {
+        Stages();
+        EngineHost.PressKey(KeyCode.B);
+        Assert.False(EngineHost.RunUntil(() => TestApp.Seen(GlobalVars.SAVESTAGEBOOK_URL) != null, 1));   // a debug key, in the editor only
+    }
+
+    [Fact]
     public void ACompletedStageIsSavedItsStarFliesInAndTheNextStageOpens() {
         Stages();
         TestApp.Reply(GlobalVars.SAVESTAGEBOOK_URL, "{\"errorcode\":0,\"maintaincode\":\"1\",\"maintain_notice\":\"n\",\"maintain_publisher\":\"p\",\"maintain_publish_time\":\"t\"}");

@@ -92,6 +92,20 @@ public class ScannerTests {
         Assert.Equal(GlobalVars.PACKAGE_SCENE, GlobalVars.CurLoadScene);
     }
 
+    [Fact]
+    public void TheMascotPlaysEachAnimationToItsOwnEndThenTheDefault() {
+        Scanner.Load();
+        Animation anim = GameObject.Find("Dayanlu").GetComponent<Animation>();
+        anim.AddClip(new AnimationClip { name = GlobalVars.DAYANLU_NO, length = 2 }, GlobalVars.DAYANLU_NO);
+        SingletonMonoBehaviour<Dayanlu>.Instance.Play(GlobalVars.DAYANLU_SUCCESS);    // 1 s
+        EngineHost.RunFrames(15);
+        SingletonMonoBehaviour<Dayanlu>.Instance.Play(GlobalVars.DAYANLU_NO);         // 2 s, not cut by the first one's end
+        EngineHost.RunFrames(45);
+        Assert.True(anim.IsPlaying(GlobalVars.DAYANLU_NO));
+        EngineHost.RunFrames(20);
+        Assert.True(anim.IsPlaying(GlobalVars.DAYANLU_DEFAULT));
+    }
+
     [Theory]
     [InlineData("{\"errorcode\":0,\"info\":[],\"resultmsg\":\"这本书还没有上架\"}", "这本书还没有上架")]
     [InlineData("<html>oops</html>", "没有查询到这本书阅读资源，换本书试试吧！")]

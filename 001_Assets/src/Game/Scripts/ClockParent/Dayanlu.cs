@@ -17,13 +17,14 @@ public class Dayanlu : SingletonMonoBehaviour<Dayanlu>
 
     public void Play(string animName)
     {
+        StopAllCoroutines();
         anim.Play(animName);
-        StartCoroutine(WaitPlatDefault());
+        StartCoroutine(WaitPlatDefault(animName));
     }
 
-    IEnumerator WaitPlatDefault()
+    IEnumerator WaitPlatDefault(string animName)
     {
-        yield return new WaitForSeconds(anim.clip.length);
+        yield return new WaitForSeconds(anim[animName].length);
         Play(GlobalVars.DAYANLU_DEFAULT);
     }
 }

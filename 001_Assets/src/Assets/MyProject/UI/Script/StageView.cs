@@ -69,7 +69,7 @@ public class StageView : MonoBehaviour
 
     void Update()
     {
-        if (Input.GetKey(KeyCode.B))
+        if (Application.isEditor && Input.GetKeyDown(KeyCode.B))//调试键：只在编辑器里
         {
             ShowStageComplete(1);
         }
