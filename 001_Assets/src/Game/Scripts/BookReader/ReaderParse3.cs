@@ -45,7 +45,7 @@ namespace BookReader{
                 for (int i = 1; i < str.Length; i++)
                 {
                     Debug.Log(str[i]);
-                    string[] strArr2 = str[i].Split(new char[] { '=' }, 2);
+                    string[] strArr2 = str[i].Split('=');
                     if (strArr2.Length < 2)
                     {
                         //没有等号：上一个属性值里的空格之后的部分
