@@ -779,7 +779,7 @@ public class PerformanceController : SingletonMonoBehaviour<PerformanceControlle
     void BattleMapCall(WWW www)
     {
         Texture2D tx2d = www.texture;
-        Singleton<MapModel>.Instance.BattleMap = Sprite.Create(tx2d, new Rect(0, 0, tx2d.width, tx2d.height), new Vector2(tx2d.width, tx2d.height));
+        Singleton<MapModel>.Instance.BattleMap = Sprite.Create(tx2d, new Rect(0, 0, tx2d.width, tx2d.height), new Vector2(0.5f, 0.5f));
         DebugLogManager.DebugInfo("战斗场景地图加载完成");
         SingletonMonoBehaviour<WWWManager>.Instance.LoadServerAssetsBundle(Singleton<NetManagerModel>.Instance.masterUrl, Singleton<NetManagerModel>.Instance.masterName, (GameObject prefab) =>
         {

@@ -108,7 +108,7 @@ public class MapLevelItem : MonoBehaviour {
 	}
 	void WWWCallBack(WWW www){
 		Texture2D texture=www.texture;
-        Sprite iconSprite = Sprite.Create(texture,new Rect(0, 0, texture.width, texture.height),new Vector2(texture.width,texture.height));
+        Sprite iconSprite = Sprite.Create(texture,new Rect(0, 0, texture.width, texture.height),new Vector2(0.5f, 0.5f));
 		LevelIcon.rectTransform.sizeDelta=new Vector2(texture.width,texture.height);
 		LevelIcon.sprite=iconSprite;
 		RectTransform rt=LevelIcon.GetComponent<RectTransform>();
@@ -198,7 +198,7 @@ public class MapLevelItem : MonoBehaviour {
 	}
 	void CurLevelIconCallBack(WWW www){
 		Texture2D texture=www.texture;
-        Sprite iconSprite = Sprite.Create(texture,new Rect(0, 0, texture.width, texture.height),new Vector2(texture.width,texture.height));
+        Sprite iconSprite = Sprite.Create(texture,new Rect(0, 0, texture.width, texture.height),new Vector2(0.5f, 0.5f));
 		LevelIcon.rectTransform.sizeDelta=new Vector2(texture.width,texture.height);
 		LevelIcon.sprite=iconSprite;
 		RectTransform rt=LevelIcon.GetComponent<RectTransform>();

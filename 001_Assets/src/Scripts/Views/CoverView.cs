@@ -238,7 +238,7 @@ public class CoverView : MonoBehaviour {
     {             
         Texture2D bgImage = www.texture as Texture2D;
         BookIcon.rectTransform.sizeDelta = new Vector2(bgImage.width, bgImage.height);
-        var bg = Sprite.Create(bgImage, new Rect(0f, 0f, bgImage.width, bgImage.height), new Vector2(BookIcon.rectTransform.sizeDelta.x, BookIcon.rectTransform.sizeDelta.y));
+        var bg = Sprite.Create(bgImage, new Rect(0f, 0f, bgImage.width, bgImage.height), new Vector2(0.5f, 0.5f));
         BookIcon.sprite = bg;
         SingletonMonoBehaviour<ImageEffectManager>.Instance.GetImageData(BookIcon, FrameWidth, FrameHeight);
         BGIcon.gameObject.SetActive(true);

@@ -129,7 +129,7 @@ public class BookZIPView : MonoBehaviour
     {
         Texture2D tex = www.texture;
         BGIcon.rectTransform.sizeDelta = new Vector2(tex.width, tex.height);
-        Sprite icon = Sprite.Create(tex, new Rect(0f, 0f, tex.width, tex.height), new Vector2(BGIcon.rectTransform.sizeDelta.x, BGIcon.rectTransform.sizeDelta.y));
+        Sprite icon = Sprite.Create(tex, new Rect(0f, 0f, tex.width, tex.height), new Vector2(0.5f, 0.5f));
         BGIcon.sprite = icon; 
         Singleton<DownloadModel>.Instance.CurDownloadIcon = icon;
         SingletonMonoBehaviour<ImageEffectManager>.Instance.GetImageData(BGIcon, 0f, 0f);

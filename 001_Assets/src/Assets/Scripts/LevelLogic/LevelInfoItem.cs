@@ -110,7 +110,7 @@ public class LevelInfoItem : UILoopGridItem
     {
         Texture2D texture2D = www.texture;
         this.BookIcon.rectTransform.sizeDelta = new Vector2(texture2D.width, texture2D.height);
-        Sprite sprite = Sprite.Create(texture2D, new Rect(0, 0, texture2D.width, texture2D.height), new Vector2(BookIcon.rectTransform.sizeDelta.x, BookIcon.rectTransform.sizeDelta.y));
+        Sprite sprite = Sprite.Create(texture2D, new Rect(0, 0, texture2D.width, texture2D.height), new Vector2(0.5f, 0.5f));
         this.BookIcon.sprite = sprite;
 
         SingletonMonoBehaviour<ImageEffectManager>.Instance.GetImageData(BookIcon, InitFrameWidth, InitFrameHeight);

@@ -93,7 +93,7 @@ public class SpellWordView : MonoBehaviour {
         Texture2D text = www.texture;
 
         SpellShowImage.rectTransform.sizeDelta = new Vector2(text.width, text.height);
-        Sprite temp = Sprite.Create(text, new Rect(0, 0, text.width, text.height), new Vector2(SpellShowImage.rectTransform.sizeDelta.x, SpellShowImage.rectTransform.sizeDelta.y));
+        Sprite temp = Sprite.Create(text, new Rect(0, 0, text.width, text.height), new Vector2(0.5f, 0.5f));
         SpellShowImage.sprite = temp;
         SingletonMonoBehaviour<ImageEffectManager>.Instance.GetImageData(SpellShowImage, FrameWidth, FrameHeight);
         SpellShowImage.gameObject.SetActive(true);

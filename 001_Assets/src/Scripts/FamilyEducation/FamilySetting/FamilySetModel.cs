@@ -64,7 +64,7 @@ public class FamilySetModel : Singleton<FamilySetModel>
     {
         Texture2D _texture = www.texture;
         Img.rectTransform.sizeDelta = new Vector2(_texture.width, _texture.height);
-        Sprite _sprite = Sprite.Create(_texture, new Rect(0, 0, _texture.width, _texture.height), new Vector2(Img.rectTransform.sizeDelta.x, Img.rectTransform.sizeDelta.y));
+        Sprite _sprite = Sprite.Create(_texture, new Rect(0, 0, _texture.width, _texture.height), new Vector2(0.5f, 0.5f));
         Img.sprite = _sprite;
         CurServerHead = _sprite;
 

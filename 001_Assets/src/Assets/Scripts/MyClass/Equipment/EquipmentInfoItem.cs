@@ -95,7 +95,7 @@ public class EquipenmtInfoItem : UILoopGridItem {
     void WWWCallBack(WWW www, string goodsId)
     {
         Texture2D texture = www.texture;
-        Sprite spr = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(Icon.rectTransform.sizeDelta.x, Icon.rectTransform.sizeDelta.y));
+        Sprite spr = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
         if (goodsId == GoodsId)
         {
             Icon.sprite = spr;

@@ -49,7 +49,7 @@ public class PageSliderItem : MonoBehaviour
         Texture2D tex2d;
         tex2d = www.texture;
         Icon.rectTransform.sizeDelta = new Vector2(tex2d.width, tex2d.height);
-        Sprite sp = Sprite.Create(tex2d, new Rect(0, 0, tex2d.width, tex2d.height), new Vector2(Icon.rectTransform.sizeDelta.x, Icon.rectTransform.sizeDelta.y));
+        Sprite sp = Sprite.Create(tex2d, new Rect(0, 0, tex2d.width, tex2d.height), new Vector2(0.5f, 0.5f));
         Icon.sprite = sp;
         SingletonMonoBehaviour<ImageEffectManager>.Instance.GetImageData(Icon, FrameIcon.rectTransform.sizeDelta.x, FrameIcon.rectTransform.sizeDelta.y);
         Icon.gameObject.SetActive(true);

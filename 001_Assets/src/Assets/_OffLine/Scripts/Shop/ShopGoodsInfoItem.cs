@@ -141,7 +141,7 @@ public class ShopGoodsInfoItem : UILoopGridItem
     void WWWCallBack(WWW www, string goodsId)
     {
         Texture2D tex = www.texture;
-        Sprite _sprite = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(Icon.rectTransform.sizeDelta.x, Icon.rectTransform.sizeDelta.y));
+        Sprite _sprite = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(0.5f, 0.5f));
         if (goodsId == GoodsId)
         {
             Icon.sprite = _sprite;

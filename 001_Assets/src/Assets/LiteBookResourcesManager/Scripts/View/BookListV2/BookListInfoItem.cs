@@ -388,7 +388,7 @@ public class BookListInfoItem : UILoopGridItem
     {
         Texture2D mTexture = www.texture;
         BookIcon.rectTransform.sizeDelta = new Vector2(mTexture.width, mTexture.height);
-        Sprite mSprite = Sprite.Create(mTexture, new Rect(0, 0, mTexture.width, mTexture.height), new Vector2(BookIcon.rectTransform.sizeDelta.x, BookIcon.rectTransform.sizeDelta.y));
+        Sprite mSprite = Sprite.Create(mTexture, new Rect(0, 0, mTexture.width, mTexture.height), new Vector2(0.5f, 0.5f));
         BookIcon.sprite = mSprite;
         Singleton<DownloadModel>.Instance.CurDownloadIcon = mSprite;
         SingletonMonoBehaviour<ImageEffectManager>.Instance.GetImageData(BookIcon,FrameIcon.rectTransform.sizeDelta.x,FrameIcon.rectTransform.sizeDelta.y);

@@ -43,7 +43,7 @@ public class RecommendBookItemInfo : MonoBehaviour
     {
         Texture2D tex2D = www.texture;
         Icon.rectTransform.sizeDelta = new Vector2(tex2D.width, tex2D.height);
-        Sprite sprite = Sprite.Create(tex2D, new Rect(0, 0, tex2D.width, tex2D.height), new Vector2(Icon.rectTransform.sizeDelta.x, Icon.rectTransform.sizeDelta.y));  //设置图片
+        Sprite sprite = Sprite.Create(tex2D, new Rect(0, 0, tex2D.width, tex2D.height), new Vector2(0.5f, 0.5f));  //设置图片
         Icon.sprite = sprite;
         SingletonMonoBehaviour<ImageEffectManager>.Instance.GetImageData(Icon, InitIconSize.x, InitIconSize.y);
     }

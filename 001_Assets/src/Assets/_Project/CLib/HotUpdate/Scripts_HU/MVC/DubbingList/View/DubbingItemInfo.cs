@@ -79,7 +79,7 @@ public class DubbingItemInfo : MonoBehaviour
     {
         var texture = www.texture;
         Icon.rectTransform.sizeDelta = new Vector2(texture.width, texture.height);
-        var sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(Icon.rectTransform.sizeDelta.x, Icon.rectTransform.sizeDelta.y));
+        var sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
         Icon.sprite = sprite;
         SingletonMonoBehaviour<ImageEffectManager>.Instance.GetImageData(Icon, FrameWidth, FrameHeight);
         Icon.gameObject.SetActive(true);

@@ -104,7 +104,7 @@ public class DownLoadView : MonoBehaviour
     {
         var texture = www.texture;
         BookIcon.rectTransform.sizeDelta = new Vector2(texture.width, texture.height);
-        var sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(BookIcon.rectTransform.sizeDelta.x, BookIcon.rectTransform.sizeDelta.y));
+        var sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
         BookIcon.sprite = sprite;
 
         SingletonMonoBehaviour<ImageEffectManager>.Instance.GetImageData(BookIcon, FrameWidth, FrameHeight);
