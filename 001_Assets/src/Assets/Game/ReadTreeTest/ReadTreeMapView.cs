@@ -336,7 +336,7 @@ public class ReadTreeMapView : MonoBehaviour
             Singleton<UserDataManageModel>.Instance.TreeMap_UserData1();
 
             Singleton<ReadTreeModel>.Instance.IsInMap = false;
-            Singleton<PanelManager>.Instance.DeletePanel(49);
+            Singleton<PanelManager>.Instance.DeletePanel((int)ModuleID.ReadTreeMapUI);
         }
         else if(EnterMapMark == 1||EnterMapMark == 2)
         {
@@ -511,8 +511,8 @@ public class ReadTreeMapView : MonoBehaviour
         JObject json = SingletonMonoBehaviour<MethodManager>.Instance.ToJObject(str);
         if (json != null)
         {
-            Singleton<PanelManager>.Instance.OpenPanel(51);
-            TodayCompleteView panel = ResManager.GetInstance().GetCompentForID<TodayCompleteView>(51);
+            Singleton<PanelManager>.Instance.OpenPanel((int)ModuleID.TodayCompleteStateUI);
+            TodayCompleteView panel = ResManager.GetInstance().GetCompentForID<TodayCompleteView>((int)ModuleID.TodayCompleteStateUI);
             if (json["info"]["now_is_today_task_finish"].Value<int>() == 1)
             {
                 if (json["info"]["now_is_plan_finish"].Value<int>() == 1)

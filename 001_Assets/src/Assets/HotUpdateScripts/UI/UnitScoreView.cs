@@ -91,7 +91,7 @@ public class UnitScoreView : MonoBehaviour
         SingletonMonoBehaviour<PerformanceController>.Instance.IsUnitScoreShowEnd = true;
         Singleton<SchoolReportModel>.Instance.CurScore = 100f;
         SingletonMonoBehaviour<PerformanceController>.Instance.startReadTime = Time.realtimeSinceStartup;//记录当前时间
-        Singleton<PanelManager>.Instance.ClosePanel(83);
+        Singleton<PanelManager>.Instance.ClosePanel((int)ModuleID.UnitScoreUI);
     }
 
     //关闭界面
@@ -100,7 +100,7 @@ public class UnitScoreView : MonoBehaviour
         SingletonMonoBehaviour<PerformanceController>.Instance.IsUnitScoreShowEnd = true;
         Singleton<SchoolReportModel>.Instance.CurScore = 100f;
         SingletonMonoBehaviour<PerformanceController>.Instance.startReadTime = Time.realtimeSinceStartup;//记录当前时间
-        Singleton<PanelManager>.Instance.ClosePanel(83);
+        Singleton<PanelManager>.Instance.ClosePanel((int)ModuleID.UnitScoreUI);
         SingletonMonoBehaviour<MethodManager>.Instance.LoadSceneManager(GlobalVars.SCANNER_SCENE, true, false);
     }
 

@@ -74,7 +74,7 @@ public class UpgradeView : MonoBehaviour
     private void OnClickClose()
     {
         SingletonMonoBehaviour<AudioManager>.Instance.StopAudio();
-        Singleton<PanelManager>.Instance.ClosePanel(40);
+        Singleton<PanelManager>.Instance.ClosePanel((int)ModuleID.UpgradeUI);
         if (CallBack != null)
         {
             CallBack();

@@ -112,7 +112,7 @@ public class VIPView : MonoBehaviour
     private void OnClickReturn()
     {
         Action returnCallBack = ReturnCallBack;
-        Singleton<PanelManager>.Instance.ClosePanel(45);
+        Singleton<PanelManager>.Instance.ClosePanel((int)ModuleID.PayUI);
         if (returnCallBack != null)
         {
             returnCallBack();
@@ -128,7 +128,7 @@ public class VIPView : MonoBehaviour
 
     private void OnClickDiamonds()
     {
-        Singleton<PanelManager>.Instance.OpenPanel(54, false, false, false);
+        Singleton<PanelManager>.Instance.OpenPanel((int)ModuleID.MyBalanceUI, false, false, false);
     }
 
     private void OnClickPay()
@@ -168,8 +168,8 @@ public class VIPView : MonoBehaviour
     private void OnClickGoPay()
     {
         PayPrompt.SetActive(false);
-        Singleton<PanelManager>.Instance.OpenPanel(54, false, false, false);
-        MyBalanceView myBalanceView = ResManager.GetInstance().GetCompentForID<MyBalanceView>(54);
+        Singleton<PanelManager>.Instance.OpenPanel((int)ModuleID.MyBalanceUI, false, false, false);
+        MyBalanceView myBalanceView = ResManager.GetInstance().GetCompentForID<MyBalanceView>((int)ModuleID.MyBalanceUI);
         myBalanceView.SetPayVal(Mathf.CeilToInt((currSelectItem.Deer - GlobalVars.UserDatas.UserGold) * 0.01f));
     }
 

@@ -34,7 +34,7 @@ public class VersionUpdateView : MonoBehaviour
 	
 	private void OnClickCancle()
 	{
-        Singleton<PanelManager>.Instance.ClosePanel(12);
+        Singleton<PanelManager>.Instance.ClosePanel((int)ModuleID.VerionUpdateUI);
         SingletonMonoBehaviour<StartView>.Instance.CheckUserInfo();
 	}
 	

@@ -246,8 +246,8 @@ public class MainView : MonoBehaviour {
 
         if (json != null)
         {
-            Singleton<PanelManager>.Instance.OpenPanel(69, true, false, false);
-            RegisterPromptView RPV = ResManager.GetInstance().GetCompentForID<RegisterPromptView>(69);
+            Singleton<PanelManager>.Instance.OpenPanel((int)ModuleID.RegisterPromptUI, true, false, false);
+            RegisterPromptView RPV = ResManager.GetInstance().GetCompentForID<RegisterPromptView>((int)ModuleID.RegisterPromptUI);
             RPV.SetInfo(json["msg"].Value<string>(), InitTask);
         }
         else
@@ -305,8 +305,8 @@ public class MainView : MonoBehaviour {
 
         if (json != null)
         {
-            Singleton<PanelManager>.Instance.OpenPanel(67, true, false, false);
-            ActivityView AV = ResManager.GetInstance().GetCompentForID<ActivityView>(67);
+            Singleton<PanelManager>.Instance.OpenPanel((int)ModuleID.ActivityUI, true, false, false);
+            ActivityView AV = ResManager.GetInstance().GetCompentForID<ActivityView>((int)ModuleID.ActivityUI);
             AV.SetInfo(json["info"]["img"]["img_url"].Value<string>(),
                 json["info"]["img"]["skip_url"].Value<string>(),
                 json["info"]["img"]["btn"].Value<string>(),
@@ -346,8 +346,8 @@ public class MainView : MonoBehaviour {
             }
 
             CloseCloudAI();
-            Singleton<PanelManager>.Instance.OpenPanel(51, true, false, false);
-            TodayCompleteView TCV = ResManager.GetInstance().GetCompentForID<TodayCompleteView>(51);
+            Singleton<PanelManager>.Instance.OpenPanel((int)ModuleID.TodayCompleteStateUI, true, false, false);
+            TodayCompleteView TCV = ResManager.GetInstance().GetCompentForID<TodayCompleteView>((int)ModuleID.TodayCompleteStateUI);
 
             Singleton<CoverModel>.Instance.IconURL = json["info"]["plan_cover"].Value<string>();
             Singleton<CoverModel>.Instance.PlanName = json["info"]["plan_name"].Value<string>();
@@ -673,8 +673,8 @@ public class MainView : MonoBehaviour {
         GuideObj.SetActive(false);
         SingletonMonoBehaviour<AudioManager>.Instance.StopAudio();
         Singleton<FamilySetModel>.Instance.IsMainEnter = true;
-        Singleton<PanelManager>.Instance.OpenPanel(31, true, false, false);
-        FamilyCenterView FCV = ResManager.GetInstance().GetCompentForID<FamilyCenterView>(31);
+        Singleton<PanelManager>.Instance.OpenPanel((int)ModuleID.FamilyCenterUI, true, false, false);
+        FamilyCenterView FCV = ResManager.GetInstance().GetCompentForID<FamilyCenterView>((int)ModuleID.FamilyCenterUI);
 
         FCV.SetCallBack(null, true);
 
@@ -732,7 +732,7 @@ public class MainView : MonoBehaviour {
 
     private void OnClickContact()
     {
-        Singleton<PanelManager>.Instance.OpenPanel(80, false, true, false);
+        Singleton<PanelManager>.Instance.OpenPanel((int)ModuleID.ContactInfoUI, false, true, false);
     }
 
     private void OnClickNewTask()
@@ -786,16 +786,16 @@ public class MainView : MonoBehaviour {
 
         CloseCloudAI();
 
-        Singleton<PanelManager>.Instance.OpenPanel(31, true, false, false);
-        FamilyCenterView FCV = ResManager.GetInstance().GetCompentForID<FamilyCenterView>(31);
+        Singleton<PanelManager>.Instance.OpenPanel((int)ModuleID.FamilyCenterUI, true, false, false);
+        FamilyCenterView FCV = ResManager.GetInstance().GetCompentForID<FamilyCenterView>((int)ModuleID.FamilyCenterUI);
 
         FCV.SetCallBack(GoldCallBack, false);
     }
 
     private void GoldCallBack()
     {
-        Singleton<PanelManager>.Instance.OpenPanel(54, true, false, false);
-        MyBalanceView MBV = ResManager.GetInstance().GetCompentForID<MyBalanceView>(54);
+        Singleton<PanelManager>.Instance.OpenPanel((int)ModuleID.MyBalanceUI, true, false, false);
+        MyBalanceView MBV = ResManager.GetInstance().GetCompentForID<MyBalanceView>((int)ModuleID.MyBalanceUI);
 
         MBV.SetCloseCall(OpenCloudAI);
     }

@@ -127,9 +127,9 @@ public class BookClassifiyItemInfo : UILoopGridItem
         }
 
         GlobalVars.bookList = dataArray;
-        Singleton<PanelManager>.Instance.ClosePanel(23);
-        Singleton<PanelManager>.Instance.OpenPanel(3, false, false, false);
+        Singleton<PanelManager>.Instance.ClosePanel((int)ModuleID.BookClassifyUI);
+        Singleton<PanelManager>.Instance.OpenPanel((int)ModuleID.BookListUI, false, false, false);
 
-        BookListView view = ResManager.GetInstance().GetCompentForID<BookListView>(3);
+        BookListView view = ResManager.GetInstance().GetCompentForID<BookListView>((int)ModuleID.BookListUI);
     }
 }
