@@ -638,28 +638,28 @@ public class PerformanceController : SingletonMonoBehaviour<PerformanceControlle
 
     }
 
-    int num;
+    int starNum;
     void ResultDeal()
     {
         if (GlobalVars.currReadBook.GetCurBookReadProcess() >= 50)
         {
-            num = 0;
+            starNum = 0;
             if (GlobalVars.currReadBook.GetCurBookReadProcess() >= 50 && GlobalVars.currReadBook.GetCurBookReadProcess() < 70)
             {
-                num = 1;
+                starNum = 1;
             }
             else if (GlobalVars.currReadBook.GetCurBookReadProcess() >= 70 && GlobalVars.currReadBook.GetCurBookReadProcess() < 100)
             {
-                num = 2;
+                starNum = 2;
             }
             else if (GlobalVars.currReadBook.GetCurBookReadProcess() == 100)
             {
-                num = 3;
+                starNum = 3;
             }
             //阅读未完成弹出阅读结果 继续舞台
             Singleton<PanelManager>.Instance.OpenPanel(UIPanelType.ReturnStarView);
             ReturnStarView rsView = ResManager.GetInstance().GetCompentForID<ReturnStarView>(UIPanelType.ReturnStarView);
-            rsView.SetInfo(num, Singleton<NetManagerModel>.Instance.UpgradCallBack);
+            rsView.SetInfo(starNum, Singleton<NetManagerModel>.Instance.UpgradCallBack);
         }
         else
         {
@@ -694,7 +694,7 @@ public class PerformanceController : SingletonMonoBehaviour<PerformanceControlle
             {
                 if (!GlobalVars.IsGroupPackage)
                 {
-                    view.SetCallBack(LoadBattleInfo, num);
+                    view.SetCallBack(LoadBattleInfo, starNum);
                 }
                 else
                 {

@@ -305,22 +305,22 @@ public class ReadTreeMapView : MonoBehaviour
     private void UpdateData(Transform parent)
     {
         Transform content = parent.transform.Find("BookInfo");
-        int count1 = content.childCount;
-        for (int t = 0; t < count1; t++)
+        int childCount = content.childCount;
+        for (int t = 0; t < childCount; t++)
         {
             content.GetChild(t).gameObject.SetActive(false);
         }
         for (int i = 0; i < Singleton<ReadTreeMapModel>.Instance.GetTreeMapData(CurMapIndex).Count; i++)
         {
-            Transform obj1 = content.GetChild(i);
-            ReadTreeMapItem obj = obj1.GetComponent<ReadTreeMapItem>();
-            if(obj == null)
+            Transform child = content.GetChild(i);
+            ReadTreeMapItem item = child.GetComponent<ReadTreeMapItem>();
+            if(item == null)
             {
-                obj = obj1.gameObject.AddComponent<ReadTreeMapItem>();
+                item = child.gameObject.AddComponent<ReadTreeMapItem>();
             }
             Newtonsoft.Json.Linq.JObject json = (Singleton<ReadTreeMapModel>.Instance.GetTreeMapData(CurMapIndex))[i];
-            obj.SetInfo(json,this);
-            obj1.gameObject.SetActive(true);
+            item.SetInfo(json,this);
+            child.gameObject.SetActive(true);
         }
     }
 

@@ -29,9 +29,9 @@ public class UpgradeView : MonoBehaviour
     //等级升级特效
     private string leveleffectConfig= "S,1/1/1,0.5&P,36/297/0,0.3";
 
-    private string info1 = "等级达到了" + 10 + "级\n";
-    private string info2 = "共阅读" + 10 + "本绘本\n";
-    private string info3 = "学习了" + 10 + "分钟\n";
+    private string levelInfo = "等级达到了" + 10 + "级\n";
+    private string readBooksInfo = "共阅读" + 10 + "本绘本\n";
+    private string studyTimeInfo = "学习了" + 10 + "分钟\n";
 
     private void Awake()
     {
@@ -55,11 +55,11 @@ public class UpgradeView : MonoBehaviour
         //赋予等级
         GlobalVars.UserDatas.UserLevel = info["child_level"].Value<int>();
         //等级达到了5级
-        info1 = "等级达到了" + info["child_level"].Value<string>() + "级\n";
+        levelInfo = "等级达到了" + info["child_level"].Value<string>() + "级\n";
         //共阅读20本绘本
-        info2 = "共阅读" + info["total_read_zip_num"].Value<string>() + "本绘本\n";
+        readBooksInfo = "共阅读" + info["total_read_zip_num"].Value<string>() + "本绘本\n";
         //学习了100分钟
-        info3 = "学习了" + info["total_read_min"].Value<string>() + "分钟\n";
+        studyTimeInfo = "学习了" + info["total_read_min"].Value<string>() + "分钟\n";
         string is_pass_all_level = info["is_pass_all_level"].Value<string>();
         LevelBGEffect();
     }
@@ -158,11 +158,11 @@ public class UpgradeView : MonoBehaviour
         yield return new WaitForSeconds(0.5f);
         ContentObj.SetActive(true);
         yield return new WaitForSeconds(0.2f);
-        ContentDesc.text += info1;
+        ContentDesc.text += levelInfo;
         yield return new WaitForSeconds(0.5f);
-        ContentDesc.text += info2;
+        ContentDesc.text += readBooksInfo;
         yield return new WaitForSeconds(0.5f);
-        ContentDesc.text += info3;
+        ContentDesc.text += studyTimeInfo;
         yield return new WaitForSeconds(3f);
         OnClickClose();
     }

@@ -215,9 +215,9 @@ public class PanelManager : Singleton<PanelManager> {
         RegisterProcForMessage((int)ModuleID.UnitUI, LoadUnitUI);
         RegisterProcForMessage((int)ModuleID.UnitScoreUI, LoadUnitScoreUI);
         RegisterProcForMessage((int)ModuleID.BookZIPUI, LoadBookZIPUI);
-        RegisterProcForMessage((int)ModuleID.BookZIPDetailUI, LoadBookZIDetailPUI);
-        RegisterProcForMessage((int)ModuleID.ReadAchievementUI, LoadReadAchievementPUI);
-        RegisterProcForMessage((int)ModuleID.EnglishAchievementUI, LoadEnglishAchievementPUI);
+        RegisterProcForMessage((int)ModuleID.BookZIPDetailUI, LoadBookZIPDetailUI);
+        RegisterProcForMessage((int)ModuleID.ReadAchievementUI, LoadReadAchievementUI);
+        RegisterProcForMessage((int)ModuleID.EnglishAchievementUI, LoadEnglishAchievementUI);
 
     }
 
@@ -852,20 +852,20 @@ public class PanelManager : Singleton<PanelManager> {
         CompentManager.GetInstance().AddCompent<BookZIPView>(window);
     }
 
-    private void LoadBookZIDetailPUI(int id) {
+    private void LoadBookZIPDetailUI(int id) {
         string path = "UI_BookZIPDetails";
         GameObject window = LoadPanel(id, path);
         CompentManager.GetInstance().AddCompent<BookZIPDetailView>(window);
     }
 
-    private void LoadReadAchievementPUI(int id) {
+    private void LoadReadAchievementUI(int id) {
         string path = "UI_ReadAchievement";
         GameObject window = LoadPanel(id, path);
         CompentManager.GetInstance().AddCompent<AchievementView>(window);
     }
 
 
-    private void LoadEnglishAchievementPUI(int id) {
+    private void LoadEnglishAchievementUI(int id) {
         string path = "UI_EnglishAchievement";
         GameObject window = LoadPanel(id, path);
         CompentManager.GetInstance().AddCompent<EnglishAchievementView>(window);

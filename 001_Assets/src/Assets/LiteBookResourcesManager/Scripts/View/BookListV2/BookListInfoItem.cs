@@ -118,12 +118,12 @@ public class BookListInfoItem : UILoopGridItem
         }
         else
         {
-            char[] strA = Info["book_name"].Value<string>().ToCharArray();
-            for(int i = 0;i < strA.Length;i++)
+            char[] nameChars = Info["book_name"].Value<string>().ToCharArray();
+            for(int i = 0;i < nameChars.Length;i++)
             {
                 if (BookName.preferredWidth < 500)
                 {
-                    BookName.text += strA[i];
+                    BookName.text += nameChars[i];
                 }
                 else
                 {
@@ -327,7 +327,7 @@ public class BookListInfoItem : UILoopGridItem
         }
     }
 
-    private void ShowStar(int num)
+    private void ShowStar(int starNum)
     {
         int childNum = Star.transform.childCount;
 
@@ -335,9 +335,9 @@ public class BookListInfoItem : UILoopGridItem
         {
             Star.transform.GetChild(i).gameObject.SetActive(false);
         }
-        if (num > 0)
+        if (starNum > 0)
         {
-            Star.transform.GetChild(num).gameObject.SetActive(true);
+            Star.transform.GetChild(starNum).gameObject.SetActive(true);
         }
         else
         {
