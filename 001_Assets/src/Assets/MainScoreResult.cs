@@ -201,9 +201,9 @@ public class MainScoreResult : MonoBehaviour {
     public void doPopUpAni(string currentResource,string type){//进入课程弹出动画
 
         currentResource = Ucamera.GetComponent<MainScript>().currentresultResource;
-        JObject job = JsonConvert.DeserializeObject<JObject>(currentResource);
-        string ImageIcon = job["info"]["category_image"].Value<string>();
-        int resource_num = job["info"]["resource_num"].Value<int>();
+        JObject json = JsonConvert.DeserializeObject<JObject>(currentResource);
+        string ImageIcon = json["info"]["category_image"].Value<string>();
+        int resource_num = json["info"]["resource_num"].Value<int>();
         
         if(type=="1"){
             Type.GetComponent<Text>().text = "words"; 

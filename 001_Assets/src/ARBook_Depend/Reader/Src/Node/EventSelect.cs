@@ -39,10 +39,10 @@ public class EventSelect : Node, IReadSelect {
 		IsReset = false;
 		guildTagList.Clear ();
 		if (guildTag != "-1") {
-			string[] str = guildTag.Split ('|');
-			for (int i = 0; i < str.Length; i++) {
-				if (!guildTagList.Contains (str [i])) {
-					guildTagList.Add (str [i]);
+			string[] tags = guildTag.Split ('|');
+			for (int i = 0; i < tags.Length; i++) {
+				if (!guildTagList.Contains (tags [i])) {
+					guildTagList.Add (tags [i]);
 				}
 			}
 		}

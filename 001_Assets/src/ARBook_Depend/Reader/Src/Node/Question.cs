@@ -128,9 +128,9 @@ namespace BookReader
 
 		public void OnPlayScore (bool passed)
 		{
-			float st = Time.time - mScoreStartTime;
+			float elapsedTime = Time.time - mScoreStartTime;
 			string chance = readCount.ToString();
-			ARReadController.Instance.DispatchScoreEvent (NodeName, st, passed, chance);
+			ARReadController.Instance.DispatchScoreEvent (NodeName, elapsedTime, passed, chance);
 		}
 
 		public void OnPlayExit ()

@@ -166,9 +166,9 @@ namespace BookReader
 		}
 
 		public void OnPlayScore (bool passed){
-			float st = Time.time - mScoreStartTime;
+			float elapsedTime = Time.time - mScoreStartTime;
 			int chance = children.Count / 2;
-			ARReadController.Instance.DispatchScoreEvent (NodeName, st, passed, "" + chance);
+			ARReadController.Instance.DispatchScoreEvent (NodeName, elapsedTime, passed, "" + chance);
 		}
 
 		public void OnPlayExit ()
