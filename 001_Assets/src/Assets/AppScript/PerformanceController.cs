@@ -265,7 +265,7 @@ public class PerformanceController : SingletonMonoBehaviour<PerformanceControlle
             {
                 //没有 - 弹出单元得分View
                 Singleton<PanelManager>.Instance.OpenPanel(UIPanelType.UnitScoreView, false, true);
-                UnitScoreView scView = ResManager.GetInstance().GetCompentForID<UnitScoreView>(UIPanelType.UnitScoreView) as UnitScoreView;
+                UnitScoreView scView = ResManager.GetInstance().GetCompentForID<UnitScoreView>(UIPanelType.UnitScoreView);
                 scView.SetInfo(json["info"]["general_record"].Value<JObject>());
             }
             else
@@ -311,7 +311,7 @@ public class PerformanceController : SingletonMonoBehaviour<PerformanceControlle
                 else
                 {
                     Singleton<PanelManager>.Instance.OpenPanel(UIPanelType.DubbingHeighScoreView, true);
-                    DubbingHeighScoreView hsView = ResManager.GetInstance().GetCompentForID<DubbingHeighScoreView>(UIPanelType.DubbingHeighScoreView) as DubbingHeighScoreView;
+                    DubbingHeighScoreView hsView = ResManager.GetInstance().GetCompentForID<DubbingHeighScoreView>(UIPanelType.DubbingHeighScoreView);
                     hsView.SetInfo(json["info"]["before_max_score"].Value<int>(), Singleton<DubbingModel>.Instance.GetDubbingScore(), json["info"]["over_rate"].Value<string>());
                 }
             }

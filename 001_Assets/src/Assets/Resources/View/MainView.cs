@@ -524,7 +524,7 @@ public class MainView : MonoBehaviour {
 
         UserLevel.text = GlobalVars.UserDatas.UserLevel.ToString();
         Process.text = GlobalVars.UserDatas.UserCurProcess + "/" + GlobalVars.UserDatas.UserTotalProcess;
-        UserReadProcess.value = (float)GlobalVars.UserDatas.UserCurProcess / (float)GlobalVars.UserDatas.UserTotalProcess;
+        UserReadProcess.value = (float)GlobalVars.UserDatas.UserCurProcess / GlobalVars.UserDatas.UserTotalProcess;
     }
     //引导音频监听结束回调
     private void GuideAudioEnd()

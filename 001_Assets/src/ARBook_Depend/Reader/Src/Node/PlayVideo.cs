@@ -149,7 +149,7 @@ namespace BookReader {
             {
                 get
                 {
-                    return (float)(vPlayer.duration * 0.001f);
+                    return vPlayer.duration * 0.001f;
                 }
             }
 
@@ -169,7 +169,7 @@ namespace BookReader {
             {
                 get
                 {
-                    return (float)(vPlayer.seek * 0.001f);
+                    return vPlayer.seek * 0.001f;
                 }
 
                 set

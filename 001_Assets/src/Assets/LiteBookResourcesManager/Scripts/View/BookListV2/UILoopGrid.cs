@@ -37,7 +37,7 @@ public class UILoopGrid : MonoBehaviour {
         template.SetActive(count > 0);
         for (int i = 0; i < count; i++) {
             GameObject item = i < transform.childCount ? transform.GetChild(i).gameObject
-                : (GameObject)Instantiate(template, transform, false);
+                : Instantiate(template, transform, false);
             item.name = template.name + (i == 0 ? string.Empty : i.ToString());
             item.SetActive(true);
             UILoopGridItem gridItem = item.GetComponent<UILoopGridItem>();
