@@ -284,8 +284,8 @@ public class MainScript : MonoBehaviour
     public void startRecord()
     {
         closeScore();
-        Singleton<PanelManager>.Instance.OpenPanel(9, false, false, false);
-        vocieView = ResManager.GetInstance().GetCompentForID<VoiceView>(9);
+        Singleton<PanelManager>.Instance.OpenPanel((int)ModuleID.VoiceUI, false, false, false);
+        vocieView = ResManager.GetInstance().GetCompentForID<VoiceView>((int)ModuleID.VoiceUI);
         vocieView.StartRecord();
 
     }

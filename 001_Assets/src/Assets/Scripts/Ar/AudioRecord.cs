@@ -19,8 +19,8 @@ namespace BookReader
 		{
 			base.OnStart ();
 
-			Singleton<PanelManager>.Instance.OpenPanel(11,false,false,false);
-			recordView = ResManager.GetInstance ().GetCompentForID<RecordingView> (11);
+			Singleton<PanelManager>.Instance.OpenPanel((int)ModuleID.RecordingUI,false,false,false);
+			recordView = ResManager.GetInstance ().GetCompentForID<RecordingView> ((int)ModuleID.RecordingUI);
 			recordView.Init ();
 			recordView.callback = (ReaderCommandEnum command) => {
 				DebugLogManager.DebugInfo("view command = " + command);
@@ -59,7 +59,7 @@ namespace BookReader
             base.OnStop();
 			Microphone.End(Microphone.devices[0]);
 
-			Singleton<PanelManager>.Instance.ClosePanel(11);
+			Singleton<PanelManager>.Instance.ClosePanel((int)ModuleID.RecordingUI);
 		}
 
 		private void StarRecord(){

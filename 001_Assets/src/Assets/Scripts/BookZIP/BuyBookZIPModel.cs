@@ -5,8 +5,8 @@ using UnityEngine;
 // Whether the user may download a book's edition (bought, VIP or free), else the buy panel; the book being read.
 public class BuyBookZIPModel : Singleton<BuyBookZIPModel> {
 
-    private const int DownLoadViewPanelId = 2;
-    private const int ConfirmBuyPanelId = 34;
+    private const int DownLoadViewPanelId = (int)ModuleID.DownLoadUI;
+    private const int ConfirmBuyPanelId = (int)ModuleID.ConfirmBuyUI;
 
     public BookListView bookListView;
 

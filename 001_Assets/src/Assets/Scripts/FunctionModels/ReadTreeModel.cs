@@ -56,7 +56,7 @@ public class ReadTreeModel : Singleton<ReadTreeModel>
                 if (response.isDone)
                 {
                     Debug.Log("下载完成");
-                    Singleton<PanelManager>.Instance.DeletePanel(46);
+                    Singleton<PanelManager>.Instance.DeletePanel((int)ModuleID.WaitLoadingUI);
                     byte[] bytes = response.getData<byte[]>();
                     string suffix = string.Empty;
                     if (curfileType == FileType.MP3)
@@ -82,7 +82,7 @@ public class ReadTreeModel : Singleton<ReadTreeModel>
                 else if (!string.IsNullOrEmpty(response.ErrorText))
                 {
                     Debug.Log("下载错误  =" + response.ErrorText);
-                    Singleton<PanelManager>.Instance.DeletePanel(46);
+                    Singleton<PanelManager>.Instance.DeletePanel((int)ModuleID.WaitLoadingUI);
                     SingletonMonoBehaviour<MethodManager>.Instance.OpenErrorInfo("资源下载出错，请重试");
                 }
                 else
@@ -134,7 +134,7 @@ public class ReadTreeModel : Singleton<ReadTreeModel>
                    if (index>=CurInfo.Count)
                    {
                        Debug.Log("下载完成");
-                       Singleton<PanelManager>.Instance.DeletePanel(46);
+                       Singleton<PanelManager>.Instance.DeletePanel((int)ModuleID.WaitLoadingUI);
                        if (curfileType == FileType.MP3)
                        {
                            PlayMultipleAudio();
@@ -152,7 +152,7 @@ public class ReadTreeModel : Singleton<ReadTreeModel>
                else if (!string.IsNullOrEmpty(response.ErrorText))
                {
                    Debug.Log("下载错误  =" + response.ErrorText);
-                   Singleton<PanelManager>.Instance.DeletePanel(46);
+                   Singleton<PanelManager>.Instance.DeletePanel((int)ModuleID.WaitLoadingUI);
                    SingletonMonoBehaviour<MethodManager>.Instance.OpenErrorInfo("资源下载出错，请重试");
                }
                else

@@ -4,7 +4,7 @@ namespace BookReader
 {
     public class Voice : Node, IPlay
     {
-        private const int VoicePanelId = 9;
+        private const int VoicePanelId = (int)ModuleID.VoiceUI;
 
         public int type = 1;
 

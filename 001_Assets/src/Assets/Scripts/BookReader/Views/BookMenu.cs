@@ -28,8 +28,8 @@ namespace BookReader
             base.OnStart();
 
             ARReadController.Instance.bookMenu = this;
-            Singleton<PanelManager>.Instance.OpenPanel(60, false, false, true);
-            view = ResManager.GetInstance().GetCompentForID<StageProcessView>(60);
+            Singleton<PanelManager>.Instance.OpenPanel((int)ModuleID.StageProcessUI, false, false, true);
+            view = ResManager.GetInstance().GetCompentForID<StageProcessView>((int)ModuleID.StageProcessUI);
             stageProgressList.Clear();
             readHashSet.Clear();
             for (int i=0;i< children.Count;i++)
@@ -173,7 +173,7 @@ namespace BookReader
         {
             base.Destroy();
             ARReadController.Instance.OnReadEvent -= OnReadEvent;
-            Singleton<PanelManager>.Instance.ClosePanel(60);
+            Singleton<PanelManager>.Instance.ClosePanel((int)ModuleID.StageProcessUI);
         }
 
         private void SetCurrProgress(int val)

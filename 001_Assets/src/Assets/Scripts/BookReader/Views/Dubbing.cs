@@ -46,8 +46,8 @@ namespace BookReader
             DebugLogManager.DebugInfo("Dubbing answer=" + answer);
             RecognizeVoice.Instance.callback = OnCallback;
             IsStartDubbing = false;
-            Singleton<PanelManager>.Instance.OpenPanel(72, false, false, true);
-            dubbingView = ResManager.GetInstance().GetCompentForID<DubbingView>(72);
+            Singleton<PanelManager>.Instance.OpenPanel((int)ModuleID.DubbingUI, false, false, true);
+            dubbingView = ResManager.GetInstance().GetCompentForID<DubbingView>((int)ModuleID.DubbingUI);
             dubbingView.SetInfo(answer, this);
             if (!Singleton<DubbingModel>.Instance.IsInit)
             {
@@ -159,7 +159,7 @@ namespace BookReader
         public override void Destroy()
         {
             IsStartDubbing = false;
-            Singleton<PanelManager>.Instance.ClosePanel(72);
+            Singleton<PanelManager>.Instance.ClosePanel((int)ModuleID.DubbingUI);
             RecognizeVoice.Instance.StopRrecord();
             RecognizeVoice.Instance.StopPlay();
             base.Destroy();

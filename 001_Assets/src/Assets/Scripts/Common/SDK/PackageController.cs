@@ -17,8 +17,8 @@ public class PackageController : MonoBehaviour
 {
     public static PackageController Instance;
 
-    private const int DownLoadBookPanelId = 84;
-    private const int DownLoadViewPanelId = 2;
+    private const int DownLoadBookPanelId = (int)ModuleID.BookZIPUI;
+    private const int DownLoadViewPanelId = (int)ModuleID.DownLoadUI;
 
     /// <summary>
     /// 绘本包信息
