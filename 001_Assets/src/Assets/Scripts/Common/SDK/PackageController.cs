@@ -359,7 +359,7 @@ public class PackageController : MonoBehaviour
 
             packageBookID = string.Empty;
             packageResult = string.Empty;
-            downlaodPackage.step = 0; //mend: the step's progress no longer overwrites 100% (or the failure)
+            downlaodPackage.step = 0; //no step runs now: what was shown (100% or the failure) stays
         }
 
         if (!string.IsNullOrEmpty(DownloadFailMessage))
