@@ -33,11 +33,11 @@ public class EventOpention : SuperViewNode, IReadInput, IInputEffect, IReadHide,
 		base.OnStart ();
 		if (string.IsNullOrEmpty (frameSrc)) {
 			if (displayObject == null) {
-				Button m_this = ARReadController.Instance.AddUIButton (src, true, null);
-				displayObject = m_this.gameObject;
-				trans = m_this.GetComponent<RectTransform> ();
+				Button button = ARReadController.Instance.AddUIButton (src, true, null);
+				displayObject = button.gameObject;
+				trans = button.GetComponent<RectTransform> ();
 				ImageEffectManager.Instance.GetCenterData (center, trans, x, y);
-				m_this.onClick.AddListener (delegate {
+				button.onClick.AddListener (delegate {
 					ClickHandler ();
 				});
 			}
@@ -199,13 +199,13 @@ public class EventOpention : SuperViewNode, IReadInput, IInputEffect, IReadHide,
 			frameImage = ARReadController.Instance.AddUIImage (frameArr [0], true, GetFrameImageData);
 			RectTransform frameRect = frameImage.GetComponent<RectTransform> ();
 			ImageEffectManager.Instance.GetCenterData (center, frameRect, x, y);
-			Button m_this = ARReadController.Instance.AddUIButton (src, true, GetImageData);
-			displayObject = m_this.gameObject;
-			RectTransform m_rect = trans = m_this.GetComponent<RectTransform> ();
+			Button button = ARReadController.Instance.AddUIButton (src, true, GetImageData);
+			displayObject = button.gameObject;
+			RectTransform m_rect = trans = button.GetComponent<RectTransform> ();
 			m_rect.transform.SetParent (frameImage.transform);
 			ImageEffectManager.Instance.GetCenterData (center, m_rect, x, y);
 			m_rect.anchoredPosition3D = Vector3.zero;
-			m_this.onClick.AddListener (delegate {
+			button.onClick.AddListener (delegate {
 				ClickHandler ();
 			});
 		}

@@ -344,27 +344,27 @@ public class MainScript : MonoBehaviour
         for (int i = 0; i < resourceCount; i++)
         {
 
-            JsonScore tempObj = new JsonScore();
+            JsonScore itemScore = new JsonScore();
 
             JObject resouceItem = (JObject)JsonConvert.DeserializeObject(resourceList[i].ToString());
 
-            tempObj.resource_id = resouceItem["resource_id"].Value<int>();
+            itemScore.resource_id = resouceItem["resource_id"].Value<int>();
 
 
-            tempObj.score = score1[i];
-			tempObj.content="uuu";
+            itemScore.score = score1[i];
+			itemScore.content="uuu";
 
             if (currentCategoryType == "1")
             {
-                tempObj.content = resouceItem["word_name"].Value<string>();
+                itemScore.content = resouceItem["word_name"].Value<string>();
             }
             else if (currentCategoryType == "2")
             {
-                tempObj.content = resouceItem["dialogue_answer"].Value<string>();
+                itemScore.content = resouceItem["dialogue_answer"].Value<string>();
             }
 
 
-            jsonArr.Add(tempObj);
+            jsonArr.Add(itemScore);
         }
 
         ScoreResult parsedScore = new ScoreResult();

@@ -64,20 +64,20 @@ public class BookZIPView : MonoBehaviour
 
     void SetContentRect(int count)
     {
-        int o = ItemCount - count;
-        if (o > 0)
+        int emptySlots = ItemCount - count;
+        if (emptySlots > 0)
         {
-            int Num = 0;
-            if (o % 2 == 0)
+            int emptyRows = 0;
+            if (emptySlots % 2 == 0)
             {
-                Num = o / 2;
+                emptyRows = emptySlots / 2;
             }
             else
             {
-                Num = (o - 1) / 2;
+                emptyRows = (emptySlots - 1) / 2;
             }
-            Debug.Log(InitContentHeight+"=="+ItemHeigh+"=="+Num);
-            ContentRect.sizeDelta = new Vector2(ContentRect.sizeDelta.x, InitContentHeight - ItemHeigh * Num);
+            Debug.Log(InitContentHeight+"=="+ItemHeigh+"=="+emptyRows);
+            ContentRect.sizeDelta = new Vector2(ContentRect.sizeDelta.x, InitContentHeight - ItemHeigh * emptyRows);
         }
         else
         {

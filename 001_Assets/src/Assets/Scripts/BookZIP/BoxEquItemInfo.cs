@@ -20,10 +20,10 @@ public class BoxEquItemInfo : MonoBehaviour
     {
         Init();
         JObject obj = (JObject)Singleton<MapModel>.Instance.NoPassInfo[_index];
-        string Icon = obj["prop_icon"].Value<string>();
+        string iconUrl = obj["prop_icon"].Value<string>();
         gameObject.SetActive(true);
 
-        StartCoroutine(SingletonMonoBehaviour<WWWManager>.Instance.FastWWW(Icon, WWWCallBack));
+        StartCoroutine(SingletonMonoBehaviour<WWWManager>.Instance.FastWWW(iconUrl, WWWCallBack));
     }
 
     void WWWCallBack(WWW www)

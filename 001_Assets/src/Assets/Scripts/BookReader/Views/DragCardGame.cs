@@ -141,9 +141,9 @@ public class DragCardGame : Node,IPlay
 
     public void OnPlayScore(bool passed)
     {
-        float score = Time.time - mScoreStartTime;
-        int num = children.Count / 2;
-        ARReadController.Instance.DispatchScoreEvent(NodeName, score, passed, (num + string.Empty));
+        float spendTime = Time.time - mScoreStartTime;
+        int questionCount = children.Count / 2;
+        ARReadController.Instance.DispatchScoreEvent(NodeName, spendTime, passed, (questionCount + string.Empty));
     }
 
     public void OnPlayExit()

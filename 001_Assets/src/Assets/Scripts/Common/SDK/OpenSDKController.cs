@@ -91,8 +91,8 @@ public class OpenSDKController : SingletonMonoBehaviour<OpenSDKController>
         if (!weChatReady)
         {
             weChatReady = true;
-            AndroidJavaClass unityPlayer = new AndroidJavaClass("com.lordano.edu.wxapi.WeChatSDK");
-            WeChatSDKObj = unityPlayer.CallStatic<AndroidJavaObject>("GetInstance");
+            AndroidJavaClass weChatSDKClass = new AndroidJavaClass("com.lordano.edu.wxapi.WeChatSDK");
+            WeChatSDKObj = weChatSDKClass.CallStatic<AndroidJavaObject>("GetInstance");
             WeChatSDKObj.Call("Init", "YOUR_WECHAT_APP_ID");
         }
         return WeChatSDKObj.Call<bool>("CheckInstalled");
@@ -109,8 +109,8 @@ public class OpenSDKController : SingletonMonoBehaviour<OpenSDKController>
         if (!weChatReady)
         {
             weChatReady = true;
-            AndroidJavaClass unityPlayer = new AndroidJavaClass("com.lordano.edu.wxapi.WeChatSDK");
-            WeChatSDKObj = unityPlayer.CallStatic<AndroidJavaObject>("GetInstance");
+            AndroidJavaClass weChatSDKClass = new AndroidJavaClass("com.lordano.edu.wxapi.WeChatSDK");
+            WeChatSDKObj = weChatSDKClass.CallStatic<AndroidJavaObject>("GetInstance");
             WeChatSDKObj.Call("Init", "YOUR_WECHAT_APP_ID");
         }
 
@@ -132,8 +132,8 @@ public class OpenSDKController : SingletonMonoBehaviour<OpenSDKController>
         if (!weChatReady)
         {
             weChatReady = true;
-            AndroidJavaClass unityPlayer = new AndroidJavaClass("com.lordano.edu.wxapi.WeChatSDK");
-            WeChatSDKObj = unityPlayer.CallStatic<AndroidJavaObject>("GetInstance");
+            AndroidJavaClass weChatSDKClass = new AndroidJavaClass("com.lordano.edu.wxapi.WeChatSDK");
+            WeChatSDKObj = weChatSDKClass.CallStatic<AndroidJavaObject>("GetInstance");
             WeChatSDKObj.Call("Init", "YOUR_WECHAT_APP_ID");
         }
 
@@ -147,8 +147,8 @@ public class OpenSDKController : SingletonMonoBehaviour<OpenSDKController>
     /// </summary>
     public void GoToSetting()
     {
-        AndroidJavaClass unityPlayer = new AndroidJavaClass("com.lordano.edu.wxapi.WeChatSDK");
-            WeChatSDKObj = unityPlayer.CallStatic<AndroidJavaObject>("GetInstance");
+        AndroidJavaClass weChatSDKClass = new AndroidJavaClass("com.lordano.edu.wxapi.WeChatSDK");
+            WeChatSDKObj = weChatSDKClass.CallStatic<AndroidJavaObject>("GetInstance");
             WeChatSDKObj.Call("GoToSetting");
 
     }

@@ -120,8 +120,8 @@ public class PackageController : MonoBehaviour
 
         if (GlobalVars.IsOpenMagic)
         {
-            VoidARBehaviour GLMARBehaviour = GameObject.Find("ARCamera").gameObject.AddComponent<VoidARBehaviour>();
-            GLMARBehaviour.EnableAR(false,0);
+            VoidARBehaviour arBehaviour = GameObject.Find("ARCamera").gameObject.AddComponent<VoidARBehaviour>();
+            arBehaviour.EnableAR(false,0);
         }
 
         SingletonMonoBehaviour<MethodManager>.Instance.SetMagicState();
@@ -490,8 +490,8 @@ public class PackageController : MonoBehaviour
 
     private IEnumerator LoopPromptMethod()
     {
-        int num = UnityEngine.Random.Range(1, 8);
-        string audioName = "Audio/NewFunction/" + num;
+        int promptNumber = UnityEngine.Random.Range(1, 8);
+        string audioName = "Audio/NewFunction/" + promptNumber;
         yield return new WaitForSeconds(time);
         if (IsLoop)
         {

@@ -93,15 +93,15 @@ public class FamilyReadItem : MonoBehaviour
 
     private void TimeState()
     {
-        bool IsTime = false;
+        bool isTimeHidden = false;
         for (int i = 0; i < Singleton<FamilyReadModel>.Instance.HideTimeIndex.Count; i++) {
             if (mItemDataIndex == Singleton<FamilyReadModel>.Instance.HideTimeIndex[i]) {
-                IsTime = true;
+                isTimeHidden = true;
                 break;
             }
         }
 
-        if (IsTime)
+        if (isTimeHidden)
         {
             Time.gameObject.SetActive(false);
         }else{

@@ -18,16 +18,16 @@ public class FamilyReadModel : Singleton<FamilyReadModel>
         {
             if (MsgInfoList.Count > 0)
             {
-                bool IsList = false;
+                bool alreadyListed = false;
                 for (int j = 0; j < MsgInfoList.Count; j++)
                 {
                     if (MsgInfoList[j]["id"].Value<string>() == Info[i]["id"].Value<string>())
                     {
-                        IsList = true;
+                        alreadyListed = true;
                         break;
                     }
                 }
-                if (!IsList)
+                if (!alreadyListed)
                 {
                     MsgInfoList.Add(Info[i].Value<JObject>());
                 }
