@@ -15,7 +15,7 @@ namespace BookReader
 	    private bool mReadEventActive=true;
 
 		private bool checkTimeOut;
-	    private UIButton soltButton;//多形态的按钮组件
+	    private UIButton slotButton;//多形态的按钮组件
 
 		public AudioPlayer ()
 		{
@@ -34,13 +34,13 @@ namespace BookReader
 					button.clickAction = OnClickHandler;
 					if (!string.IsNullOrEmpty(button.solt))
 					{
-					soltButton = button;
+					slotButton = button;
 					}
 				}
 			}
 	        FastEnd();
 		}
-      void   ButtonSolt(UIButton btnNode)
+      void   ButtonSlot(UIButton btnNode)
 	  {
 		  if (!string.IsNullOrEmpty(btnNode.solt))
 		  {
@@ -107,9 +107,9 @@ namespace BookReader
 					    checkTimeOut = true;
 					    startTime = Time.time;
 				     }
-				    if (soltButton != null)
+				    if (slotButton != null)
 				    {
-					ButtonSolt (soltButton);
+					ButtonSlot (slotButton);
 				    }
 					OnPlayExit ();
 				}

@@ -70,7 +70,7 @@ public class PackageController : MonoBehaviour
     /// </summary>
     bool MD5IsSuccess = true;
 
-    private PackageObj downlaodPackage;
+    private PackageObj downloadPackage;
     private JObject bookObj;
 
     /// <summary>
@@ -237,17 +237,17 @@ public class PackageController : MonoBehaviour
         index = 0;
         DebugLogManager.DebugInfo("DownloadPackage");
         //包信息设置
-        downlaodPackage.bookID = bookID;
-        downlaodPackage.bookName = bookName;
-        downlaodPackage.version = zipVersion;
-        downlaodPackage.zipFileSize = 0;
+        downloadPackage.bookID = bookID;
+        downloadPackage.bookName = bookName;
+        downloadPackage.version = zipVersion;
+        downloadPackage.zipFileSize = 0;
 
         //进度重设
-        downlaodPackage.downloadProgress = 0;
-        downlaodPackage.convertProgress = 0;
-        downlaodPackage.unzipProgress = 0;
+        downloadPackage.downloadProgress = 0;
+        downloadPackage.convertProgress = 0;
+        downloadPackage.unzipProgress = 0;
 
-        downlaodPackage.step = 1;
+        downloadPackage.step = 1;
 
         string tempFilePath = Path.Combine(FileManager.TempPath, string.Format("{0}.zip", bookID));
 
@@ -275,9 +275,9 @@ public class PackageController : MonoBehaviour
 
     private void client_DownloadProgressChanged(object sender, DownloadProgressChangedEventArgs e)
     {
-        if (downlaodPackage.zipFileSize == 0)
-            downlaodPackage.zipFileSize = e.TotalBytesToReceive;
-        downlaodPackage.downloadProgress = (float)e.BytesReceived / (float)e.TotalBytesToReceive;
+        if (downloadPackage.zipFileSize == 0)
+            downloadPackage.zipFileSize = e.TotalBytesToReceive;
+        downloadPackage.downloadProgress = (float)e.BytesReceived / (float)e.TotalBytesToReceive;
     }
 
     private void client_DownloadFileCompleted(object sender, AsyncCompletedEventArgs e)
@@ -288,9 +288,9 @@ public class PackageController : MonoBehaviour
             DownloadFailMessage = e.Error.ToString();
             return;
         }
-        string targetPath = Path.Combine(FileManager.PackagePath, downlaodPackage.bookID);
+        string targetPath = Path.Combine(FileManager.PackagePath, downloadPackage.bookID);
         DebugLogManager.DebugInfo("解压路径为:" + targetPath);
-        string fileDest = Path.Combine(FileManager.TempPath, string.Format("{0}.zip", downlaodPackage.bookID));
+        string fileDest = Path.Combine(FileManager.TempPath, string.Format("{0}.zip", downloadPackage.bookID));
         Debug.Log("本地MD5=" + FileManager.GetMD5HashFromFile(fileDest));
         Debug.Log("服务器MD5=" + Singleton<DownloadModel>.Instance.CurMd5);
         SingletonMonoBehaviour<NetManager>.Instance.getSaveAppDebugToServer("本地MD5=" + FileManager.GetMD5HashFromFile(fileDest), null);
@@ -298,30 +298,30 @@ public class PackageController : MonoBehaviour
         if (FileManager.GetMD5HashFromFile(fileDest).Equals(Singleton<DownloadModel>.Instance.CurMd5))
         {
             MD5IsSuccess = true;
-            downlaodPackage.step = 2;
+            downloadPackage.step = 2;
             long packageSize = 0;
             try
             {
                 FileManager.ExtractZip(fileDest, targetPath, false, (fileSize) =>
                 {
-                    downlaodPackage.unzipProgress = (float)fileSize / (float)downlaodPackage.zipFileSize;
-                    if (downlaodPackage.unzipProgress > 1) downlaodPackage.unzipProgress = 1;
+                    downloadPackage.unzipProgress = (float)fileSize / (float)downloadPackage.zipFileSize;
+                    if (downloadPackage.unzipProgress > 1) downloadPackage.unzipProgress = 1;
                     packageSize = fileSize;
                 });
                 FileManager.DeleteFile(fileDest);
-                downlaodPackage.step = 3;
-                BookObject book = new BookObject(downlaodPackage.bookID);
+                downloadPackage.step = 3;
+                BookObject book = new BookObject(downloadPackage.bookID);
                 FileManager.ConvertMarkers(book.pageImagesList, targetPath, (markerIndex, markerSize) =>
                 {
-                    downlaodPackage.convertProgress = (float)markerIndex / (float)markerSize;
+                    downloadPackage.convertProgress = (float)markerIndex / (float)markerSize;
                 });
-                CacheManager.CacheBookPackage(downlaodPackage.bookID, downlaodPackage.bookName, book.cover, book.feature, downlaodPackage.version, packageSize);
-                packageBookID = downlaodPackage.bookID;
+                CacheManager.CacheBookPackage(downloadPackage.bookID, downloadPackage.bookName, book.cover, book.feature, downloadPackage.version, packageSize);
+                packageBookID = downloadPackage.bookID;
             }
             catch (Exception)
             {
                 packageResult = "安装失败";
-                packageBookID = downlaodPackage.bookID;
+                packageBookID = downloadPackage.bookID;
             }
         }
         else
@@ -359,7 +359,7 @@ public class PackageController : MonoBehaviour
 
             packageBookID = string.Empty;
             packageResult = string.Empty;
-            downlaodPackage.step = 0; //no step runs now: what was shown (100% or the failure) stays
+            downloadPackage.step = 0; //no step runs now: what was shown (100% or the failure) stays
         }
 
         if (!string.IsNullOrEmpty(DownloadFailMessage))
@@ -383,25 +383,25 @@ public class PackageController : MonoBehaviour
         }
 
         //根据当前进度更新提示
-        if (downlaodPackage.step == 1)
+        if (downloadPackage.step == 1)
         {
-            double progressInt = Math.Ceiling(downlaodPackage.downloadProgress * 100);
+            double progressInt = Math.Ceiling(downloadPackage.downloadProgress * 100);
             OnDebug(Math.Ceiling(0.7f * progressInt) + "%");
-            downLoadView.ShowProgress(downlaodPackage.downloadProgress * 0.7f);
+            downLoadView.ShowProgress(downloadPackage.downloadProgress * 0.7f);
             downLoadView.ShowDescInfo("正在为您下载绘本包");
         }
-        else if (downlaodPackage.step == 2)
+        else if (downloadPackage.step == 2)
         {
-            double progressInt = Math.Ceiling(downlaodPackage.unzipProgress * 100);
+            double progressInt = Math.Ceiling(downloadPackage.unzipProgress * 100);
             OnDebug(Math.Ceiling(0.1f * progressInt) + 70 + "%");
-            downLoadView.ShowProgress(downlaodPackage.unzipProgress * 0.1f + 0.7f);
+            downLoadView.ShowProgress(downloadPackage.unzipProgress * 0.1f + 0.7f);
             downLoadView.ShowDescInfo("正在为您解压绘本包");
         }
-        else if (downlaodPackage.step == 3)
+        else if (downloadPackage.step == 3)
         {
-            double progressInt = Math.Ceiling(downlaodPackage.convertProgress * 100);
+            double progressInt = Math.Ceiling(downloadPackage.convertProgress * 100);
             OnDebug(Math.Ceiling(0.1f * progressInt) + 80 + "%");
-            downLoadView.ShowProgress(downlaodPackage.convertProgress * 0.1f + 0.8f);
+            downLoadView.ShowProgress(downloadPackage.convertProgress * 0.1f + 0.8f);
             downLoadView.ShowDescInfo("正在为您安装绘本包");
         }
     }
