@@ -104,7 +104,7 @@ public class BookZIPItem : MonoBehaviour
         Singleton<DownloadModel>.Instance.CurDownloadIcon = ZIPView.GetIconSprite(); 
         
         Singleton<PanelManager>.Instance.OpenPanel(UIPANEL_ID.PublicUIDetail, false, false, false);
-        BookZIPDetailView detailView = ResManager.GetInstance().GetCompentForID<BookZIPDetailView>((int)UIPANEL_ID.PublicUIDetail);
+        BookZIPDetailView detailView = ResManager.GetInstance().GetCompentForID<BookZIPDetailView>(UIPANEL_ID.PublicUIDetail);
         detailView.SetInfo(JObj, ZIPView);
     }
 

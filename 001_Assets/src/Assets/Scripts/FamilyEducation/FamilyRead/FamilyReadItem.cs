@@ -84,8 +84,8 @@ public class FamilyReadItem : MonoBehaviour
 
     private string GetTime(int time)
     {
-        int hour = (int)(time / 3600);
-        int min = (int)((time - hour*3600)/60);
+        int hour = time / 3600;
+        int min = (time - hour*3600)/60;
         int sec = time - (hour * 3600) - (min * 60);
         return (hour * 60 + min) + "'" + sec + "''";
 

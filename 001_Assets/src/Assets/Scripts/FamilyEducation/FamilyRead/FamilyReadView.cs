@@ -228,16 +228,13 @@ public class FamilyReadView : MonoBehaviour
 
     private int GetHourTime(int time)
     {
-        int hour = (int)(time / 3600);
-
-        return hour;
+        return time / 3600;
 
     }
     private int GetMinuteTime(int time)
     {
-        int hour = (int)(time / 3600);
-        int min = (int)((time - hour * 3600) / 60);
-        return min;
+        int hour = time / 3600;
+        return (time - hour * 3600) / 60;
 
     }
 

@@ -44,7 +44,7 @@ public class FamilyDownloadView : MonoBehaviour {
 
     void OnClickReturn()
     {
-        PanelManager.Instance.ClosePanel((int)UIPanelType.FamilyDownloadView);
+        PanelManager.Instance.ClosePanel(UIPanelType.FamilyDownloadView);
 
     }
 

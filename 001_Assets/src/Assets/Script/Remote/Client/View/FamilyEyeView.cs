@@ -91,6 +91,6 @@ public class FamilyEyeView : MonoBehaviour {
     }
     void OnClickReturn()
     {
-        PanelManager.Instance.ClosePanel((int)UIPanelType.FamilyEyeView);
+        PanelManager.Instance.ClosePanel(UIPanelType.FamilyEyeView);
     }
 }

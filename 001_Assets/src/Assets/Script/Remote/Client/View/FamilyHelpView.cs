@@ -26,7 +26,7 @@ public class FamilyHelpView : MonoBehaviour {
     }
     void OnClickReturn()
     {
-        PanelManager.Instance.DeletePanel((int)UIPanelType.FamilyHelpView);
+        PanelManager.Instance.DeletePanel(UIPanelType.FamilyHelpView);
     }
 
     void OnEnable()

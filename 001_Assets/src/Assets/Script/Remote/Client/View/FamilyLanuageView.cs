@@ -40,7 +40,7 @@ public class FamilyLanuageView : MonoBehaviour {
     }
     void OnClickReturn()
     {        
-        PanelManager.Instance.ClosePanel((int)UIPanelType.FamilyLanugageView);
+        PanelManager.Instance.ClosePanel(UIPanelType.FamilyLanugageView);
 
     }
 
