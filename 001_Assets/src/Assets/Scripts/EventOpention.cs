@@ -85,14 +85,12 @@ public class EventOpention : SuperViewNode, IReadInput, IInputEffect, IReadHide,
 
 	private void RightImgCall(Image img){
 		img.raycastTarget = false;
-		GameObject go = img.gameObject;
-		go.SetActive (RightState);
+		img.gameObject.SetActive (RightState);
 	}
 
 	private void GuildImgCall(Image img){
 		img.raycastTarget = false;
-		GameObject go = img.gameObject;
-		go.SetActive (false);
+		img.gameObject.SetActive (false);
 		if (parentNode != null)
 			(parentNode as EventSelect).UpdateObjState (guildObj, tag);
 		if (guildObj.activeInHierarchy) {

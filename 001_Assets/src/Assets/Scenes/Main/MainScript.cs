@@ -292,8 +292,7 @@ public class MainScript : MonoBehaviour
 
     public void showScore(string score)
     {
-        float Achievement = Convert.ToSingle(score);
-        vocieView.ShowScore(Achievement, scoreCallBack);
+        vocieView.ShowScore(Convert.ToSingle(score), scoreCallBack);
     }
 
     public void stopRecord()
@@ -326,8 +325,7 @@ public class MainScript : MonoBehaviour
 
     public void getScore(string score)
     {
-        int scoreAchievement = int.Parse(score);
-        score1.Add(scoreAchievement);
+        score1.Add(int.Parse(score));
     }
 
     public void clearScore()
@@ -434,9 +432,7 @@ public class MainScript : MonoBehaviour
             File.WriteAllBytes(filePath, bytes);
         }
 
-        Sprite m_sprite = Sprite.Create(tex2d, new Rect(0, 0, tex2d.width, tex2d.height), new Vector2(0.5f, 0.5f));
-
-        image.sprite = m_sprite;
+        image.sprite = Sprite.Create(tex2d, new Rect(0, 0, tex2d.width, tex2d.height), new Vector2(0.5f, 0.5f));
 
         image.enabled = true;
 

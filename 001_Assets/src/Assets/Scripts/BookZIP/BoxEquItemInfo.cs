@@ -30,8 +30,7 @@ public class BoxEquItemInfo : MonoBehaviour
     {
         Texture2D tex = www.texture;
         this.Icon.rectTransform.sizeDelta = new Vector2(tex.width, tex.height);
-        Sprite icon = Sprite.Create(tex, new Rect(0f, 0f, tex.width, tex.height), new Vector2(0.5f, 0.5f));
-        this.Icon.sprite = icon;
+        this.Icon.sprite = Sprite.Create(tex, new Rect(0f, 0f, tex.width, tex.height), new Vector2(0.5f, 0.5f));
 
     }
 }

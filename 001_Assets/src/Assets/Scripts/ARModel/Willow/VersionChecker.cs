@@ -126,8 +126,7 @@ public class VersionChecker : SingletonMonoBehaviour<VersionChecker>
         }
         catch (System.Exception e)
         {
-            string str = "InstallAPK Error:" + e.Message + " -- " + e.StackTrace;
-            DebugLogManager.DebugErrorInfo(str);
+            DebugLogManager.DebugErrorInfo("InstallAPK Error:" + e.Message + " -- " + e.StackTrace);
             return false;
         }
     }
