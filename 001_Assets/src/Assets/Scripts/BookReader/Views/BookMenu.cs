@@ -79,14 +79,14 @@ namespace BookReader
             {
                 Debug.LogError("更新进度View，进度节点完成事件");
                 Debug.LogError(eventName + "====" + currentStagtId+"===="+data);
-                int mMark = currentStagtId == 0 ? ARPagesController.Instance.currPageIndex : data;
+                int readMark = currentStagtId == 0 ? ARPagesController.Instance.currPageIndex : data;
                 if (GlobalVars.currReadBook.feature != GlobalVars.NEWQUALITYREAD3)
                 {
-                    if (readHashSet.Contains(mMark))
+                    if (readHashSet.Contains(readMark))
                     {
                         return;
                     }
-                    readHashSet.Add(mMark);
+                    readHashSet.Add(readMark);
                 }
 
                 Progress progress = stageProgressList[currentStagtId];

@@ -385,22 +385,22 @@ public class PackageController : MonoBehaviour
         //根据当前进度更新提示
         if (downloadPackage.step == 1)
         {
-            double progressInt = Math.Ceiling(downloadPackage.downloadProgress * 100);
-            OnDebug(Math.Ceiling(0.7f * progressInt) + "%");
+            double stepPercent = Math.Ceiling(downloadPackage.downloadProgress * 100);
+            OnDebug(Math.Ceiling(0.7f * stepPercent) + "%");
             downLoadView.ShowProgress(downloadPackage.downloadProgress * 0.7f);
             downLoadView.ShowDescInfo("正在为您下载绘本包");
         }
         else if (downloadPackage.step == 2)
         {
-            double progressInt = Math.Ceiling(downloadPackage.unzipProgress * 100);
-            OnDebug(Math.Ceiling(0.1f * progressInt) + 70 + "%");
+            double stepPercent = Math.Ceiling(downloadPackage.unzipProgress * 100);
+            OnDebug(Math.Ceiling(0.1f * stepPercent) + 70 + "%");
             downLoadView.ShowProgress(downloadPackage.unzipProgress * 0.1f + 0.7f);
             downLoadView.ShowDescInfo("正在为您解压绘本包");
         }
         else if (downloadPackage.step == 3)
         {
-            double progressInt = Math.Ceiling(downloadPackage.convertProgress * 100);
-            OnDebug(Math.Ceiling(0.1f * progressInt) + 80 + "%");
+            double stepPercent = Math.Ceiling(downloadPackage.convertProgress * 100);
+            OnDebug(Math.Ceiling(0.1f * stepPercent) + 80 + "%");
             downLoadView.ShowProgress(downloadPackage.convertProgress * 0.1f + 0.8f);
             downLoadView.ShowDescInfo("正在为您安装绘本包");
         }

@@ -78,8 +78,8 @@ public class FamilyReadItem : MonoBehaviour
     {
         Debug.Log("排行详情：" + BookId + "===" + Content.text);
         Singleton<PanelManager>.Instance.OpenPanel((int)UIPanelID.FamilyRankView);
-        FamilyRankView _FamilyRankView = ResManager.GetInstance().GetCompentForID<FamilyRankView>((int)UIPanelID.FamilyRankView);
-        _FamilyRankView.SetInfo(BookId,Content.text);
+        FamilyRankView rankView = ResManager.GetInstance().GetCompentForID<FamilyRankView>((int)UIPanelID.FamilyRankView);
+        rankView.SetInfo(BookId,Content.text);
     }
 
     private string GetTime(int time)
