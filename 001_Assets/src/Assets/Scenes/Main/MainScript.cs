@@ -284,16 +284,15 @@ public class MainScript : MonoBehaviour
     public void startRecord()
     {
         closeScore();
-        Singleton<PanelManager>.Instance.OpenPanel(9, false, false, false);
-        vocieView = ResManager.GetInstance().GetCompentForID<VoiceView>(9);
+        Singleton<PanelManager>.Instance.OpenPanel((int)ModuleID.VoiceUI, false, false, false);
+        vocieView = ResManager.GetInstance().GetCompentForID<VoiceView>((int)ModuleID.VoiceUI);
         vocieView.StartRecord();
 
     }
 
     public void showScore(string score)
     {
-        float Achievement = Convert.ToSingle(score);
-        vocieView.ShowScore(Achievement, scoreCallBack);
+        vocieView.ShowScore(Convert.ToSingle(score), scoreCallBack);
     }
 
     public void stopRecord()
@@ -326,8 +325,7 @@ public class MainScript : MonoBehaviour
 
     public void getScore(string score)
     {
-        int scoreAchievement = int.Parse(score);
-        score1.Add(scoreAchievement);
+        score1.Add(int.Parse(score));
     }
 
     public void clearScore()
@@ -344,27 +342,27 @@ public class MainScript : MonoBehaviour
         for (int i = 0; i < resourceCount; i++)
         {
 
-            JsonScore tempObj = new JsonScore();
+            JsonScore itemScore = new JsonScore();
 
             JObject resouceItem = (JObject)JsonConvert.DeserializeObject(resourceList[i].ToString());
 
-            tempObj.resource_id = resouceItem["resource_id"].Value<int>();
+            itemScore.resource_id = resouceItem["resource_id"].Value<int>();
 
 
-            tempObj.score = score1[i];
-			tempObj.content="uuu";
+            itemScore.score = score1[i];
+			itemScore.content="uuu";
 
             if (currentCategoryType == "1")
             {
-                tempObj.content = resouceItem["word_name"].Value<string>();
+                itemScore.content = resouceItem["word_name"].Value<string>();
             }
             else if (currentCategoryType == "2")
             {
-                tempObj.content = resouceItem["dialogue_answer"].Value<string>();
+                itemScore.content = resouceItem["dialogue_answer"].Value<string>();
             }
 
 
-            jsonArr.Add(tempObj);
+            jsonArr.Add(itemScore);
         }
 
         ScoreResult parsedScore = new ScoreResult();
@@ -434,9 +432,7 @@ public class MainScript : MonoBehaviour
             File.WriteAllBytes(filePath, bytes);
         }
 
-        Sprite m_sprite = Sprite.Create(tex2d, new Rect(0, 0, tex2d.width, tex2d.height), new Vector2(0.5f, 0.5f));
-
-        image.sprite = m_sprite;
+        image.sprite = Sprite.Create(tex2d, new Rect(0, 0, tex2d.width, tex2d.height), new Vector2(0.5f, 0.5f));
 
         image.enabled = true;
 

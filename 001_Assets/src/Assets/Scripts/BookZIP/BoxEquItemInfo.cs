@@ -20,18 +20,17 @@ public class BoxEquItemInfo : MonoBehaviour
     {
         Init();
         JObject obj = (JObject)Singleton<MapModel>.Instance.NoPassInfo[_index];
-        string Icon = obj["prop_icon"].Value<string>();
+        string iconUrl = obj["prop_icon"].Value<string>();
         gameObject.SetActive(true);
 
-        StartCoroutine(SingletonMonoBehaviour<WWWManager>.Instance.FastWWW(Icon, WWWCallBack));
+        StartCoroutine(SingletonMonoBehaviour<WWWManager>.Instance.FastWWW(iconUrl, WWWCallBack));
     }
 
     void WWWCallBack(WWW www)
     {
         Texture2D tex = www.texture;
         this.Icon.rectTransform.sizeDelta = new Vector2(tex.width, tex.height);
-        Sprite icon = Sprite.Create(tex, new Rect(0f, 0f, tex.width, tex.height), new Vector2(0.5f, 0.5f));
-        this.Icon.sprite = icon;
+        this.Icon.sprite = Sprite.Create(tex, new Rect(0f, 0f, tex.width, tex.height), new Vector2(0.5f, 0.5f));
 
     }
 }

@@ -28,8 +28,8 @@ namespace BookReader
             base.OnStart();
 
             ARReadController.Instance.bookMenu = this;
-            Singleton<PanelManager>.Instance.OpenPanel(60, false, false, true);
-            view = ResManager.GetInstance().GetCompentForID<StageProcessView>(60);
+            Singleton<PanelManager>.Instance.OpenPanel((int)ModuleID.StageProcessUI, false, false, true);
+            view = ResManager.GetInstance().GetCompentForID<StageProcessView>((int)ModuleID.StageProcessUI);
             stageProgressList.Clear();
             readHashSet.Clear();
             for (int i=0;i< children.Count;i++)
@@ -79,14 +79,14 @@ namespace BookReader
             {
                 Debug.LogError("更新进度View，进度节点完成事件");
                 Debug.LogError(eventName + "====" + currentStagtId+"===="+data);
-                int mMark = currentStagtId == 0 ? ARPagesController.Instance.currPageIndex : data;
+                int readMark = currentStagtId == 0 ? ARPagesController.Instance.currPageIndex : data;
                 if (GlobalVars.currReadBook.feature != GlobalVars.NEWQUALITYREAD3)
                 {
-                    if (readHashSet.Contains(mMark))
+                    if (readHashSet.Contains(readMark))
                     {
                         return;
                     }
-                    readHashSet.Add(mMark);
+                    readHashSet.Add(readMark);
                 }
 
                 Progress progress = stageProgressList[currentStagtId];
@@ -173,7 +173,7 @@ namespace BookReader
         {
             base.Destroy();
             ARReadController.Instance.OnReadEvent -= OnReadEvent;
-            Singleton<PanelManager>.Instance.ClosePanel(60);
+            Singleton<PanelManager>.Instance.ClosePanel((int)ModuleID.StageProcessUI);
         }
 
         private void SetCurrProgress(int val)

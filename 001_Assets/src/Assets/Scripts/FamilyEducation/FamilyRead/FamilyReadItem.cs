@@ -78,14 +78,14 @@ public class FamilyReadItem : MonoBehaviour
     {
         Debug.Log("排行详情：" + BookId + "===" + Content.text);
         Singleton<PanelManager>.Instance.OpenPanel((int)UIPanelID.FamilyRankView);
-        FamilyRankView _FamilyRankView = ResManager.GetInstance().GetCompentForID<FamilyRankView>((int)UIPanelID.FamilyRankView);
-        _FamilyRankView.SetInfo(BookId,Content.text);
+        FamilyRankView rankView = ResManager.GetInstance().GetCompentForID<FamilyRankView>((int)UIPanelID.FamilyRankView);
+        rankView.SetInfo(BookId,Content.text);
     }
 
     private string GetTime(int time)
     {
-        int hour = (int)(time / 3600);
-        int min = (int)((time - hour*3600)/60);
+        int hour = time / 3600;
+        int min = (time - hour*3600)/60;
         int sec = time - (hour * 3600) - (min * 60);
         return (hour * 60 + min) + "'" + sec + "''";
 
@@ -93,15 +93,15 @@ public class FamilyReadItem : MonoBehaviour
 
     private void TimeState()
     {
-        bool IsTime = false;
+        bool isTimeHidden = false;
         for (int i = 0; i < Singleton<FamilyReadModel>.Instance.HideTimeIndex.Count; i++) {
             if (mItemDataIndex == Singleton<FamilyReadModel>.Instance.HideTimeIndex[i]) {
-                IsTime = true;
+                isTimeHidden = true;
                 break;
             }
         }
 
-        if (IsTime)
+        if (isTimeHidden)
         {
             Time.gameObject.SetActive(false);
         }else{
