@@ -103,7 +103,7 @@ public class MyBalanceView : MonoBehaviour{
                     Debug.Log("激活码兑换会员有效期=="+GlobalVars.UserDatas.VipExpired);
                     GlobalVars.UserDatas.IsVip = true;
                     GlobalVars.UserDatas.UserGold = int.Parse(_jobj["info"]["user_money"].Value<string>());
-                    var fsv = ResManager.GetInstance().GetCompentForID<FamilySetView>(35);
+                    var fsv = ResManager.GetInstance().GetCompentForID<FamilySetView>((int)ModuleID.FamilySetUI);
                 Debug.Log("激活之后的钱==="+GlobalVars.UserDatas.UserGold);
                 if (fsv != null)
                     {
@@ -111,7 +111,7 @@ public class MyBalanceView : MonoBehaviour{
                         fsv.UpdateUserInfo();
                     }
                     //首页更新金币显示
-                    var mv = ResManager.GetInstance().GetCompentForID<MainView>(1);
+                    var mv = ResManager.GetInstance().GetCompentForID<MainView>((int)ModuleID.LoadMainUI);
                     if (mv != null)
                     {
                     Debug.Log("刷新主界面设置余额");
@@ -125,7 +125,7 @@ public class MyBalanceView : MonoBehaviour{
                     MethodManager.Instance.OpenErrorInfo(_jobj["msg"].Value<string>());
 
                     GlobalVars.UserDatas.UserGold = int.Parse(_jobj["info"]["user_money"].Value<string>());
-                    var fsv = ResManager.GetInstance().GetCompentForID<FamilySetView>(35);
+                    var fsv = ResManager.GetInstance().GetCompentForID<FamilySetView>((int)ModuleID.FamilySetUI);
                 Debug.Log("激活之后的钱==="+GlobalVars.UserDatas.UserGold);
                 if (fsv != null)
                     {
@@ -133,7 +133,7 @@ public class MyBalanceView : MonoBehaviour{
                         fsv.UpdateUserInfo();
                     }
                     //首页更新金币显示
-                    var mv = ResManager.GetInstance().GetCompentForID<MainView>(1);
+                    var mv = ResManager.GetInstance().GetCompentForID<MainView>((int)ModuleID.LoadMainUI);
                     if (mv != null)
                     {
                     Debug.Log("刷新主界面设置余额");
@@ -167,12 +167,12 @@ public class MyBalanceView : MonoBehaviour{
 
         PanelManager.Instance.DeletePanel((int) UIPlanelID.MyBalanceView);
         Singleton<BuyBookZIPModel>.Instance.UpdatePayData();
-        var mv = ResManager.GetInstance().GetCompentForID<MainView>(1);
+        var mv = ResManager.GetInstance().GetCompentForID<MainView>((int)ModuleID.LoadMainUI);
         if (mv != null)
         {
             mv.UpdateUserInfo();
         }
-        var fsv = ResManager.GetInstance().GetCompentForID<FamilySetView>(35);
+        var fsv = ResManager.GetInstance().GetCompentForID<FamilySetView>((int)ModuleID.FamilySetUI);
         if (fsv != null)
         {
             fsv.UpdateUserInfo();

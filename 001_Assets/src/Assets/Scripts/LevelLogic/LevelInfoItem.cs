@@ -102,7 +102,7 @@ public class LevelInfoItem : UILoopGridItem
             Singleton<MapModel>.Instance.IsUpgrade = false;
             Singleton<MapModel>.Instance.CurGameId = Id;
             Singleton<MapModel>.Instance.IsLevelEntermMap = true; 
-            Singleton<PanelManager>.Instance.OpenPanel(0);
+            Singleton<PanelManager>.Instance.OpenPanel((int)ModuleID.LoadingUI);
         }
     }
 
@@ -127,8 +127,8 @@ public class LevelInfoItem : UILoopGridItem
             return;
         }
 
-        Singleton<PanelManager>.Instance.OpenPanel(8);
-        MapView mapView = ResManager.GetInstance().GetCompentForID<MapView>(8);
+        Singleton<PanelManager>.Instance.OpenPanel((int)ModuleID.MapUI);
+        MapView mapView = ResManager.GetInstance().GetCompentForID<MapView>((int)ModuleID.MapUI);
         mapView.SetInfo(jObj);
     }
 }

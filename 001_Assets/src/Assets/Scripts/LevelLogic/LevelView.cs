@@ -33,7 +33,7 @@ public class LevelView : MonoBehaviour
         coverScanController.StartMatch();
         SingletonMonoBehaviour<MethodManager>.Instance.OpenAI();
         SingletonMonoBehaviour<MethodManager>.Instance.MainCameraState(true, false);
-        Singleton<PanelManager>.Instance.ClosePanel(7);
+        Singleton<PanelManager>.Instance.ClosePanel((int)ModuleID.LevelUI);
     }
 
     void ShowBookListInfo(JArray bookListInfo)

@@ -21,8 +21,8 @@ public class PromptModel : Singleton<PromptModel>
         string btn2 = "", System.Action call2 = null,bool btn2needVer = false, System.Action closeCallBack = null)
     {
 
-        Singleton<PanelManager>.Instance.OpenPanel(32, true, false);
-        PromptView v = ResManager.GetInstance().GetCompentForID<PromptView>(32);
+        Singleton<PanelManager>.Instance.OpenPanel((int)ModuleID.PromptUI, true, false);
+        PromptView v = ResManager.GetInstance().GetCompentForID<PromptView>((int)ModuleID.PromptUI);
         v.SetPromptInfo(type, title, desc, btn1, call1, btn1needVer, btn2, call2, btn2needVer, closeCallBack);
 
     }
@@ -144,7 +144,7 @@ public class PromptView : MonoBehaviour
         {
             return;
         }
-        Singleton<PanelManager>.Instance.ClosePanel(32);
+        Singleton<PanelManager>.Instance.ClosePanel((int)ModuleID.PromptUI);
         if (CloseCallBack != null)
         {
             CloseCallBack();
@@ -153,11 +153,11 @@ public class PromptView : MonoBehaviour
 
     void OnClickLeft()
     {
-        Singleton<PanelManager>.Instance.ClosePanel(32);
+        Singleton<PanelManager>.Instance.ClosePanel((int)ModuleID.PromptUI);
         if (Btn1NeedVer)
         {
-            Singleton<PanelManager>.Instance.OpenPanel(31, true, false);
-            FamilyCenterView v = ResManager.GetInstance().GetCompentForID<FamilyCenterView>(31);
+            Singleton<PanelManager>.Instance.OpenPanel((int)ModuleID.FamilyCenterUI, true, false);
+            FamilyCenterView v = ResManager.GetInstance().GetCompentForID<FamilyCenterView>((int)ModuleID.FamilyCenterUI);
             v.SetCallBack(CallBack1,false);
         }
         else
@@ -170,11 +170,11 @@ public class PromptView : MonoBehaviour
     }
     void OnClickRight()
     {
-        Singleton<PanelManager>.Instance.ClosePanel(32);
+        Singleton<PanelManager>.Instance.ClosePanel((int)ModuleID.PromptUI);
         if (Btn2NeedVer)
         {
-            Singleton<PanelManager>.Instance.OpenPanel(31, true, false);
-            FamilyCenterView v = ResManager.GetInstance().GetCompentForID<FamilyCenterView>(31);
+            Singleton<PanelManager>.Instance.OpenPanel((int)ModuleID.FamilyCenterUI, true, false);
+            FamilyCenterView v = ResManager.GetInstance().GetCompentForID<FamilyCenterView>((int)ModuleID.FamilyCenterUI);
             v.SetCallBack(CallBack2,false);
         }
         else
@@ -187,11 +187,11 @@ public class PromptView : MonoBehaviour
     }
     void OnClickCenter()
     {
-        Singleton<PanelManager>.Instance.ClosePanel(32);
+        Singleton<PanelManager>.Instance.ClosePanel((int)ModuleID.PromptUI);
         if (Btn1NeedVer)
         {
-            Singleton<PanelManager>.Instance.OpenPanel(31, true, false);
-            FamilyCenterView v = ResManager.GetInstance().GetCompentForID<FamilyCenterView>(31);
+            Singleton<PanelManager>.Instance.OpenPanel((int)ModuleID.FamilyCenterUI, true, false);
+            FamilyCenterView v = ResManager.GetInstance().GetCompentForID<FamilyCenterView>((int)ModuleID.FamilyCenterUI);
             v.SetCallBack(CallBack1,false);
         }
         else

@@ -105,8 +105,8 @@ public class NetManagerModel : Singleton<NetManagerModel>
                 //关卡升级
                 Singleton<UserDataManageModel>.Instance.Book_UserData25();
                 SingletonMonoBehaviour<PerformanceController>.Instance.CameraObj.SetActive(false);
-                Singleton<PanelManager>.Instance.OpenPanel(40, false, true, false);
-                UpgradeView upgradeView = ResManager.GetInstance().GetCompentForID<UpgradeView>(40);
+                Singleton<PanelManager>.Instance.OpenPanel((int)ModuleID.UpgradeUI, false, true, false);
+                UpgradeView upgradeView = ResManager.GetInstance().GetCompentForID<UpgradeView>((int)ModuleID.UpgradeUI);
                 if (Singleton<BuyBookZIPModel>.Instance.bookType == BookType.NormalBook)
                 {
                     upgradeView.SetInfo(dataURL["info"]["upgrade_info"].Value<JObject>(), UpgradCallBack);

@@ -78,9 +78,9 @@ public class LoadingView : MonoBehaviour
         progressInfo.text = "资源正在为您加载，请稍后..." + pro+"%";
         if (pro == 100)
         {
-            Singleton<PanelManager>.Instance.ClosePanel(0);
-            Singleton<PanelManager>.Instance.OpenPanel(8);
-            MapView mapView = ResManager.GetInstance().GetCompentForID<MapView>(8);
+            Singleton<PanelManager>.Instance.ClosePanel((int)ModuleID.LoadingUI);
+            Singleton<PanelManager>.Instance.OpenPanel((int)ModuleID.MapUI);
+            MapView mapView = ResManager.GetInstance().GetCompentForID<MapView>((int)ModuleID.MapUI);
             mapView.SetInfo(Singleton<MapModel>.Instance.MapData);
         }
     }

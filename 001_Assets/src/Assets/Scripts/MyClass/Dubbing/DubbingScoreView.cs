@@ -36,7 +36,7 @@ public class DubbingScoreView : MonoBehaviour {
 
     void OnClickClose()
     {
-        Singleton<PanelManager>.Instance.ClosePanel(73);
+        Singleton<PanelManager>.Instance.ClosePanel((int)ModuleID.DubbingScoreUI);
         SingletonMonoBehaviour<MethodManager>.Instance.LoadSceneManager(GlobalVars.SCANNER_SCENE, true, false);
     }
 }

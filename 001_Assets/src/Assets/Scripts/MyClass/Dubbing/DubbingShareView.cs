@@ -46,7 +46,7 @@ public class DubbingShareView : MonoBehaviour {
 
     void OnClickClose()
     {
-        Singleton<PanelManager>.Instance.ClosePanel(77);
+        Singleton<PanelManager>.Instance.ClosePanel((int)ModuleID.DubbingShareUI);
         SingletonMonoBehaviour<MethodManager>.Instance.LoadSceneManager(GlobalVars.SCANNER_SCENE, true, false);
     }
 

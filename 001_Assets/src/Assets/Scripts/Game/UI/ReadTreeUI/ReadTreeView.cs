@@ -279,7 +279,7 @@ public class ReadTreeView : MonoBehaviour
         Singleton<UserDataManageModel>.Instance.ReadTree_UserData1();
         Singleton<PanelManager>.Instance.ClosePanel((int)PanelType.ReadTreeUI);
         SingletonMonoBehaviour<MethodManager>.Instance.MainCameraState(true, false);
-        MainView mainView = ResManager.GetInstance().GetCompentForID<MainView>(1);
+        MainView mainView = ResManager.GetInstance().GetCompentForID<MainView>((int)ModuleID.LoadMainUI);
         mainView.OpenCloudAI();
         mainView.ShowCamera3D();
     }
