@@ -260,7 +260,7 @@ public class IOSMainScript : MonoBehaviour
             {
                 if (currentPosition == "2")
                 {
-                    string ss = KantuShuohua.Split(',')[0];
+                    string firstWord = KantuShuohua.Split(',')[0];
 
                     if (result == "请根据上方图片，读出正确的单词发音，请在滴的一声后大声读出来吧！")
                     {
@@ -269,10 +269,10 @@ public class IOSMainScript : MonoBehaviour
                         textBgFram.SetActive(true);
                         resourceIcon.SetActive(true);
 
-                        PlayTTS(ss);
+                        PlayTTS(firstWord);
 
                     }
-                    else if (result == ss)
+                    else if (result == firstWord)
                     {
                         PlayTTS("现在请你来读");
                     }
@@ -288,7 +288,7 @@ public class IOSMainScript : MonoBehaviour
                 }
                 else
                 {
-                    string ss = Gendu.Split(',')[0];
+                    string firstWord = Gendu.Split(',')[0];
 
                     if (result == "现在和大眼鹿一起读单词吧，请先听标准音！")
                     {
@@ -298,10 +298,10 @@ public class IOSMainScript : MonoBehaviour
                         textBgFram.SetActive(true);
                         resourceIcon.SetActive(true);
 
-                        PlayTTS(ss);
+                        PlayTTS(firstWord);
 
                     }
-                    else if (result == ss)
+                    else if (result == firstWord)
                     {
                         PlayTTS("现在请你来读");
                     }
@@ -320,8 +320,8 @@ public class IOSMainScript : MonoBehaviour
             {
                 for (int i = 0; i < reouceList.Count; i++)
                 {
-                    JObject jsonD = JsonConvert.DeserializeObject<JObject>(reouceList[i].ToString());
-                    if (jsonD["dialogue_answer"].Value<string>() == result)
+                    JObject dialogue = JsonConvert.DeserializeObject<JObject>(reouceList[i].ToString());
+                    if (dialogue["dialogue_answer"].Value<string>() == result)
                     {
                         OnDisableAnswerEvent();
                         OnDisableQuestionEvent();
@@ -354,9 +354,9 @@ public class IOSMainScript : MonoBehaviour
 
         currentReadIndex++;
 
-        string[] ss = Gendu.Split(',');
-        Debug.Log("长度：" + ss.Length + " currentReadIndex:" + currentReadIndex);
-        if (currentReadIndex == ss.Length)
+        string[] words = Gendu.Split(',');
+        Debug.Log("长度：" + words.Length + " currentReadIndex:" + currentReadIndex);
+        if (currentReadIndex == words.Length)
         {
             Debug.Log("111");
             currentReadIndex = -1;
@@ -391,10 +391,10 @@ public class IOSMainScript : MonoBehaviour
 
         currentReadIndex++;
 
-        string[] ss = DuihuauJson.Split(',');
-        if (currentReadIndex == ss.Length)
+        string[] dialogues = DuihuauJson.Split(',');
+        if (currentReadIndex == dialogues.Length)
         {
-            Debug.Log("长度：" + ss.Length + ":" + currentReadIndex);
+            Debug.Log("长度：" + dialogues.Length + ":" + currentReadIndex);
             currentReadIndex = -1;
             StopAllCoroutines();
             OnDisableAnswerEvent();
@@ -420,9 +420,9 @@ public class IOSMainScript : MonoBehaviour
 
         currentReadIndex++;
 
-        string[] ss = KantuShuohua.Split(',');
-        Debug.Log("长度：" + ss.Length + " currentReadIndex:" + currentReadIndex);
-        if (currentReadIndex == ss.Length)
+        string[] words = KantuShuohua.Split(',');
+        Debug.Log("长度：" + words.Length + " currentReadIndex:" + currentReadIndex);
+        if (currentReadIndex == words.Length)
         {
             Debug.Log("111");
             currentReadIndex = -1;
@@ -550,25 +550,25 @@ public class IOSMainScript : MonoBehaviour
 
     public List<string> GetResByIndex(int index)
     {
-        List<string> ss = new List<string>();
+        List<string> result = new List<string>();
 
 
         if (index < 0)
         {
             Debug.Log("Index < 0 : index = " + index);
-            return ss;
+            return result;
         }
 
         if (index >= reouceList.Count)
         {
             Debug.Log("Index >= reouceList.Count : index = " + index);
-            return ss;
+            return result;
         }
 
         if (reouceList.Count == 0)
         {
             Debug.Log("reouceList.Count == 0 : index = " + index);
-            return ss;
+            return result;
         }
 
         JObject jsonData = JsonConvert.DeserializeObject<JObject>(reouceList[index].ToString());
@@ -576,41 +576,41 @@ public class IOSMainScript : MonoBehaviour
         string name = jsonData["word_name"].Value<string>();
         string url = jsonData["word_image"].Value<string>();
 
-        ss.Add(name);
-        ss.Add(url);
-        return ss;
+        result.Add(name);
+        result.Add(url);
+        return result;
     }
 
     public List<string> GetDuihuaResByIndex(int index)
     {
-        List<string> ss = new List<string>();
+        List<string> result = new List<string>();
 
         if (index < 0)
         {
             Debug.Log("DH Index < 0 : index = " + index);
-            return ss;
+            return result;
         }
 
         if (index >= reouceList.Count)
         {
             Debug.Log("DH Index >= reouceList.Count : index = " + index);
-            return ss;
+            return result;
         }
 
         if (reouceList.Count == 0)
         {
             Debug.Log("DH reouceList.Count == 0 : index = " + index);
-            return ss;
+            return result;
         }
 
         JObject jsonData = JsonConvert.DeserializeObject<JObject>(reouceList[index].ToString());
 
-        string name = jsonData["dialogue_question"].Value<string>();
-        string url = jsonData["dialogue_answer"].Value<string>();
+        string question = jsonData["dialogue_question"].Value<string>();
+        string answer = jsonData["dialogue_answer"].Value<string>();
 
-        ss.Add(name);
-        ss.Add(url);
-        return ss;
+        result.Add(question);
+        result.Add(answer);
+        return result;
     }
 
     #region 录音打分
@@ -702,9 +702,9 @@ public class IOSMainScript : MonoBehaviour
 
     public void getScore(string score)
     {
-        int scoreIndex = int.Parse(score);
+        int scoreValue = int.Parse(score);
 
-        score1.Add(scoreIndex);
+        score1.Add(scoreValue);
     }
 
     public void clearScore()
@@ -741,12 +741,12 @@ public class IOSMainScript : MonoBehaviour
     {
         Debug.Log("获取打分Json");
 
-        JObject oJO = JsonConvert.DeserializeObject<JObject>(currentResource);
+        JObject resource = JsonConvert.DeserializeObject<JObject>(currentResource);
 
-        int num = oJO["info"]["resource_num"].Value<int>();
-        JArray jsonArray = oJO["info"]["resources"].Value<JArray>();
+        int resourceNum = resource["info"]["resource_num"].Value<int>();
+        JArray jsonArray = resource["info"]["resources"].Value<JArray>();
         List<JsonScore> infoList = new List<JsonScore>();
-        for (int i = 0; i < num; i++)
+        for (int i = 0; i < resourceNum; i++)
         {
             JsonScore jsonScore = new JsonScore();
             JObject jsonData = JsonConvert.DeserializeObject<JObject>(jsonArray[i].ToString());
@@ -765,28 +765,28 @@ public class IOSMainScript : MonoBehaviour
             infoList.Add(jsonScore);
         }
 
-        ScoreResult a_score = new ScoreResult();
+        ScoreResult scoreResult = new ScoreResult();
 
 
-        a_score.position = currentPosition;
-        a_score.category_id = oJO["info"]["category_id"].Value<int>();
-        a_score.type = "word";
+        scoreResult.position = currentPosition;
+        scoreResult.category_id = resource["info"]["category_id"].Value<int>();
+        scoreResult.type = "word";
         if (currentCategoryType == "2")
         {
-            a_score.type = "2";
+            scoreResult.type = "2";
         }
         else if (currentCategoryType == "1")
         {
-            a_score.type = "1";
+            scoreResult.type = "1";
         }
-        a_score.info = infoList;
+        scoreResult.info = infoList;
 
-        string jsonString = JsonConvert.SerializeObject(a_score);
+        string jsonString = JsonConvert.SerializeObject(scoreResult);
 
-        currentTTs = "在" + oJO["info"]["category_name"].Value<string>() + "分类中你学会了" + num + "个单词！";
+        currentTTs = "在" + resource["info"]["category_name"].Value<string>() + "分类中你学会了" + resourceNum + "个单词！";
         if (currentCategoryType == "2")
         {
-            currentTTs = "在" + oJO["info"]["category_name"].Value<string>() + "分类中你学会了" + num + "组对话哦！";
+            currentTTs = "在" + resource["info"]["category_name"].Value<string>() + "分类中你学会了" + resourceNum + "组对话哦！";
         }
 
         currentresultResource = currentResource;
@@ -818,17 +818,17 @@ public class IOSMainScript : MonoBehaviour
 
     public void drawReouceIcon(string url)
     {
-        string iconPath1 = GetLocalImagePath(url);
-        Image screenshotHolder1 = resourceIcon.GetComponent<Image>();
-        screenshotHolder1.enabled = false;
+        string iconPath = GetLocalImagePath(url);
+        Image iconImage = resourceIcon.GetComponent<Image>();
+        iconImage.enabled = false;
 
-        if (File.Exists(iconPath1))
+        if (File.Exists(iconPath))
         {
-            StartCoroutine(DownloadImage("file:///" + iconPath1, screenshotHolder1, true));
+            StartCoroutine(DownloadImage("file:///" + iconPath, iconImage, true));
         }
         else
         {
-            StartCoroutine(DownloadImage(url, screenshotHolder1, false));
+            StartCoroutine(DownloadImage(url, iconImage, false));
         }
 
 
@@ -851,17 +851,17 @@ public class IOSMainScript : MonoBehaviour
         Texture2D tex2d = www.texture;
         if (!local && string.IsNullOrEmpty(www.error))
         {
-            string iconPath1 = GetLocalImagePath(url);
+            string iconPath = GetLocalImagePath(url);
             byte[] bytes = tex2d.EncodeToPNG();
-            File.WriteAllBytes(iconPath1, bytes);
+            File.WriteAllBytes(iconPath, bytes);
         }
 
 
 
 
         //创建精灵并赋值
-        Sprite m_sprite = Sprite.Create(tex2d, new Rect(0, 0, tex2d.width, tex2d.height), new Vector2(0.5f, 0.5f));
-        image.sprite = m_sprite;
+        Sprite sprite = Sprite.Create(tex2d, new Rect(0, 0, tex2d.width, tex2d.height), new Vector2(0.5f, 0.5f));
+        image.sprite = sprite;
         image.enabled = true;
         resourceIcon.SetActive(true);
     }
@@ -974,29 +974,29 @@ public class IOSMainScript : MonoBehaviour
                 InitUI();
                 currentResource = jsonStr;
 
-                JObject oJO = JsonConvert.DeserializeObject<JObject>(jsonStr);
+                JObject reply = JsonConvert.DeserializeObject<JObject>(jsonStr);
 
 
-                string iconUrl = oJO["info"]["category_image"].Value<string>();
-
-
-
+                string iconUrl = reply["info"]["category_image"].Value<string>();
 
 
 
-                Debug.Log("当前阅读进度" + oJO["info"]["category_id"].Value<int>());
 
-                currentOrder = oJO["info"]["cat_order"].Value<int>();
-                currentId = oJO["info"]["category_id"].Value<int>();
+
+
+                Debug.Log("当前阅读进度" + reply["info"]["category_id"].Value<int>());
+
+                currentOrder = reply["info"]["cat_order"].Value<int>();
+                currentId = reply["info"]["category_id"].Value<int>();
                 Debug.Log("currenrId ==== " + currentId);
-                currentCategoryType = oJO["info"]["cat_type"].Value<string>();
+                currentCategoryType = reply["info"]["cat_type"].Value<string>();
                 currentPosition = str;
                 if (str == "1")
                 {
-                    if (oJO["info"]["cat_type"].Value<int>() == 1)
+                    if (reply["info"]["cat_type"].Value<int>() == 1)
                     {
                         currentCategoryType = "1";
-                        JArray jsonArray = oJO["info"]["resources"].Value<JArray>();
+                        JArray jsonArray = reply["info"]["resources"].Value<JArray>();
                         reouceList = jsonArray;
                         Debug.Log("单词跟读 listStr == " + jsonArray.Count);
                         Gendu = string.Empty;
@@ -1021,7 +1021,7 @@ public class IOSMainScript : MonoBehaviour
                     else
                     {
                         currentCategoryType = "2";
-                        JArray jsonArray = oJO["info"]["resources"].Value<JArray>();
+                        JArray jsonArray = reply["info"]["resources"].Value<JArray>();
                         reouceList = jsonArray;
                         Debug.Log("句子 listStr == " + jsonArray.Count);
                         DuihuauJson = string.Empty;
@@ -1044,10 +1044,10 @@ public class IOSMainScript : MonoBehaviour
                 }
                 else if (str == "2")
                 {
-                    if (oJO["info"]["cat_type"].Value<int>() == 1)
+                    if (reply["info"]["cat_type"].Value<int>() == 1)
                     {
                         currentCategoryType = "1";
-                        JArray jsonArray = oJO["info"]["resources"].Value<JArray>();
+                        JArray jsonArray = reply["info"]["resources"].Value<JArray>();
                         reouceList = jsonArray;
                         Debug.Log("看图说话 listStr == " + jsonArray.Count);
                         KantuShuohua = string.Empty;
@@ -1088,8 +1088,8 @@ public class IOSMainScript : MonoBehaviour
             JObject obj = SingletonMonoBehaviour<MethodManager>.Instance.ToJObject(jsonStr);
             if (obj != null)
             {
-                JObject oJO = JsonConvert.DeserializeObject<JObject>(jsonStr);
-                JArray jsonArray = oJO["info"].Value<JArray>();
+                JObject reply = JsonConvert.DeserializeObject<JObject>(jsonStr);
+                JArray jsonArray = reply["info"].Value<JArray>();
                 orderIndexArray.Clear();   // this mode's order only
                 for (int i = 0; i < jsonArray.Count; i++)
                 {
@@ -1119,20 +1119,20 @@ public class IOSMainScript : MonoBehaviour
                 InitUI();
                 currentResource = jsonStr;
 
-                JObject oJO = JsonConvert.DeserializeObject<JObject>(jsonStr);
-                string iconUrl = oJO["info"]["category_image"].Value<string>();
+                JObject reply = JsonConvert.DeserializeObject<JObject>(jsonStr);
+                string iconUrl = reply["info"]["category_image"].Value<string>();
 
-                currentId = oJO["info"]["category_id"].Value<int>();
-                currentOrder = oJO["info"]["cat_order"].Value<int>();
+                currentId = reply["info"]["category_id"].Value<int>();
+                currentOrder = reply["info"]["cat_order"].Value<int>();
                 Debug.Log("currentId ==== " + currentId);
-                currentCategoryType = oJO["info"]["cat_type"].Value<string>();
+                currentCategoryType = reply["info"]["cat_type"].Value<string>();
 
                 if (currentCategoryType == "1")
                 {
                     if (currentPosition == "2")
                     {
 
-                        JArray jsonArray = oJO["info"]["resources"].Value<JArray>();
+                        JArray jsonArray = reply["info"]["resources"].Value<JArray>();
                         reouceList = jsonArray;
                         Debug.Log("看图说话 listStr == " + jsonArray.Count);
                         KantuShuohua = string.Empty;
@@ -1155,7 +1155,7 @@ public class IOSMainScript : MonoBehaviour
                     }
                     else
                     {
-                        JArray jsonArray = oJO["info"]["resources"].Value<JArray>();
+                        JArray jsonArray = reply["info"]["resources"].Value<JArray>();
                         reouceList = jsonArray;
                         Debug.Log("单词跟读 listStr == " + jsonArray.Count);
                         Gendu = string.Empty;
@@ -1179,7 +1179,7 @@ public class IOSMainScript : MonoBehaviour
                 }
                 else
                 {
-                    JArray jsonArray = oJO["info"]["resources"].Value<JArray>();
+                    JArray jsonArray = reply["info"]["resources"].Value<JArray>();
                     reouceList = jsonArray;
                     Debug.Log("句子 listStr == " + jsonArray.Count);
                     DuihuauJson = string.Empty;
@@ -1224,21 +1224,21 @@ public class IOSMainScript : MonoBehaviour
                 XSOther.StopRecord();
                 InitUI();
                 currentResource = jsonStr;
-                JObject oJO = JsonConvert.DeserializeObject<JObject>(jsonStr);
-                string iconUrl = oJO["info"]["category_image"].Value<string>();
+                JObject reply = JsonConvert.DeserializeObject<JObject>(jsonStr);
+                string iconUrl = reply["info"]["category_image"].Value<string>();
 
-                currentId = oJO["info"]["category_id"].Value<int>();
+                currentId = reply["info"]["category_id"].Value<int>();
                 Debug.Log("currentId ==== " + currentId);
-                currentOrder = oJO["info"]["cat_order"].Value<int>();
-                currentCategoryType = oJO["info"]["cat_type"].Value<string>();
+                currentOrder = reply["info"]["cat_order"].Value<int>();
+                currentCategoryType = reply["info"]["cat_type"].Value<string>();
                 if (currentCategoryType == "1")
                 {
                     if (currentPosition == "2")
                     {
 
-                        currentTTs1 = "让我们进行" + oJO["info"]["category_name"].Value<string>() + "分类单词的阅读吧";
+                        currentTTs1 = "让我们进行" + reply["info"]["category_name"].Value<string>() + "分类单词的阅读吧";
 
-                        JArray jsonArray = oJO["info"]["resources"].Value<JArray>();
+                        JArray jsonArray = reply["info"]["resources"].Value<JArray>();
                         Debug.Log("看图说话 listStr == " + jsonArray.Count);
                         reouceList = jsonArray;
                         KantuShuohua = string.Empty;
@@ -1262,9 +1262,9 @@ public class IOSMainScript : MonoBehaviour
                     }
                     else
                     {
-                        currentTTs1 = "让我们进行" + oJO["info"]["category_name"].Value<string>() + "分类单词的阅读吧";
+                        currentTTs1 = "让我们进行" + reply["info"]["category_name"].Value<string>() + "分类单词的阅读吧";
 
-                        JArray jsonArray = oJO["info"]["resources"].Value<JArray>();
+                        JArray jsonArray = reply["info"]["resources"].Value<JArray>();
                         reouceList = jsonArray;
                         Debug.Log("单词跟读 listStr == " + jsonArray.Count);
                         Gendu = string.Empty;
@@ -1289,11 +1289,11 @@ public class IOSMainScript : MonoBehaviour
                 }
                 else
                 {
-                    JArray jsonArray = oJO["info"]["resources"].Value<JArray>();
+                    JArray jsonArray = reply["info"]["resources"].Value<JArray>();
                     reouceList = jsonArray;
                     Debug.Log("句子 listStr == " + jsonArray.Count);
                     DuihuauJson = string.Empty;
-                    currentTTs1 = "让我们进行" + oJO["info"]["category_name"].Value<string>() + "分类的对话练习吧";
+                    currentTTs1 = "让我们进行" + reply["info"]["category_name"].Value<string>() + "分类的对话练习吧";
                     for (int i = 0; i < jsonArray.Count; i++)
                     {
                         JObject jsonData = JsonConvert.DeserializeObject<JObject>(jsonArray[i].ToString());
