@@ -76,7 +76,7 @@ public class PlayVideoView : SingletonMonoBehaviour<PlayVideoView>
     {
         rawImage.enabled = true;
         rawImage.texture = videoTexture;
-        videoObject.GetComponent<AspectRatioFitter>().aspectRatio = (float)videoTexture.width / (float)videoTexture.height;
+        videoObject.GetComponent<AspectRatioFitter>().aspectRatio = (float)videoTexture.width / videoTexture.height;
 
         if (_skipTime != -1)
         {
@@ -98,8 +98,8 @@ public class PlayVideoView : SingletonMonoBehaviour<PlayVideoView>
             sequence = DOTween.Sequence();
             if (endEffect.Contains("A"))
             {
-                string[] dd = endEffect.Split(',');
-                AlphaEffect(dd, 1, OnEndNode);
+                string[] effectParts = endEffect.Split(',');
+                AlphaEffect(effectParts, 1, OnEndNode);
             }
             else
             {
@@ -128,8 +128,7 @@ public class PlayVideoView : SingletonMonoBehaviour<PlayVideoView>
         EndCallBack = endCallBack;
         Debug.Log("PlayVideo src = " +source);
         _skipTime = skiptime;
-        string finalPath = source;
-        vPlayer.url = finalPath;
+        vPlayer.url = source;
         rawImage.enabled = false;
         IsSkip = isSkip;
     }
@@ -155,10 +154,9 @@ public class PlayVideoView : SingletonMonoBehaviour<PlayVideoView>
 
         _skipTime = skiptime;
         //文件夹路径
-        string p = Path.Combine(FileManager.PackagePath, string.Format("{0}/{1}", GlobalVars.currReadBook.bookID, source));
-        DebugLogManager.DebugInfo("video finalPath = " +p);
-        string finalPath = "file://" + p;
-        vPlayer.url = finalPath;
+        string path = Path.Combine(FileManager.PackagePath, string.Format("{0}/{1}", GlobalVars.currReadBook.bookID, source));
+        DebugLogManager.DebugInfo("video finalPath = " +path);
+        vPlayer.url = "file://" + path;
         vPlayer.Play();
         rawImage.enabled = false;
 
@@ -173,10 +171,9 @@ public class PlayVideoView : SingletonMonoBehaviour<PlayVideoView>
     {
         
         _skipTime = skiptime;
-        string p = Path.Combine(FileManager.PackagePath, string.Format("{0}/{1}", GlobalVars.currReadBook.bookID, source));
-        DebugLogManager.DebugInfo("video finalPath = " + p);
-        string finalPath = "file://" + p;
-        vPlayer.url = finalPath;
+        string path = Path.Combine(FileManager.PackagePath, string.Format("{0}/{1}", GlobalVars.currReadBook.bookID, source));
+        DebugLogManager.DebugInfo("video finalPath = " + path);
+        vPlayer.url = "file://" + path;
         vPlayer.Play();
         rawImage.enabled = false;
         IsSkip = isSkip;
@@ -263,9 +260,9 @@ public class PlayVideoView : SingletonMonoBehaviour<PlayVideoView>
 
         float currScreenWidth = SingletonMonoBehaviour<CanvasSizeManager>.Instance.GetCanvasWidth();
         float currScreenHeight = SingletonMonoBehaviour<CanvasSizeManager>.Instance.GetCanvasHeight();
-        float f;
-        float f1 = (float)videoWithd;
-        float f2 = (float)videoHeight;
+        float ratio;
+        float width = videoWithd;
+        float height = videoHeight;
 
         if (videoWithd > currScreenWidth && videoHeight > currScreenHeight)
         {
@@ -275,41 +272,41 @@ public class PlayVideoView : SingletonMonoBehaviour<PlayVideoView>
             if (h > currScreenHeight)
             {
                 //按高度 缩放
-                f = (float)f1 / f2;
-                rawImage.rectTransform.sizeDelta = new Vector2(rawImage.rectTransform.sizeDelta.y * f, rawImage.rectTransform.sizeDelta.y);
+                ratio = width / height;
+                rawImage.rectTransform.sizeDelta = new Vector2(rawImage.rectTransform.sizeDelta.y * ratio, rawImage.rectTransform.sizeDelta.y);
             }
             else
             {
                 //按宽度 缩放
-                f = (float)f2 / f1;
-                rawImage.rectTransform.sizeDelta = new Vector2(rawImage.rectTransform.sizeDelta.x, rawImage.rectTransform.sizeDelta.x * f);
+                ratio = height / width;
+                rawImage.rectTransform.sizeDelta = new Vector2(rawImage.rectTransform.sizeDelta.x, rawImage.rectTransform.sizeDelta.x * ratio);
             }
         }
         else if (videoWithd > currScreenWidth)
         {
             //按宽度 缩放
-            f = (float)f2 / f1;
-            rawImage.rectTransform.sizeDelta = new Vector2(rawImage.rectTransform.sizeDelta.x, rawImage.rectTransform.sizeDelta.x * f);
+            ratio = height / width;
+            rawImage.rectTransform.sizeDelta = new Vector2(rawImage.rectTransform.sizeDelta.x, rawImage.rectTransform.sizeDelta.x * ratio);
         }
         else if (videoHeight > currScreenHeight)
         {
             //按高度 缩放
-            f = (float)f1 / f2;
-            rawImage.rectTransform.sizeDelta = new Vector2(rawImage.rectTransform.sizeDelta.y * f, rawImage.rectTransform.sizeDelta.y);
+            ratio = width / height;
+            rawImage.rectTransform.sizeDelta = new Vector2(rawImage.rectTransform.sizeDelta.y * ratio, rawImage.rectTransform.sizeDelta.y);
         }
         else
         {
-            if ((float)f2 / f1 * currScreenWidth > currScreenHeight)
+            if (height / width * currScreenWidth > currScreenHeight)
             {
                 //按高度 缩放
-                f = (float)f1 / f2;
-                rawImage.rectTransform.sizeDelta = new Vector2(rawImage.rectTransform.sizeDelta.y * f, rawImage.rectTransform.sizeDelta.y);
+                ratio = width / height;
+                rawImage.rectTransform.sizeDelta = new Vector2(rawImage.rectTransform.sizeDelta.y * ratio, rawImage.rectTransform.sizeDelta.y);
             }
             else
             {
                 //按宽度 缩放
-                f = (float)f2 / f1;
-                rawImage.rectTransform.sizeDelta = new Vector2(rawImage.rectTransform.sizeDelta.x, rawImage.rectTransform.sizeDelta.x * f);
+                ratio = height / width;
+                rawImage.rectTransform.sizeDelta = new Vector2(rawImage.rectTransform.sizeDelta.x, rawImage.rectTransform.sizeDelta.x * ratio);
             }
         }
         
@@ -324,8 +321,8 @@ public class PlayVideoView : SingletonMonoBehaviour<PlayVideoView>
             sequence = DOTween.Sequence();
             if (startEffect.Contains("A"))
             {
-                string[] dd = startEffect.Split(',');
-                AlphaEffect(dd, 0);
+                string[] effectParts = startEffect.Split(',');
+                AlphaEffect(effectParts, 0);
             }
         }
         
