@@ -257,8 +257,8 @@ public class MyBalanceView : MonoBehaviour{
         DebugLogManager.DebugInfo(jsonStr);
         var jobj = JsonConvert.DeserializeObject<JObject>(jsonStr);
         var userVipInfo = jobj["info"]["user_vip"].Value<JObject>();
-        var vipPackage = (JArray) jobj["info"]["vip_package"].Value<JArray>();
-        var rechargePackage = (JArray) jobj["info"]["recharge_package"].Value<JArray>();
+        var vipPackage = jobj["info"]["vip_package"].Value<JArray>();
+        var rechargePackage = jobj["info"]["recharge_package"].Value<JArray>();
         for (var i = 0; i < rechargePackage.Count && i < PayItemList.Count; i++) {
             var isRecom = rechargePackage[i]["is_recommend"].Value<string>();
             PayItemList[i].SetRechargeData(rechargePackage[i]["package_id"].Value<string>(), rechargePackage[i]["package_name"].Value<string>(),
