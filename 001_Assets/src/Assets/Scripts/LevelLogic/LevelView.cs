@@ -65,9 +65,9 @@ public class LevelView : MonoBehaviour
             }
         }
 
-        JArray jArrOBJ = (JArray)jObj["info"];
-        GlobalVars.levelBookList = jArrOBJ;
-        ShowBookListInfo(jArrOBJ);
+        JArray levelList = (JArray)jObj["info"];
+        GlobalVars.levelBookList = levelList;
+        ShowBookListInfo(levelList);
         UpdateData();
     }
 

@@ -133,11 +133,11 @@ public class Loading : MonoBehaviour
         progressInfo.text = "资源正在为您加载，请稍后..." + _nowprocess + "%";
     }
 
-    public void ShowProgressInfo(uint pro)
+    public void ShowProgressInfo(uint percent)
     {
-        progress.value = pro / 100f;
+        progress.value = percent / 100f;
         UpdateDownLoading(progress.value);   
-        progressInfo.text = "资源正在为您加载，请稍后..."+pro+"%";
+        progressInfo.text = "资源正在为您加载，请稍后..."+percent+"%";
     }
 
     IEnumerator LoadScene()

@@ -168,17 +168,17 @@ public class MapModel : Singleton<MapModel>
     /// </summary>
     public void ShowLevelIconDeal()
     {
-        MapLevelItem[] nameArray = SliderObj.transform.GetComponentsInChildren<MapLevelItem>();
-        if (nameArray.Length > 0)
+        MapLevelItem[] levelItems = SliderObj.transform.GetComponentsInChildren<MapLevelItem>();
+        if (levelItems.Length > 0)
         {
             mapView.IsShowCurLevel = false;
         }
-        for (int i = 0; i < nameArray.Length; i++)
+        for (int i = 0; i < levelItems.Length; i++)
         {
 
-            if (nameArray[i].level == int.Parse(CurLevelId))
+            if (levelItems[i].level == int.Parse(CurLevelId))
             {
-                nameArray[i].ShowCurLevelIcon();
+                levelItems[i].ShowCurLevelIcon();
             }
         }
     }
@@ -284,12 +284,12 @@ public class MapModel : Singleton<MapModel>
     public Vector3 GetLevelOtherSpinePos(string levelId)
     {
         Vector3 v = Vector3.zero;
-        MapLevelItem[] nameArray = SliderObj.transform.GetComponentsInChildren<MapLevelItem>();
-        for (int i = 0; i < nameArray.Length; i++)
+        MapLevelItem[] levelItems = SliderObj.transform.GetComponentsInChildren<MapLevelItem>();
+        for (int i = 0; i < levelItems.Length; i++)
         {
-            if (nameArray[i].level.ToString() == levelId)
+            if (levelItems[i].level.ToString() == levelId)
             {
-                v = nameArray[i].ReturnPosInfo();
+                v = levelItems[i].ReturnPosInfo();
                 break;
             }
         }
@@ -303,31 +303,31 @@ public class MapModel : Singleton<MapModel>
     /// <returns></returns>
     public bool IsSpineRotion(string levelId)
     {
-        bool IsBoolen = false;
-        MapLevelItem[] nameArray = SliderObj.transform.GetComponentsInChildren<MapLevelItem>();
-        for (int i = 0; i < nameArray.Length; i++)
+        bool rotate = false;
+        MapLevelItem[] levelItems = SliderObj.transform.GetComponentsInChildren<MapLevelItem>();
+        for (int i = 0; i < levelItems.Length; i++)
         {
-            if (nameArray[i].level.ToString() == levelId)
+            if (levelItems[i].level.ToString() == levelId)
             {
-                if (i + 1 < nameArray.Length)
+                if (i + 1 < levelItems.Length)
                 {
-                    if (nameArray[i + 1].ReturnPosX() <= nameArray[i].ReturnPosX())
+                    if (levelItems[i + 1].ReturnPosX() <= levelItems[i].ReturnPosX())
                     {
-                        IsBoolen = true;
+                        rotate = true;
                     }
                     else
                     {
-                        IsBoolen = false;
+                        rotate = false;
                     }
                 }
                 else
                 {
-                    IsBoolen = false;
+                    rotate = false;
                 }
                 break;
             }
         }
-        return IsBoolen;
+        return rotate;
     }
 
     public void SetImageSize(Texture2D tex, CircleImage Icon, float InitWidth, float InitHeigh)
@@ -335,51 +335,51 @@ public class MapModel : Singleton<MapModel>
         Icon.rectTransform.sizeDelta = new Vector2(InitWidth, InitHeigh);
         float NewWidth = InitWidth;
         float NewHeigh = InitHeigh;
-		float sizeData;
-		float temp;
+		float widthRatio;
+		float heightRatio;
 
         if (tex.width > NewWidth && tex.height > NewHeigh)
         {
             float SetHeigh = NewWidth / tex.width * tex.height;
             if (SetHeigh > NewHeigh)
             {
-                sizeData = (float)tex.width / tex.height;
+                widthRatio = (float)tex.width / tex.height;
 
 
                 Icon.sprite = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(Icon.rectTransform.pivot.x, Icon.rectTransform.pivot.y));
-                Icon.rectTransform.sizeDelta = new Vector2(Icon.rectTransform.sizeDelta.y * sizeData, Icon.rectTransform.sizeDelta.y);
+                Icon.rectTransform.sizeDelta = new Vector2(Icon.rectTransform.sizeDelta.y * widthRatio, Icon.rectTransform.sizeDelta.y);
             }
             else
             {
-                temp = (float)tex.height / tex.width;
+                heightRatio = (float)tex.height / tex.width;
                 Icon.sprite = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(Icon.rectTransform.pivot.x, Icon.rectTransform.pivot.y));
-                Icon.rectTransform.sizeDelta = new Vector2(Icon.rectTransform.sizeDelta.x, Icon.rectTransform.sizeDelta.x * temp);
+                Icon.rectTransform.sizeDelta = new Vector2(Icon.rectTransform.sizeDelta.x, Icon.rectTransform.sizeDelta.x * heightRatio);
             }
         }
         else if (tex.width > NewWidth)
         {
-            temp = (float)tex.height / tex.width;
+            heightRatio = (float)tex.height / tex.width;
             Icon.sprite = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(Icon.rectTransform.pivot.x, Icon.rectTransform.pivot.y));
-            Icon.rectTransform.sizeDelta = new Vector2(Icon.rectTransform.sizeDelta.x, Icon.rectTransform.sizeDelta.x * temp);
+            Icon.rectTransform.sizeDelta = new Vector2(Icon.rectTransform.sizeDelta.x, Icon.rectTransform.sizeDelta.x * heightRatio);
         }
         else if (tex.height > NewHeigh)
         {
 
-            sizeData = (float)tex.width / tex.height;
+            widthRatio = (float)tex.width / tex.height;
             Icon.sprite = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(Icon.rectTransform.pivot.x, Icon.rectTransform.pivot.y));
-            Icon.rectTransform.sizeDelta = new Vector2(Icon.rectTransform.sizeDelta.y * sizeData, Icon.rectTransform.sizeDelta.y);
+            Icon.rectTransform.sizeDelta = new Vector2(Icon.rectTransform.sizeDelta.y * widthRatio, Icon.rectTransform.sizeDelta.y);
         }
         else if (((float)tex.height / tex.width) * NewWidth > NewHeigh)
         {
-            sizeData = (float)tex.width / tex.height;
+            widthRatio = (float)tex.width / tex.height;
             Icon.sprite = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(Icon.rectTransform.pivot.x, Icon.rectTransform.pivot.y));
-            Icon.rectTransform.sizeDelta = new Vector2(Icon.rectTransform.sizeDelta.y * sizeData, Icon.rectTransform.sizeDelta.y);
+            Icon.rectTransform.sizeDelta = new Vector2(Icon.rectTransform.sizeDelta.y * widthRatio, Icon.rectTransform.sizeDelta.y);
         }
         else
         {
-            temp = (float)tex.height / tex.width;
+            heightRatio = (float)tex.height / tex.width;
             Icon.sprite = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(Icon.rectTransform.pivot.x, Icon.rectTransform.pivot.y));
-            Icon.rectTransform.sizeDelta = new Vector2(Icon.rectTransform.sizeDelta.x, Icon.rectTransform.sizeDelta.x * temp);
+            Icon.rectTransform.sizeDelta = new Vector2(Icon.rectTransform.sizeDelta.x, Icon.rectTransform.sizeDelta.x * heightRatio);
         }
     }
 }

@@ -57,8 +57,8 @@ public class MapPassItemInfo : UILoopGridItem
 	{
 		Texture2D texturePic = www.texture;
 		Icon.rectTransform.sizeDelta = new Vector2(texturePic.width,texturePic.height);
-		Sprite s = Sprite.Create (texturePic, new Rect (0, 0, texturePic.width, texturePic.height), new Vector2(0.5f, 0.5f));
-		Icon.sprite = s;
+		Sprite sprite = Sprite.Create (texturePic, new Rect (0, 0, texturePic.width, texturePic.height), new Vector2(0.5f, 0.5f));
+		Icon.sprite = sprite;
 	}
 
 

@@ -38,8 +38,8 @@ public class MapPassView : MonoBehaviour
     {
 		for (int i = mUILoopGrid.transform.childCount, j = 0; j < i; j++)
 		{
-			MapPassItemInfo itemP = mUILoopGrid.transform.GetChild(j).GetComponent<MapPassItemInfo>();
-            itemP.UpdateData(j);
+			MapPassItemInfo item = mUILoopGrid.transform.GetChild(j).GetComponent<MapPassItemInfo>();
+            item.UpdateData(j);
 		}
     }
 }

@@ -178,8 +178,8 @@ public class SchoolReportModel : Singleton<SchoolReportModel>
 
         if (data.Contains(","))
         {
-            string[] Array = data.Split(',');
-            int score = int.Parse(Array[1].ToString());
+            string[] parts = data.Split(',');
+            int score = int.Parse(parts[1].ToString());
             Debug.Log("跟读题===" + data + "=====" + score);
             if (score < 60)
             {

@@ -259,9 +259,9 @@ public class ReadTreeMapItem : MonoBehaviour {
     }
 
     private void WWWCallBack(WWW www) {
-        Texture2D UTexture = www.texture;
-        BookIcon.rectTransform.sizeDelta = new Vector2(UTexture.width , UTexture.height );
-        Sprite sprite = Sprite.Create(UTexture, new Rect(0, 0, UTexture.width, UTexture.height), new Vector2(0.5f, 0.5f));
+        Texture2D texture = www.texture;
+        BookIcon.rectTransform.sizeDelta = new Vector2(texture.width , texture.height );
+        Sprite sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
         BookIcon.sprite = sprite;
         ImageEffectManager.Instance.GetImageData(BookIcon, BookFrame.rectTransform.sizeDelta.x, BookFrame.rectTransform.sizeDelta.y);
         BookIcon.gameObject.SetActive(true);

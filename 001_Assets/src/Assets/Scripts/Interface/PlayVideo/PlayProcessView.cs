@@ -106,13 +106,13 @@ public class PlayProcessView : MonoBehaviour {
     {
         InitState();
     }
-    public void ValueChange(float pro)
+    public void ValueChange(float progress)
     {
         //本人手动拉动点点
         if (touchView.IsPress)
         {
-            Debug.Log("手动=="+pro);
-            mMediaPlayerController.Seek = mMediaPlayerController.Duration * pro;
+            Debug.Log("手动=="+progress);
+            mMediaPlayerController.Seek = mMediaPlayerController.Duration * progress;
         }
     }
 
@@ -157,9 +157,9 @@ public class PlayProcessView : MonoBehaviour {
         mMediaPlayerController.Seek = 0;
         mMediaPlayerController.Pause();
     }
-    void EventCallback(bool b)
+    void EventCallback(bool isPressed)
     {
-        if (b)
+        if (isPressed)
         {
             mMediaPlayerController.Seek = mMediaPlayerController.Duration * Process.value;
             OnClickPause();

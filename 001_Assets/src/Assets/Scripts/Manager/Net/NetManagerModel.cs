@@ -15,19 +15,19 @@ public class NetManagerModel : Singleton<NetManagerModel>
     public void GetPageFinishDataCall(string text)
     {
         DebugLogManager.DebugInfo(text);
-        JObject dataURL = JsonConvert.DeserializeObject<JObject>(text);
-        if (dataURL["errorcode"].Value<int>() != 0)
+        JObject reply = JsonConvert.DeserializeObject<JObject>(text);
+        if (reply["errorcode"].Value<int>() != 0)
         {
-            SingletonMonoBehaviour<MethodManager>.Instance.OpenErrorInfo(dataURL["msg"].Value<string>());
+            SingletonMonoBehaviour<MethodManager>.Instance.OpenErrorInfo(reply["msg"].Value<string>());
             return;
         }
         else
         {
-            if (dataURL["info"]["action"].Value<string>() == "game")
+            if (reply["info"]["action"].Value<string>() == "game")
             {
                 Singleton<UserDataManageModel>.Instance.Book_UserData2();
                 Singleton<MapModel>.Instance.IsEnterMap = true;
-                JObject gameInfo = dataURL["info"]["game_info"].Value<JObject>();
+                JObject gameInfo = reply["info"]["game_info"].Value<JObject>();
                 Singleton<MapModel>.Instance.CurGameId = gameInfo["game_id"].Value<string>();
                 Singleton<MapModel>.Instance.LastLevelId = gameInfo["before_level_no"].Value<string>();
                 Singleton<MapModel>.Instance.CurLevelId = gameInfo["after_level_no"].Value<string>();
@@ -75,19 +75,19 @@ public class NetManagerModel : Singleton<NetManagerModel>
                     Singleton<MapModel>.Instance.IsUpgrade = true;
                 }
             }
-            else if (dataURL["info"]["action"].Value<string>() == "read")
+            else if (reply["info"]["action"].Value<string>() == "read")
             {
                 Singleton<UserDataManageModel>.Instance.Book_UserData8();
                 Singleton<MapModel>.Instance.IsEnterMap = false;
                 DebugLogManager.DebugInfo("去阅读");
             }
         }
-        if (dataURL["info"]["scene_info"].Value<JObject>() != null)
+        if (reply["info"]["scene_info"].Value<JObject>() != null)
         {
-            JObject scene_infor = dataURL["info"]["scene_info"].Value<JObject>();
-            url = scene_infor["scene_img_url"].Value<string>();
-            masterUrl = scene_infor["scene_monster"].Value<string>();
-            masterName = scene_infor["scene_monster_name"].Value<string>();
+            JObject sceneInfo = reply["info"]["scene_info"].Value<JObject>();
+            url = sceneInfo["scene_img_url"].Value<string>();
+            masterUrl = sceneInfo["scene_monster"].Value<string>();
+            masterName = sceneInfo["scene_monster_name"].Value<string>();
         }
     }
     /// <summary>
@@ -97,10 +97,10 @@ public class NetManagerModel : Singleton<NetManagerModel>
     public void ReadComplete(string str)
     {
         Debug.Log("阅读完成数据=="+str);
-        JObject dataURL = SingletonMonoBehaviour<MethodManager>.Instance.ToJObject(str);
-        if (dataURL != null)
+        JObject reply = SingletonMonoBehaviour<MethodManager>.Instance.ToJObject(str);
+        if (reply != null)
         {
-            if (dataURL["info"]["is_upgrade"].Value<int>() == 1)
+            if (reply["info"]["is_upgrade"].Value<int>() == 1)
             {
                 //关卡升级
                 Singleton<UserDataManageModel>.Instance.Book_UserData25();
@@ -109,14 +109,14 @@ public class NetManagerModel : Singleton<NetManagerModel>
                 UpgradeView upgradeView = ResManager.GetInstance().GetCompentForID<UpgradeView>((int)ModuleID.UpgradeUI);
                 if (Singleton<BuyBookZIPModel>.Instance.bookType == BookType.NormalBook)
                 {
-                    upgradeView.SetInfo(dataURL["info"]["upgrade_info"].Value<JObject>(), UpgradCallBack);
+                    upgradeView.SetInfo(reply["info"]["upgrade_info"].Value<JObject>(), UpgradCallBack);
                 }
                 else
                 {
-                    upgradeView.SetInfo(dataURL["info"]["upgrade_info"].Value<JObject>(), ShowAward);
+                    upgradeView.SetInfo(reply["info"]["upgrade_info"].Value<JObject>(), ShowAward);
                 }
              
-                GlobalVars.UserDatas.UserLevel = dataURL["info"]["upgrade_info"]["child_level"].Value<int>(); 
+                GlobalVars.UserDatas.UserLevel = reply["info"]["upgrade_info"]["child_level"].Value<int>(); 
             }
             else
             {
@@ -130,8 +130,8 @@ public class NetManagerModel : Singleton<NetManagerModel>
                 }
             }
 
-            GlobalVars.UserDatas.UserTotalProcess = dataURL["info"]["progress_info"]["upgrade_star_total_num"].Value<int>();
-            GlobalVars.UserDatas.UserCurProcess = dataURL["info"]["progress_info"]["upgrade_star_read_num"].Value<int>();
+            GlobalVars.UserDatas.UserTotalProcess = reply["info"]["progress_info"]["upgrade_star_total_num"].Value<int>();
+            GlobalVars.UserDatas.UserCurProcess = reply["info"]["progress_info"]["upgrade_star_read_num"].Value<int>();
 
         }
     }
@@ -143,20 +143,20 @@ public class NetManagerModel : Singleton<NetManagerModel>
     void AwardCallBack(string str)
     {
         Debug.Log("奖励数据="+str);
-        JObject dataURL = JsonConvert.DeserializeObject<JObject>(str);
-        if (dataURL["errorcode"].Value<int>() == 0)
+        JObject reply = JsonConvert.DeserializeObject<JObject>(str);
+        if (reply["errorcode"].Value<int>() == 0)
         {
-            Singleton<CoverModel>.Instance.IconURL = dataURL["info"]["book_reward"]["book_cover"].Value<string>();
+            Singleton<CoverModel>.Instance.IconURL = reply["info"]["book_reward"]["book_cover"].Value<string>();
             UpgradCallBack();
 
-            GlobalVars.UserDatas.UserGold = dataURL["info"]["now_user_money"].Value<int>();
+            GlobalVars.UserDatas.UserGold = reply["info"]["now_user_money"].Value<int>();
             //维护状态0 不维护 1未维护 2已维护
-            string maintaincode = dataURL["maintaincode"].Value<string>();
+            string maintaincode = reply["maintaincode"].Value<string>();
             if (maintaincode != "0")
             {
-                string maintain_notice = dataURL["maintain_notice"].Value<string>();
-                string maintain_publisher = dataURL["maintain_publisher"].Value<string>();
-                string maintain_publish_time = dataURL["maintain_publish_time"].Value<string>();
+                string maintain_notice = reply["maintain_notice"].Value<string>();
+                string maintain_publisher = reply["maintain_publisher"].Value<string>();
+                string maintain_publish_time = reply["maintain_publish_time"].Value<string>();
                 if (maintaincode=="1"|| maintaincode == "2")
                 {
                     Singleton<NoticeModel>.Instance.OpenNotice(maintaincode, maintain_notice, maintain_publisher, maintain_publish_time);
@@ -177,10 +177,10 @@ public class NetManagerModel : Singleton<NetManagerModel>
     void GetBattleInfoCallBack(string str)
     {
         DebugLogManager.DebugInfo("战斗场景数据信息="+str);
-        JObject dataURL = SingletonMonoBehaviour<MethodManager>.Instance.ToJObject(str);
-        if (dataURL != null)
+        JObject reply = SingletonMonoBehaviour<MethodManager>.Instance.ToJObject(str);
+        if (reply != null)
         {
-            JObject data = dataURL["info"].Value<JObject>();
+            JObject data = reply["info"].Value<JObject>();
             url = data["scene_img_url"].Value<string>();
             masterUrl = data["scene_monster"].Value<string>();
             masterName = data["scene_monster_name"].Value<string>();

@@ -72,11 +72,11 @@ public class LoadingView : MonoBehaviour
         }
     }
 
-    void ShowProgressInfo(uint pro)
+    void ShowProgressInfo(uint percent)
     {
-        progress.value = pro/100f;
-        progressInfo.text = "资源正在为您加载，请稍后..." + pro+"%";
-        if (pro == 100)
+        progress.value = percent/100f;
+        progressInfo.text = "资源正在为您加载，请稍后..." + percent+"%";
+        if (percent == 100)
         {
             Singleton<PanelManager>.Instance.ClosePanel((int)ModuleID.LoadingUI);
             Singleton<PanelManager>.Instance.OpenPanel((int)ModuleID.MapUI);

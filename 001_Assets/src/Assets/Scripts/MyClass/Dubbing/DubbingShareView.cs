@@ -37,10 +37,10 @@ public class DubbingShareView : MonoBehaviour {
 
     void ShareCallBack(string str)
     {
-        JObject JInfo = SingletonMonoBehaviour<MethodManager>.Instance.ToJObject(str, null);
-        if (JInfo != null)
+        JObject reply = SingletonMonoBehaviour<MethodManager>.Instance.ToJObject(str, null);
+        if (reply != null)
         {
-            this.JInfo = JInfo["info"].Value<JObject>();
+            this.JInfo = reply["info"].Value<JObject>();
         }
     }
 

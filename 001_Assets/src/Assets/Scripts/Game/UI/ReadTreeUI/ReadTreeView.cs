@@ -135,39 +135,39 @@ public class ReadTreeView : MonoBehaviour
     }
     private void GetTreePos(bool isUp)
     {
-        RectTransform _obj = null;
-        float _y = 0;
+        RectTransform page = null;
+        float pageY = 0;
         if (isUp)  //向上
         {
-            _obj = GetQueueObj();  //右向左拿
-            CurQueueTreeObj = _obj.gameObject;
-            _y = CurTreeIndex * SingletonMonoBehaviour<CanvasSizeManager>.Instance.GetCanvasHeight();  //当前展示第几页     //当前页为第二页是向上滑，此时Queue[1],CurTreeIndex=2,需要移动的距离为2个高度
+            page = GetQueueObj();  //右向左拿
+            CurQueueTreeObj = page.gameObject;
+            pageY = CurTreeIndex * SingletonMonoBehaviour<CanvasSizeManager>.Instance.GetCanvasHeight();  //当前展示第几页     //当前页为第二页是向上滑，此时Queue[1],CurTreeIndex=2,需要移动的距离为2个高度
             ++CurTreeIndex;
         }
         else
         {
             if (CurTreeIndex > 2)
             {
-                _obj = GetQueueObj();  //右拿下发数据
-                CurQueueTreeObj = _obj.gameObject;
+                page = GetQueueObj();  //右拿下发数据
+                CurQueueTreeObj = page.gameObject;
             }
             else  //第一页，下没有数据物体
             {
                 CurQueueTreeObj = null;
             }
-            _y = (CurTreeIndex-2) * SingletonMonoBehaviour<CanvasSizeManager>.Instance.GetCanvasHeight();
+            pageY = (CurTreeIndex-2) * SingletonMonoBehaviour<CanvasSizeManager>.Instance.GetCanvasHeight();
             --CurTreeIndex;
         }
 
-        if (_obj != null)   //不是第一页
+        if (page != null)   //不是第一页
         {
-            _obj.localPosition = new Vector3(0, _y, 0);
-            _obj.gameObject.SetActive(true);  //显示对象
+            page.localPosition = new Vector3(0, pageY, 0);
+            page.gameObject.SetActive(true);  //显示对象
         }
 
         UpdateTreeData();
         UpdateNextData();  //更新下一页数据
-        TreeMove(_y);
+        TreeMove(pageY);
         if (CurTreeIndex <= Singleton<ReadTreeModel>.Instance.GiftBoxList.Count)
             GetCurMapInfo(Singleton<ReadTreeModel>.Instance.GiftBoxList[CurTreeIndex - 1]);
     }
