@@ -38,9 +38,8 @@ public class SchoolReportModel : Singleton<SchoolReportModel>
         {
             rate = RightClickNum / TotalClickNum * 100;
         }
-        string result = rate.ToString("#0.00") + "%";
 
-        return result;
+        return rate.ToString("#0.00") + "%";
     }
 
     /// <summary>
