@@ -38,9 +38,8 @@ public class SchoolReportModel : Singleton<SchoolReportModel>
         {
             rate = RightClickNum / TotalClickNum * 100;
         }
-        string result = rate.ToString("#0.00") + "%";
 
-        return result;
+        return rate.ToString("#0.00") + "%";
     }
 
     /// <summary>
@@ -178,8 +177,8 @@ public class SchoolReportModel : Singleton<SchoolReportModel>
 
         if (data.Contains(","))
         {
-            string[] Array = data.Split(',');
-            int score = int.Parse(Array[1].ToString());
+            string[] parts = data.Split(',');
+            int score = int.Parse(parts[1].ToString());
             Debug.Log("跟读题===" + data + "=====" + score);
             if (score < 60)
             {

@@ -72,15 +72,15 @@ public class LoadingView : MonoBehaviour
         }
     }
 
-    void ShowProgressInfo(uint pro)
+    void ShowProgressInfo(uint percent)
     {
-        progress.value = pro/100f;
-        progressInfo.text = "资源正在为您加载，请稍后..." + pro+"%";
-        if (pro == 100)
+        progress.value = percent/100f;
+        progressInfo.text = "资源正在为您加载，请稍后..." + percent+"%";
+        if (percent == 100)
         {
-            Singleton<PanelManager>.Instance.ClosePanel(0);
-            Singleton<PanelManager>.Instance.OpenPanel(8);
-            MapView mapView = ResManager.GetInstance().GetCompentForID<MapView>(8);
+            Singleton<PanelManager>.Instance.ClosePanel((int)ModuleID.LoadingUI);
+            Singleton<PanelManager>.Instance.OpenPanel((int)ModuleID.MapUI);
+            MapView mapView = ResManager.GetInstance().GetCompentForID<MapView>((int)ModuleID.MapUI);
             mapView.SetInfo(Singleton<MapModel>.Instance.MapData);
         }
     }

@@ -37,16 +37,16 @@ public class DubbingShareView : MonoBehaviour {
 
     void ShareCallBack(string str)
     {
-        JObject JInfo = SingletonMonoBehaviour<MethodManager>.Instance.ToJObject(str, null);
-        if (JInfo != null)
+        JObject reply = SingletonMonoBehaviour<MethodManager>.Instance.ToJObject(str, null);
+        if (reply != null)
         {
-            this.JInfo = JInfo["info"].Value<JObject>();
+            this.JInfo = reply["info"].Value<JObject>();
         }
     }
 
     void OnClickClose()
     {
-        Singleton<PanelManager>.Instance.ClosePanel(77);
+        Singleton<PanelManager>.Instance.ClosePanel((int)ModuleID.DubbingShareUI);
         SingletonMonoBehaviour<MethodManager>.Instance.LoadSceneManager(GlobalVars.SCANNER_SCENE, true, false);
     }
 
