@@ -29,7 +29,7 @@ public class NetErrorView : MonoBehaviour {
         if (Singleton<NetManagerModel>.Instance.IsInRead) {
             AudioManager.Instance.StopAudio();
         }
-        PanelManager.Instance.ClosePanel(28);
+        PanelManager.Instance.ClosePanel((int)ModuleID.NetErrorUI);
         TimerObjManager.Instance.IsShowNetError = false;
         OpenSDKController.Instance.GoToSetting();//go to set net
     }

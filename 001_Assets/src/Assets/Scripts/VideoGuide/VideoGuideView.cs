@@ -82,7 +82,7 @@ public class VideoGuideView : MonoBehaviour
 		{
 			Singleton<TaskModel>.Instance.GetTaskResult(1);
 		}
-		if (GuideObj.activeSelf) Singleton<PanelManager>.Instance.ClosePanel(68); //mend: Skip left the guide open
+		if (GuideObj.activeSelf) Singleton<PanelManager>.Instance.ClosePanel((int)ModuleID.VideoGuideUI); //mend: Skip left the guide open
 		Action cb = CallBack; CallBack = null; if (cb != null) cb(); //mend: the opener's callback never ran
 	}
 
@@ -133,7 +133,7 @@ public class VideoGuideView : MonoBehaviour
 			if (response.isDone)
 			{
 				Debug.Log("下载完成");
-				Singleton<PanelManager>.Instance.DeletePanel(46);
+				Singleton<PanelManager>.Instance.DeletePanel((int)ModuleID.WaitLoadingUI);
 				byte[] data = response.getData<byte[]>();
 				string extensionName = string.Empty;
 				extensionName = "mp4";
@@ -161,9 +161,9 @@ public class VideoGuideView : MonoBehaviour
 
 	private void PlayVideo(string name)
     {
-		Singleton<PanelManager>.Instance.ClosePanel(81);
-		Singleton<PanelManager>.Instance.OpenPanel(4, true, false, false);
-		PlayVideoView compentForID = ResManager.GetInstance().GetCompentForID<PlayVideoView>(4);
+		Singleton<PanelManager>.Instance.ClosePanel((int)ModuleID.TaskUI);
+		Singleton<PanelManager>.Instance.OpenPanel((int)ModuleID.PlayVideoUI, true, false, false);
+		PlayVideoView compentForID = ResManager.GetInstance().GetCompentForID<PlayVideoView>((int)ModuleID.PlayVideoUI);
 
 		string path = name;
 
@@ -177,7 +177,7 @@ public class VideoGuideView : MonoBehaviour
 		GuideObj.SetActive(false);
 		PromptObj.SetActive(true);
 		WaitEnd();
-		Singleton<PanelManager>.Instance.ClosePanel(4);
+		Singleton<PanelManager>.Instance.ClosePanel((int)ModuleID.PlayVideoUI);
 	}
 
 	private void WaitEnd()

@@ -76,6 +76,6 @@ public class EnglishAchievementView : MonoBehaviour
 
     void OnClickReturn()
     {
-        Singleton<PanelManager>.Instance.ClosePanel(87);
+        Singleton<PanelManager>.Instance.ClosePanel((int)ModuleID.EnglishAchievementUI);
     }
 }

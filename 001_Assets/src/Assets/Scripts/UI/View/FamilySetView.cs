@@ -271,7 +271,7 @@ public class FamilySetView : MonoBehaviour
         }
 
         UpdateUserInfo();
-        MainView mainView = ResManager.GetInstance().GetCompentForID<MainView>(1);
+        MainView mainView = ResManager.GetInstance().GetCompentForID<MainView>((int)ModuleID.LoadMainUI);
         if (mainView != null)
         {
             mainView.UpdateUserInfo();
@@ -358,23 +358,23 @@ public class FamilySetView : MonoBehaviour
         if (Singleton<FamilySetModel>.Instance.IsMainEnter)
         {
             SingletonMonoBehaviour<MethodManager>.Instance.MainCameraState(true, false);
-            MainView mainView = ResManager.GetInstance().GetCompentForID<MainView>(1);
+            MainView mainView = ResManager.GetInstance().GetCompentForID<MainView>((int)ModuleID.LoadMainUI);
             mainView.OpenCloudAI();
             mainView.UpdatePointState();
         }
         else
         {
             Singleton<BuyBookZIPModel>.Instance.FamilySetCallback();
-            Singleton<PanelManager>.Instance.ClosePanel(39);
+            Singleton<PanelManager>.Instance.ClosePanel((int)ModuleID.FamilyDownloadUI);
         }
 
         
-        Singleton<PanelManager>.Instance.ClosePanel(35);
+        Singleton<PanelManager>.Instance.ClosePanel((int)ModuleID.FamilySetUI);
     }
 
     void OnClickGoldBtn()
     {
-        Singleton<PanelManager>.Instance.OpenPanel(54);
+        Singleton<PanelManager>.Instance.OpenPanel((int)UIPlanelID.MyBalanceView);
     }
 
     /// 修改儿童基本信息
@@ -405,8 +405,8 @@ public class FamilySetView : MonoBehaviour
     private void OnClickChannel()
     {
         Singleton<UserDataManageModel>.Instance.Family_UserData13();
-        Singleton<PanelManager>.Instance.OpenPanel(56);
-        FamilyChannelView mFamilyChannelView = ResManager.GetInstance().GetCompentForID<FamilyChannelView>(56);
+        Singleton<PanelManager>.Instance.OpenPanel((int)ModuleID.FamilyChannelUI);
+        FamilyChannelView mFamilyChannelView = ResManager.GetInstance().GetCompentForID<FamilyChannelView>((int)ModuleID.FamilyChannelUI);
         mFamilyChannelView.SetInfo(this);
     }
 
@@ -414,7 +414,7 @@ public class FamilySetView : MonoBehaviour
     void OnClickMyMsg()
     {
         Singleton<UserDataManageModel>.Instance.Family_UserData2();
-        Singleton<PanelManager>.Instance.OpenPanel(36);
+        Singleton<PanelManager>.Instance.OpenPanel((int)ModuleID.FamilyMsgUI);
     }
 
     //账户设置
@@ -447,15 +447,15 @@ public class FamilySetView : MonoBehaviour
     //录音管理
     void OnClickDubbing()
     {
-        Singleton<PanelManager>.Instance.OpenPanel(75);
+        Singleton<PanelManager>.Instance.OpenPanel((int)ModuleID.DubbingListUI);
     }
 
     //选择语言
     void OnClickLanguage()
     {
         Singleton<UserDataManageModel>.Instance.Family_UserData4();
-        Singleton<PanelManager>.Instance.OpenPanel(37);
-        FamilyLanuageView mFamilyLanuageView = ResManager.GetInstance().GetCompentForID<FamilyLanuageView>(37);
+        Singleton<PanelManager>.Instance.OpenPanel((int)ModuleID.FamilyLanuageUI);
+        FamilyLanuageView mFamilyLanuageView = ResManager.GetInstance().GetCompentForID<FamilyLanuageView>((int)ModuleID.FamilyLanuageUI);
         mFamilyLanuageView.SetInfo(this);
     }
 
@@ -463,8 +463,8 @@ public class FamilySetView : MonoBehaviour
     void OnClickEyeProtection()
     {
         Singleton<UserDataManageModel>.Instance.Family_UserData5();
-        Singleton<PanelManager>.Instance.OpenPanel(38);
-        FamilyEyeView mFamilyEyeView = ResManager.GetInstance().GetCompentForID<FamilyEyeView>(38);
+        Singleton<PanelManager>.Instance.OpenPanel((int)ModuleID.FamilyEyeUI);
+        FamilyEyeView mFamilyEyeView = ResManager.GetInstance().GetCompentForID<FamilyEyeView>((int)ModuleID.FamilyEyeUI);
         mFamilyEyeView.SetInfo(this);
     }
 
@@ -472,8 +472,8 @@ public class FamilySetView : MonoBehaviour
     public void OnClickDownloadSet()
     {
         Singleton<UserDataManageModel>.Instance.Family_UserData6();
-        Singleton<PanelManager>.Instance.OpenPanel(39);
-        FamilyDownloadView mFamilyDownloadView = ResManager.GetInstance().GetCompentForID<FamilyDownloadView>(39);
+        Singleton<PanelManager>.Instance.OpenPanel((int)ModuleID.FamilyDownloadUI);
+        FamilyDownloadView mFamilyDownloadView = ResManager.GetInstance().GetCompentForID<FamilyDownloadView>((int)ModuleID.FamilyDownloadUI);
         mFamilyDownloadView.SetInfo(this);
     }
 
@@ -528,7 +528,7 @@ public class FamilySetView : MonoBehaviour
     void OnClickHelp()
     {
         Singleton<UserDataManageModel>.Instance.Family_UserData11();
-        Singleton<PanelManager>.Instance.OpenPanel(44);
+        Singleton<PanelManager>.Instance.OpenPanel((int)ModuleID.HelpUI);
     }
 
     //退出登录
@@ -563,12 +563,12 @@ public class FamilySetView : MonoBehaviour
     {
         Singleton<UserDataManageModel>.Instance.Family_UserData17();
         PayView.PayFrom = 1;
-        Singleton<PanelManager>.Instance.OpenPanel(45);
+        Singleton<PanelManager>.Instance.OpenPanel((int)ModuleID.PayUI);
     }
 
     ///打开阅读记录
     private void OnClickReadRecordBtn()
     {
-        Singleton<PanelManager>.Instance.OpenPanel(61);
+        Singleton<PanelManager>.Instance.OpenPanel((int)ModuleID.FamilyReadUI);
     }
 }

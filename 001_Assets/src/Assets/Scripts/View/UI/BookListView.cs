@@ -348,14 +348,14 @@ public class BookListView : MonoBehaviour {
 
     private void OnClickGoldBtn()
     {
-        Singleton<PanelManager>.Instance.OpenPanel(31, true, false, false);//去赚取鹿币面板
-        FamilyCenterView zhuanqu = ResManager.GetInstance().GetCompentForID<FamilyCenterView>(31);//去赚取鹿币面板
+        Singleton<PanelManager>.Instance.OpenPanel((int)ModuleID.FamilyCenterUI, true, false, false);//去赚取鹿币面板
+        FamilyCenterView zhuanqu = ResManager.GetInstance().GetCompentForID<FamilyCenterView>((int)ModuleID.FamilyCenterUI);//去赚取鹿币面板
         zhuanqu.SetCallBack(GoldCallBack, false);//去赚取鹿币面板返回回调
     }
     //去赚取鹿币面板返回回调
     private void GoldCallBack()
     {
-        Singleton<PanelManager>.Instance.OpenPanel(54, true, false, false);//充值鹿币面板
+        Singleton<PanelManager>.Instance.OpenPanel((int)ModuleID.MyBalanceUI, true, false, false);//充值鹿币面板
     }
 
     //语音播报
