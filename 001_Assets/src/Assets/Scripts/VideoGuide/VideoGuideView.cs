@@ -82,8 +82,8 @@ public class VideoGuideView : MonoBehaviour
 		{
 			Singleton<TaskModel>.Instance.GetTaskResult(1);
 		}
-		if (GuideObj.activeSelf) Singleton<PanelManager>.Instance.ClosePanel((int)ModuleID.VideoGuideUI); //mend: Skip left the guide open
-		Action cb = CallBack; CallBack = null; if (cb != null) cb(); //mend: the opener's callback never ran
+		if (GuideObj.activeSelf) Singleton<PanelManager>.Instance.ClosePanel((int)ModuleID.VideoGuideUI); //Skip also closes the guide
+		Action cb = CallBack; CallBack = null; if (cb != null) cb(); //the opener's callback runs once
 	}
 
 	private void OnClickSuJiao()
