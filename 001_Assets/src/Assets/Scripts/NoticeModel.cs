@@ -11,8 +11,8 @@ public class NoticeModel : Singleton<NoticeModel> {
         if(isMain) {
             if(Code == "2") {
                 PanelManager.Instance.OpenPanel((int)UIPlanelID.NoticeView, false, true, false);
-                NoticeView mr = ResManager.GetInstance().GetCompentForID<NoticeView>((int)UIPlanelID.NoticeView);
-                mr.SetInfo(Code,Content,Team,Time,call);
+                NoticeView noticeView = ResManager.GetInstance().GetCompentForID<NoticeView>((int)UIPlanelID.NoticeView);
+                noticeView.SetInfo(Code,Content,Team,Time,call);
             } else {
                 if(call!=null) { 
                     call();
@@ -21,8 +21,8 @@ public class NoticeModel : Singleton<NoticeModel> {
         } else {
             if(Code == "1") {//it is update version code
                 PanelManager.Instance.OpenPanel((int)UIPlanelID.NoticeView, false, true, false);
-                NoticeView mr = ResManager.GetInstance().GetCompentForID<NoticeView>((int)UIPlanelID.NoticeView);
-                mr.SetInfo(Code,Content,Team,Time);
+                NoticeView noticeView = ResManager.GetInstance().GetCompentForID<NoticeView>((int)UIPlanelID.NoticeView);
+                noticeView.SetInfo(Code,Content,Team,Time);
             }
         }
     }

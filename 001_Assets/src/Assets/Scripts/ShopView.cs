@@ -141,11 +141,11 @@ public class ShopView : MonoBehaviour {
         int n = mUILoopGrid.transform.childCount;
         for (int i = 0; i < n; i++)
         {
-            Transform tempself = mUILoopGrid.transform.GetChild(i);
-            ShopGoodsInfoItem temp = tempself.GetComponent<ShopGoodsInfoItem>();
-            if (temp != null)
+            Transform child = mUILoopGrid.transform.GetChild(i);
+            ShopGoodsInfoItem item = child.GetComponent<ShopGoodsInfoItem>();
+            if (item != null)
             {
-                temp.UpdateInfo();
+                item.UpdateInfo();
             }
         }
 

@@ -218,13 +218,13 @@ public class PayView : MonoBehaviour
   #region 获得购买数据
   public void GetPayData()
   {
-    WWWForm from = new WWWForm();
-    from.AddField("null", "null");
-    Dictionary<string, string> headerDict = new Dictionary<string, string>(from.headers);
+    WWWForm form = new WWWForm();
+    form.AddField("null", "null");
+    Dictionary<string, string> headerDict = new Dictionary<string, string>(form.headers);
     headerDict.Add(GlobalVars.TokenParam, GlobalVars.AUTH_TOKEN);
     headerDict.Add(GlobalVars.LanuageParam, Localization.Instance.CurrentLanguage);
     StartCoroutine(WWWManager.Instance.FastWWW(GlobalVars.BASE_URL + "api/V3/buy/index",
-        headerDict, from.data, SetPay));
+        headerDict, form.data, SetPay));
   }
   #endregion
 

@@ -90,11 +90,11 @@ public class SpellWordView : MonoBehaviour {
     void WWWCallBack(WWW www)
     {
         Debug.Log("加载图片回调");
-        Texture2D text = www.texture;
+        Texture2D texture = www.texture;
 
-        SpellShowImage.rectTransform.sizeDelta = new Vector2(text.width, text.height);
-        Sprite temp = Sprite.Create(text, new Rect(0, 0, text.width, text.height), new Vector2(0.5f, 0.5f));
-        SpellShowImage.sprite = temp;
+        SpellShowImage.rectTransform.sizeDelta = new Vector2(texture.width, texture.height);
+        Sprite sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
+        SpellShowImage.sprite = sprite;
         SingletonMonoBehaviour<ImageEffectManager>.Instance.GetImageData(SpellShowImage, FrameWidth, FrameHeight);
         SpellShowImage.gameObject.SetActive(true);
     }
@@ -119,10 +119,10 @@ public class SpellWordView : MonoBehaviour {
         DebugLogManager.DebugInfo(wordlist.Length.ToString());
         if (wordlist.Length > 4)
         {
-            int temp = wordlist.Length - 4;
+            int extraLetters = wordlist.Length - 4;
 
-            float GridLayoutX = 158 * (1 - temp / 10.0f);
-            float GridLayoutY = 192 * (1 - temp / 10.0f);
+            float GridLayoutX = 158 * (1 - extraLetters / 10.0f);
+            float GridLayoutY = 192 * (1 - extraLetters / 10.0f);
             SpellShowWord.GetComponent<GridLayoutGroup>().cellSize = new Vector2(GridLayoutX, GridLayoutY);
         }
         else
@@ -136,14 +136,14 @@ public class SpellWordView : MonoBehaviour {
         {
             for (int i = 0; i < wordlist.Length; i++)
             {
-                Transform tempdata = SpellShowWord.transform.GetChild(i);
-                tempdata.gameObject.SetActive(true);
-                WordCookItem tempitem = tempdata.GetComponent<WordCookItem>();
-                if (tempitem == null)
+                Transform child = SpellShowWord.transform.GetChild(i);
+                child.gameObject.SetActive(true);
+                WordCookItem item = child.GetComponent<WordCookItem>();
+                if (item == null)
                 {
-                    tempitem = tempdata.gameObject.AddComponent<WordCookItem>();
+                    item = child.gameObject.AddComponent<WordCookItem>();
                 }
-                tempitem.SetInfo(wordlist[i], this);
+                item.SetInfo(wordlist[i], this);
             }
         }
     }
@@ -173,25 +173,25 @@ public class SpellWordView : MonoBehaviour {
             {
                 if (i <= 4)
                 {
-                    Transform tempdata = SpellSelectWord1.transform.GetChild(i);
-                    WordSelectItem tempitem = tempdata.GetComponent<WordSelectItem>();
-                    if (tempitem == null)
+                    Transform child = SpellSelectWord1.transform.GetChild(i);
+                    WordSelectItem item = child.GetComponent<WordSelectItem>();
+                    if (item == null)
                     {
-                        tempitem = tempdata.gameObject.AddComponent<WordSelectItem>();
+                        item = child.gameObject.AddComponent<WordSelectItem>();
                     }
-                    tempitem.SetInfo(tempList[i], this);
-                    tempdata.gameObject.SetActive(true);
+                    item.SetInfo(tempList[i], this);
+                    child.gameObject.SetActive(true);
                 }
                 else
                 {
-                    Transform tempdata = SpellSelectWord2.transform.GetChild(i - 5);
-                    WordSelectItem tempitem = tempdata.GetComponent<WordSelectItem>();
-                    if (tempitem == null)
+                    Transform child = SpellSelectWord2.transform.GetChild(i - 5);
+                    WordSelectItem item = child.GetComponent<WordSelectItem>();
+                    if (item == null)
                     {
-                        tempitem = tempdata.gameObject.AddComponent<WordSelectItem>();
+                        item = child.gameObject.AddComponent<WordSelectItem>();
                     }
-                    tempitem.SetInfo(tempList[i], this);
-                    tempdata.gameObject.SetActive(true);
+                    item.SetInfo(tempList[i], this);
+                    child.gameObject.SetActive(true);
                 }
             }
         }
@@ -202,14 +202,14 @@ public class SpellWordView : MonoBehaviour {
             SpellSelectWord2.SetActive(false);
             for (int i = 0; i < tempList.Count; i++)
             {
-                Transform tempdata = SpellSelectWord.transform.GetChild(i);
-                WordSelectItem tempitem = tempdata.GetComponent<WordSelectItem>();
-                if (tempitem == null)
+                Transform child = SpellSelectWord.transform.GetChild(i);
+                WordSelectItem item = child.GetComponent<WordSelectItem>();
+                if (item == null)
                 {
-                    tempitem = tempdata.gameObject.AddComponent<WordSelectItem>();
+                    item = child.gameObject.AddComponent<WordSelectItem>();
                 }
-                tempitem.SetInfo(tempList[i], this);
-                tempdata.gameObject.SetActive(true);
+                item.SetInfo(tempList[i], this);
+                child.gameObject.SetActive(true);
             }
         }
     }
@@ -297,10 +297,10 @@ public class SpellWordView : MonoBehaviour {
 
     public void GetCookItemState(int index)
     {
-        WordCookItem tempitem = SpellShowWord.transform.GetChild(index).GetComponent<WordCookItem>();
-        if (tempitem != null)
+        WordCookItem item = SpellShowWord.transform.GetChild(index).GetComponent<WordCookItem>();
+        if (item != null)
         {
-            tempitem.ShowWord();
+            item.ShowWord();
         }
     }
 
@@ -310,9 +310,7 @@ public class SpellWordView : MonoBehaviour {
         BoxOutObj.SetActive(true);
         BoxBGBottomObj.SetActive(true);
         SpellShowWord.GetComponent<GridLayoutGroup>().enabled = false;
-        int i = 0;
-
-        StartCoroutine(CookEffectDeal(i));
+        StartCoroutine(CookEffectDeal(0));
     }
 
     IEnumerator CookEffectDeal(int i)

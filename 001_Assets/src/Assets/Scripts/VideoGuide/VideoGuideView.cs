@@ -163,11 +163,9 @@ public class VideoGuideView : MonoBehaviour
     {
 		Singleton<PanelManager>.Instance.ClosePanel((int)ModuleID.TaskUI);
 		Singleton<PanelManager>.Instance.OpenPanel((int)ModuleID.PlayVideoUI, true, false, false);
-		PlayVideoView compentForID = ResManager.GetInstance().GetCompentForID<PlayVideoView>((int)ModuleID.PlayVideoUI);
+		PlayVideoView playVideoView = ResManager.GetInstance().GetCompentForID<PlayVideoView>((int)ModuleID.PlayVideoUI);
 
-		string path = name;
-
-		compentForID.OnLinePlayVideo(path, 5, VideoEnd, true);
+		playVideoView.OnLinePlayVideo(name, 5, VideoEnd, true);
 	}
 
 	private void VideoEnd()

@@ -391,9 +391,9 @@ public class FamilySetView : MonoBehaviour
                 WebPageController.Instance.CloseWebView(false);
                 if (message.Args.ContainsKey("data"))
                 {
-                    string valueA = message.Args["data"];
-                    Debug.Log("Unity Modify Child json = " + valueA);
-                    JObject jobj = Newtonsoft.Json.JsonConvert.DeserializeObject<JObject>(valueA);
+                    string childJson = message.Args["data"];
+                    Debug.Log("Unity Modify Child json = " + childJson);
+                    JObject jobj = Newtonsoft.Json.JsonConvert.DeserializeObject<JObject>(childJson);
                     UpdateModifyInfo(jobj);
                 }
             }

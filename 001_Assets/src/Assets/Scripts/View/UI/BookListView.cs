@@ -284,7 +284,7 @@ public class BookListView : MonoBehaviour {
     }
 
     private void DataGroup(JArray info,int index=0) {
-		List<JObject> jo = new List<JObject>();
+		List<JObject> books = new List<JObject>();
 
 		if (info.Count-index > 4)
 		{
@@ -292,12 +292,12 @@ public class BookListView : MonoBehaviour {
 			{
 				for (int i = index; i < info.Count; i++)
 				{
-					if (jo.Count < 4)
+					if (books.Count < 4)
 					{
-						jo.Add(info[i].Value<JObject>());
+						books.Add(info[i].Value<JObject>());
 					}
 					else {
-						DataList.Add(jo);
+						DataList.Add(books);
 						DataGroup(info, i);
 						break;
 					}
@@ -308,9 +308,9 @@ public class BookListView : MonoBehaviour {
 		{
             for (int i = index; i < info.Count; i++)
             {
-                jo.Add(info[i].Value<JObject>());
+                books.Add(info[i].Value<JObject>());
             }
-            DataList.Add(jo);
+            DataList.Add(books);
 		}
     }
 
