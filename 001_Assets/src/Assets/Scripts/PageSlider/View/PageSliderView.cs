@@ -29,7 +29,7 @@ public class PageSliderView : MonoBehaviour
         for (int i = 0; i < GlobalVars.currReadBook.noMarkerPagesList.Count; i++)
         {
             DebugLogManager.DebugInfo("当前没有识别图页码="+ GlobalVars.currReadBook.noMarkerPagesList[i]);
-            GameObject obj = GameObject.Instantiate(this.PageSliderItem) as GameObject;
+            GameObject obj = GameObject.Instantiate(this.PageSliderItem);
             obj.SetActive(true);
             obj.transform.SetParent(this.PageObj.transform);
             RectTransform rTran = obj.GetComponent<RectTransform>();

@@ -188,7 +188,7 @@ public class FamilySetView : MonoBehaviour
 
             UserLevel.text = GlobalVars.UserDatas.UserLevel.ToString();
             Process.text = GlobalVars.UserDatas.UserCurProcess.ToString() + "/" + GlobalVars.UserDatas.UserTotalProcess.ToString();
-            UserReadProcess.value = (float)GlobalVars.UserDatas.UserCurProcess / (float)GlobalVars.UserDatas.UserTotalProcess;
+            UserReadProcess.value = (float)GlobalVars.UserDatas.UserCurProcess / GlobalVars.UserDatas.UserTotalProcess;
         }
     }
 

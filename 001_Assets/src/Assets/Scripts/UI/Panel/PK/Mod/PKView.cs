@@ -326,8 +326,7 @@ public class PKView : MonoBehaviour
         //设置倒计时
         if (isTime)
         {
-            float time = TotalTime;
-            float curTime = time - (Time.realtimeSinceStartup - startTime);
+            float curTime = TotalTime - (Time.realtimeSinceStartup - startTime);
             if (curTime <= 6 && curTime >= 0)
             {
                 TimeObj.gameObject.SetActive(true);
