@@ -168,12 +168,12 @@ public class PopuLateGrid: MonoBehaviour
     }
 
     //按钮event
-    void btnEvent(GameObject go, int index, int id,int islock)
+    void btnEvent(GameObject go, int index, int id,int isUnlocked)
     {
 
         go.GetComponent<Button>().onClick.AddListener(delegate ()
         {
-            if (islock == 0)
+            if (isUnlocked == 0)
             {
                 var words = "不要着急哦，还没有学到这里呢";
                asrClass.CallStatic("setTTS", words);
