@@ -284,7 +284,7 @@ public class BookListView : MonoBehaviour {
     }
 
     private void DataGroup(JArray info,int index=0) {
-		List<JObject> jo = new List<JObject>();
+		List<JObject> books = new List<JObject>();
 
 		if (info.Count-index > 4)
 		{
@@ -292,12 +292,12 @@ public class BookListView : MonoBehaviour {
 			{
 				for (int i = index; i < info.Count; i++)
 				{
-					if (jo.Count < 4)
+					if (books.Count < 4)
 					{
-						jo.Add(info[i].Value<JObject>());
+						books.Add(info[i].Value<JObject>());
 					}
 					else {
-						DataList.Add(jo);
+						DataList.Add(books);
 						DataGroup(info, i);
 						break;
 					}
@@ -308,9 +308,9 @@ public class BookListView : MonoBehaviour {
 		{
             for (int i = index; i < info.Count; i++)
             {
-                jo.Add(info[i].Value<JObject>());
+                books.Add(info[i].Value<JObject>());
             }
-            DataList.Add(jo);
+            DataList.Add(books);
 		}
     }
 
@@ -348,14 +348,14 @@ public class BookListView : MonoBehaviour {
 
     private void OnClickGoldBtn()
     {
-        Singleton<PanelManager>.Instance.OpenPanel(31, true, false, false);//去赚取鹿币面板
-        FamilyCenterView zhuanqu = ResManager.GetInstance().GetCompentForID<FamilyCenterView>(31);//去赚取鹿币面板
+        Singleton<PanelManager>.Instance.OpenPanel((int)ModuleID.FamilyCenterUI, true, false, false);//去赚取鹿币面板
+        FamilyCenterView zhuanqu = ResManager.GetInstance().GetCompentForID<FamilyCenterView>((int)ModuleID.FamilyCenterUI);//去赚取鹿币面板
         zhuanqu.SetCallBack(GoldCallBack, false);//去赚取鹿币面板返回回调
     }
     //去赚取鹿币面板返回回调
     private void GoldCallBack()
     {
-        Singleton<PanelManager>.Instance.OpenPanel(54, true, false, false);//充值鹿币面板
+        Singleton<PanelManager>.Instance.OpenPanel((int)ModuleID.MyBalanceUI, true, false, false);//充值鹿币面板
     }
 
     //语音播报
