@@ -206,7 +206,7 @@ public class VoiceView : MonoBehaviour
 
 	public void EndNow()
     {
-		Singleton<PanelManager>.Instance.ClosePanel(9);
+		Singleton<PanelManager>.Instance.ClosePanel((int)ModuleID.VoiceUI);
 		if (nodeCallback != null)
 		{
 			nodeCallback(1);
@@ -221,7 +221,7 @@ public class VoiceView : MonoBehaviour
 	private IEnumerator ShowScoreEnd()
     {
 		yield return new WaitForSeconds(1);
-		Singleton<PanelManager>.Instance.ClosePanel(9);
+		Singleton<PanelManager>.Instance.ClosePanel((int)ModuleID.VoiceUI);
 		if (nodeCallback != null)
 		{
 			nodeCallback(1);

@@ -209,7 +209,7 @@ public class BookZIPDetailView : MonoBehaviour {
     }
 
     private void OnClickReturn() {
-        Singleton<PanelManager>.Instance.ClosePanel(85);
+        Singleton<PanelManager>.Instance.ClosePanel((int)ModuleID.BookZIPDetailUI);
         InitStarState();
     }
 
@@ -241,7 +241,7 @@ public class BookZIPDetailView : MonoBehaviour {
     }
 
     private void DownLoadBook() {
-        Singleton<PanelManager>.Instance.OpenPanel(2, false, false, false);
+        Singleton<PanelManager>.Instance.OpenPanel((int)ModuleID.DownLoadUI, false, false, false);
         PackageController.Instance.SelectBook(URL, BookId, BookName, BookVersion,false);
     }
 

@@ -62,6 +62,6 @@ public class ShopBuyPromptView : MonoBehaviour
 
     void OnClickClose()
     {
-        Singleton<PanelManager>.Instance.ClosePanel(26);
+        Singleton<PanelManager>.Instance.ClosePanel((int)ModuleID.ShopBuyPromptUI);
     }
 }

@@ -66,7 +66,7 @@ public class ShopBuyView : MonoBehaviour
 
     void OnClickClose()
     {
-        Singleton<PanelManager>.Instance.ClosePanel(16);
+        Singleton<PanelManager>.Instance.ClosePanel((int)ModuleID.ShopBuyUI);
     }
 
     void OnClickBuy()

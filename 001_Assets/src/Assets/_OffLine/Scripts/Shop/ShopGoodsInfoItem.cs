@@ -125,14 +125,14 @@ public class ShopGoodsInfoItem : UILoopGridItem
     {
         if (Singleton<EquipmentInfoModel>.Instance.CurGold >= money)
         {
-            Singleton<PanelManager>.Instance.OpenPanel(16, false, false, false);
-            ShopBuyView BuyView = ResManager.GetInstance().GetCompentForID<ShopBuyView>(16);
+            Singleton<PanelManager>.Instance.OpenPanel((int)ModuleID.ShopBuyUI, false, false, false);
+            ShopBuyView BuyView = ResManager.GetInstance().GetCompentForID<ShopBuyView>((int)ModuleID.ShopBuyUI);
             BuyView.SetInfo(GoodsId, money.ToString(), GoodsName, BuySuccess);
         }
         else
         {
-            Singleton<PanelManager>.Instance.OpenPanel(26, false, false, false);
-            ShopBuyPromptView BuyView = ResManager.GetInstance().GetCompentForID<ShopBuyPromptView>(26);
+            Singleton<PanelManager>.Instance.OpenPanel((int)ModuleID.ShopBuyPromptUI, false, false, false);
+            ShopBuyPromptView BuyView = ResManager.GetInstance().GetCompentForID<ShopBuyPromptView>((int)ModuleID.ShopBuyPromptUI);
             BuyView.SetInfo(GoodsId, money.ToString(), GoodsName, BuySuccess);
         }
     }

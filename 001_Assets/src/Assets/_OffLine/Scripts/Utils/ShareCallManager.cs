@@ -49,7 +49,7 @@ public class ShareCallManager : MonoBehaviour
         }
         else if(EnterMark == 1)
         {
-            Singleton<PanelManager>.Instance.DeletePanel(76);
+            Singleton<PanelManager>.Instance.DeletePanel((int)ModuleID.DubbingListDetailsUI);
         }
     }
 }

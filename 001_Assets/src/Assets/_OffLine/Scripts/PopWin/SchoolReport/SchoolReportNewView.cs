@@ -83,7 +83,7 @@ public class SchoolReportNewView : MonoBehaviour
     {
         Singleton<SchoolReportModel>.Instance.CurScore = 100f;
         SingletonMonoBehaviour<PerformanceController>.Instance.startReadTime = Time.realtimeSinceStartup;
-        Singleton<PanelManager>.Instance.ClosePanel(59);
+        Singleton<PanelManager>.Instance.ClosePanel((int)ModuleID.SchoolReportNewUI);
         if (Singleton<PageNumModel>.Instance.PageCompleteStateDic.Count == GlobalVars.currReadBook.ChapterDic.Count && GlobalVars.currReadBook.feature == GlobalVars.UNITREAD)
         {
             SingletonMonoBehaviour<MethodManager>.Instance.LoadSceneManager(GlobalVars.SCANNER_SCENE, true, false);

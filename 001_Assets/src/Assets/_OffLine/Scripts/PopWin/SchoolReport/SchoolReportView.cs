@@ -58,7 +58,7 @@ public class SchoolReportView : MonoBehaviour
 
     void OnClickConfirm()
     {
-        Singleton<PanelManager>.Instance.ClosePanel(53);
+        Singleton<PanelManager>.Instance.ClosePanel((int)ModuleID.SchoolReportUI);
         if (CloseCallBack != null)
         {
             CloseCallBack.Invoke();

@@ -81,8 +81,8 @@ public class DubbingAudioManager : MonoBehaviour
     private IEnumerator WaitTime()
     {
         yield return new WaitForSeconds(3f);
-        Singleton<PanelManager>.Instance.ClosePanel(74);
-        Singleton<PanelManager>.Instance.ClosePanel(73);
-        Singleton<PanelManager>.Instance.OpenPanel(77, true, false, false);
+        Singleton<PanelManager>.Instance.ClosePanel((int)ModuleID.DubbingHeighScoreUI);
+        Singleton<PanelManager>.Instance.ClosePanel((int)ModuleID.DubbingScoreUI);
+        Singleton<PanelManager>.Instance.OpenPanel((int)ModuleID.DubbingShareUI, true, false, false);
     }
 }
