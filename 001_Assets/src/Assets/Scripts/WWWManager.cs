@@ -42,8 +42,8 @@ public class WWWManager : SingletonMonoBehaviour<WWWManager> {
                         www.Dispose();
                         completetedIds.Add(reqId);
                     } else {
-                        double use = (DateTime.Now - request.StartTime).TotalMilliseconds;
-                        if (www.progress == 0.0f && use > GlobalVars.WWW_TIMEOUT * 1000) {
+                        double elapsedMs = (DateTime.Now - request.StartTime).TotalMilliseconds;
+                        if (www.progress == 0.0f && elapsedMs > GlobalVars.WWW_TIMEOUT * 1000) {
                             //超时处理
                             www.Dispose();
                             request.RespCallback(new WWWResponse(GlobalVars.TIMEOUT_TIP));

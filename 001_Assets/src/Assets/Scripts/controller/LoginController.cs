@@ -35,28 +35,28 @@ public class LoginController : Singleton<LoginController>
 			Debug.Log(message.Path);
 			if (message.Path.Equals("login") || message.Path.Equals("regist"))
 			{
-				string text = message.Args["access_token"];
-				string text2 = message.Args["access_token_expires"];
-				string text3 = message.Args["refresh_token"];
-				string text4 = message.Args["refresh_token_expires"];
-				int num = (!message.Path.Equals("regist")) ? int.Parse(message.Args["hasChild"]) : 0;
+				string accessToken = message.Args["access_token"];
+				string accessTokenExpires = message.Args["access_token_expires"];
+				string refreshToken = message.Args["refresh_token"];
+				string refreshTokenExpires = message.Args["refresh_token_expires"];
+				int hasChild = (!message.Path.Equals("regist")) ? int.Parse(message.Args["hasChild"]) : 0;
 				Debug.Log(string.Concat(new string[]
 				{
 					"WebLogin access_token_expires=",
-					text2,
+					accessTokenExpires,
 					" refresh_token_expires=",
-					text4,
+					refreshTokenExpires,
 					" hasChild = ",
-					num.ToString()
+					hasChild.ToString()
 				}));
-				this.LoginTokenCache(text, text2, text3, text4);
-				if (num == 0)
+				this.LoginTokenCache(accessToken, accessTokenExpires, refreshToken, refreshTokenExpires);
+				if (hasChild == 0)
 				{
 					this.ToAddBaby();
 				}
 				else
 				{
-					this.LoginSuccess(text);
+					this.LoginSuccess(accessToken);
 				}
 			}
 			else if (message.Path.Equals("wechatLogin"))
@@ -86,15 +86,15 @@ public class LoginController : Singleton<LoginController>
 		Debug.Log("LoginController LoginTokenCache");
 		PlayerPrefs.SetString("access_token", access_token);
 		PlayerPrefs.SetString("refresh_token", refresh_token);
-		int num = int.Parse(access_token_expires);
-		int num2 = int.Parse(refresh_token_expires);
-		PlayerPrefs.SetInt("access_token_expires", num);
-		PlayerPrefs.SetInt("refresh_token_expires", num2);
+		int accessExpiresIn = int.Parse(access_token_expires);
+		int refreshExpiresIn = int.Parse(refresh_token_expires);
+		PlayerPrefs.SetInt("access_token_expires", accessExpiresIn);
+		PlayerPrefs.SetInt("refresh_token_expires", refreshExpiresIn);
 		long sysTime = MethodManager.Instance.GetSysTime();
 		PlayerPrefs.SetString("reToken_time", sysTime + string.Empty);
 		PlayerPrefs.SetString("token_time", sysTime + string.Empty);
 		GlobalVars.AUTH_TOKEN = access_token;
-		GlobalVars.TOKEN_TIMEOUT = (float)(num - this.tokenLimitTime);
+		GlobalVars.TOKEN_TIMEOUT = accessExpiresIn - this.tokenLimitTime;
 	}
 	private void LoginSuccess(string token)
 	{
@@ -119,9 +119,9 @@ public class LoginController : Singleton<LoginController>
 	public void RefreshToken(bool isLogin = false)
 	{
 		Debug.Log("RefreshToken Request");
-		string @string = PlayerPrefs.GetString("refresh_token");
+		string refreshToken = PlayerPrefs.GetString("refresh_token");
 		NameValueCollection nameValueCollection = new NameValueCollection();
-		nameValueCollection.Add("refresh_token", @string);
+		nameValueCollection.Add("refresh_token", refreshToken);
 		WWWManager.Instance.Post(GlobalVars.ACCOUNTBASE_URL + "api/v1/refreshToken", nameValueCollection, delegate(WWWResponse response)
 		{
 			if (!string.IsNullOrEmpty(response.ErrorText))
@@ -140,21 +140,21 @@ public class LoginController : Singleton<LoginController>
 		Newtonsoft.Json.Linq.JObject jObject = MethodManager.Instance.ToJObject(jsonStr, new Action<int, string>(this.WWWErrorHandler));
 		if (jObject != null)
 		{
-			string text = jObject["access_token"].Value<string>();
-			int num = jObject["expires_in"].Value<int>();
-			PlayerPrefs.SetString("access_token", text);
-			PlayerPrefs.SetInt("access_token_expires", num);
+			string accessToken = jObject["access_token"].Value<string>();
+			int expiresIn = jObject["expires_in"].Value<int>();
+			PlayerPrefs.SetString("access_token", accessToken);
+			PlayerPrefs.SetInt("access_token_expires", expiresIn);
 			long sysTime = MethodManager.Instance.GetSysTime();
 			PlayerPrefs.SetString("token_time", sysTime + string.Empty);
-			GlobalVars.AUTH_TOKEN = text;
-			GlobalVars.TOKEN_TIMEOUT = (float)(num - this.tokenLimitTime);
+			GlobalVars.AUTH_TOKEN = accessToken;
+			GlobalVars.TOKEN_TIMEOUT = expiresIn - this.tokenLimitTime;
 			if (isLogin)
 			{
 				this.GetInitUserInfo();
 			}
 			else
 			{
-				WebPageController.Instance.EvaluateJavaScript("refreshToken(\"" + text + "\")");
+				WebPageController.Instance.EvaluateJavaScript("refreshToken(\"" + accessToken + "\")");
 			}
 		}
 		else
@@ -197,37 +197,37 @@ public class LoginController : Singleton<LoginController>
 			}
 			else
 			{
-				int @int = PlayerPrefs.GetInt("refresh_token_expires");
-				string @string = PlayerPrefs.GetString("refresh_token");
-				int int2 = PlayerPrefs.GetInt("access_token_expires");
-				long num = long.Parse(PlayerPrefs.GetString("reToken_time"));
-				string string2 = PlayerPrefs.GetString("access_token");
-				GlobalVars.AUTH_TOKEN = string2;
+				int refreshTokenExpires = PlayerPrefs.GetInt("refresh_token_expires");
+				string refreshToken = PlayerPrefs.GetString("refresh_token");
+				int accessTokenExpires = PlayerPrefs.GetInt("access_token_expires");
+				long savedTime = long.Parse(PlayerPrefs.GetString("reToken_time"));
+				string accessToken = PlayerPrefs.GetString("access_token");
+				GlobalVars.AUTH_TOKEN = accessToken;
 				Debug.Log(string.Concat(new object[]
 				{
 					"CheckToken access_token_expires=",
-					int2,
+					accessTokenExpires,
 					" refresh_token_expires=",
-					@int
+					refreshTokenExpires
 				}));
 				long sysTime = MethodManager.Instance.GetSysTime();
-				long num2 = sysTime - num;
-				if ((long)@int - num2 <= 86400L)
+				long elapsed = sysTime - savedTime;
+				if (refreshTokenExpires - elapsed <= 86400L)
 				{
 					this.LoginState = LoginStateEnum.RELOGIN;
 				}
 				else
 				{
-					num = long.Parse(PlayerPrefs.GetString("token_time"));
+					savedTime = long.Parse(PlayerPrefs.GetString("token_time"));
 					sysTime = MethodManager.Instance.GetSysTime();
-					num2 = sysTime - num;
-					GlobalVars.TOKEN_TIMEOUT = (float)int2 - (float)this.tokenLimitTime - (float)num2;
+					elapsed = sysTime - savedTime;
+					GlobalVars.TOKEN_TIMEOUT = (float)accessTokenExpires - this.tokenLimitTime - elapsed;
 					if (GlobalVars.TOKEN_TIMEOUT <= 0f)
 					{
 						this.LoginState = LoginStateEnum.WAITING;
 						this.RefreshToken(true);
 					}
-					else if (!string.IsNullOrEmpty(string2))
+					else if (!string.IsNullOrEmpty(accessToken))
 					{
 						this.LoginState = LoginStateEnum.WAITING;
 						WWWManager.Instance.Post(GlobalVars.CHECKTOKEN, new NameValueCollection
@@ -256,10 +256,10 @@ public class LoginController : Singleton<LoginController>
 				}
 			}
 		}
-		catch (Exception arg)
+		catch (Exception ex)
 		{
 			this.LoginState = LoginStateEnum.RELOGIN;
-			Debug.Log("CheckToken Exception: " + arg);
+			Debug.Log("CheckToken Exception: " + ex);
 		}
 	}
 	private void LoginCheckTokenHandler(string jsonStr)
@@ -321,13 +321,13 @@ public class LoginController : Singleton<LoginController>
 			});
 			if (jObject != null)
 			{
-				string value = jObject["info"]["access_token"].Value<string>();
-				string value2 = jObject["info"]["access_token_expires_in"].Value<string>();
-				string value3 = jObject["info"]["refresh_token"].Value<string>();
-				string value4 = jObject["info"]["refresh_token_expires_in"].Value<string>();
-				int value5 = jObject["info"]["has_child"].Value<int>();
-				this.LoginTokenCache(value, value2, value3, value4);
-				if (value5 == 1)
+				string accessToken = jObject["info"]["access_token"].Value<string>();
+				string accessTokenExpires = jObject["info"]["access_token_expires_in"].Value<string>();
+				string refreshToken = jObject["info"]["refresh_token"].Value<string>();
+				string refreshTokenExpires = jObject["info"]["refresh_token_expires_in"].Value<string>();
+				int hasChild = jObject["info"]["has_child"].Value<int>();
+				this.LoginTokenCache(accessToken, accessTokenExpires, refreshToken, refreshTokenExpires);
+				if (hasChild == 1)
 				{
 					this.GetInitUserInfo();
 				}
@@ -381,8 +381,7 @@ public class LoginController : Singleton<LoginController>
 				{
 					GlobalVars.UserDatas.IsVip = false;
 				}
-				string text = jObject["info"]["has_child"].Value<string>();
-				if (text == "0")
+				if (jObject["info"]["has_child"].Value<string>() == "0")
 				{
 					this.LoginState = LoginStateEnum.NOCHILD;
 				}
@@ -416,10 +415,10 @@ public class LoginController : Singleton<LoginController>
 					GlobalVars.UserDatas.IsHaveChannel = false;
 				}
 			}
-			catch (Exception arg)
+			catch (Exception ex)
 			{
 				this.LoginState = LoginStateEnum.USERERROR;
-				Debug.Log("用户数据 JSON Error=" + arg);
+				Debug.Log("用户数据 JSON Error=" + ex);
 			}
 		}
 	}
@@ -446,10 +445,10 @@ public class LoginController : Singleton<LoginController>
 				GlobalVars.UserDatas.LeadChildNum = jObject["info"]["lead_child_num"].Value<string>();
 				this.LoginState = LoginStateEnum.SUCCESS;
 			}
-			catch (Exception arg)
+			catch (Exception ex)
 			{
 				this.LoginState = LoginStateEnum.CHILDERROR;
-				Debug.Log("默认儿童数据 JSON Error=" + arg);
+				Debug.Log("默认儿童数据 JSON Error=" + ex);
 			}
 		}
 	}

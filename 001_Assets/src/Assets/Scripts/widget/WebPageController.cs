@@ -46,7 +46,7 @@ public class WebPageController : MonoBehaviour {
 	}
 
 	void InitWebView() {
-		mWebView = (UniWebView)gameObject.AddComponent<UniWebView>();
+		mWebView = gameObject.AddComponent<UniWebView>();
 		mWebView.Frame = new Rect(0, 0, Screen.width, Screen.height);
 		mWebView.SetBouncesEnabled(false);
 		mWebView.SetBackButtonEnabled(false);
@@ -152,10 +152,10 @@ public class WebPageController : MonoBehaviour {
 		return mWebView;
 	}
 
-	public void SetWebViewVisiable(bool b) {
-		Debug.Log ("SetWebViewVisiable : " + b);
+	public void SetWebViewVisiable(bool visible) {
+		Debug.Log ("SetWebViewVisiable : " + visible);
 		if (mWebView != null) {			
-			if(b) {
+			if(visible) {
 				mWebView.Show();
 			} else {
 				mWebView.Hide();

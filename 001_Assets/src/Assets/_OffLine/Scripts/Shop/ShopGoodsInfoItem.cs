@@ -69,15 +69,15 @@ public class ShopGoodsInfoItem : UILoopGridItem
 
     public void UpdateInfo()
     {
-        JObject ShopInfo1 = Singleton<EquipmentInfoModel>.Instance.ShopInfo;
+        JObject shopInfo = Singleton<EquipmentInfoModel>.Instance.ShopInfo;
 
         if (Singleton<EquipmentInfoModel>.Instance.CurIsEquip)
         {
-            EquipList = (JArray)ShopInfo1["info"]["props_equip"];
+            EquipList = (JArray)shopInfo["info"]["props_equip"];
         }
         else
         {
-            EquipList = (JArray)ShopInfo1["info"]["props_pet"];
+            EquipList = (JArray)shopInfo["info"]["props_pet"];
         }
 
         if (EquipList.Count >0)
