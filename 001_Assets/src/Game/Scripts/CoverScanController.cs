@@ -90,8 +90,8 @@ public class CoverScanController : MonoBehaviour
         if (Application.internetReachability == NetworkReachability.NotReachable) {
             AddLocalMarkers();
         }
-        Singleton<PanelManager>.Instance.OpenPanel(1, false, false, false);
-        mainView = ResManager.GetInstance().GetCompentForID<MainView>(1);
+        Singleton<PanelManager>.Instance.OpenPanel((int)ModuleID.LoadMainUI, false, false, false);
+        mainView = ResManager.GetInstance().GetCompentForID<MainView>((int)ModuleID.LoadMainUI);
         SingletonMonoBehaviour<MethodManager>.Instance.ServerHeart(); //开启服务器心跳监听
         voidARBehaviour = transform.GetComponent<VoidARBehaviour>();
         StartMatch();
@@ -396,7 +396,7 @@ public class CoverScanController : MonoBehaviour
     /// </summary>
     public void PlaneScale() {
         isFullScreen = !isFullScreen;
-        GameObject main = ResManager.GetInstance().GetGameObject(1);
+        GameObject main = ResManager.GetInstance().GetGameObject((int)ModuleID.LoadMainUI);
         if (isFullScreen) {
             main.transform.GetChild(0).gameObject.SetActive(false);
             CameraPlane.GetComponent<MeshRenderer>().enabled = false;

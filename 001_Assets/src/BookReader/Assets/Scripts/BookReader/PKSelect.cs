@@ -67,14 +67,14 @@ namespace BookReader
                 Singleton<PKModel>.Instance.IsInit = true;
                 isPKStart = false;
                 pkEnd = false;
-                Singleton<PanelManager>.Instance.OpenPanel(29, false, false, false);
-                View = ResManager.GetInstance().GetCompentForID<PKView>(29);
+                Singleton<PanelManager>.Instance.OpenPanel((int)ModuleID.PKUI, false, false, false);
+                View = ResManager.GetInstance().GetCompentForID<PKView>((int)ModuleID.PKUI);
                 View.GetMonsterInfo(monsterName, this);
             }
             else
             {
                 DebugLogManager.DebugInfo("Next==");
-                View = ResManager.GetInstance().GetCompentForID<PKView>(29);
+                View = ResManager.GetInstance().GetCompentForID<PKView>((int)ModuleID.PKUI);
                 View.PlayPleaseAudio();
                 View.InitNode(this);
             }
@@ -164,7 +164,7 @@ namespace BookReader
         public void OnExit()
         {
             DebugLogManager.DebugInfo("OnExit============");
-            View = ResManager.GetInstance().GetCompentForID<PKView>(29);
+            View = ResManager.GetInstance().GetCompentForID<PKView>((int)ModuleID.PKUI);
             if (View != null)
             {
                 View.DataInit();

@@ -126,8 +126,8 @@ namespace BookReader
                 {
                     mAudioPlayerController = new AudioPlayerController();
                     mAudioPlayerController.SetAudioClip(audioClip);
-                    Singleton<PanelManager>.Instance.OpenPanel(71, true, false, false);
-                    mView = ResManager.GetInstance().GetCompentForID<PlayProcessView>(71);
+                    Singleton<PanelManager>.Instance.OpenPanel((int)ModuleID.PlayProcessUI, true, false, false);
+                    mView = ResManager.GetInstance().GetCompentForID<PlayProcessView>((int)ModuleID.PlayProcessUI);
                     mView.SetMediaPlayerController(mAudioPlayerController);
                 }
 

@@ -119,7 +119,7 @@ public class DubbingHeighScoreView : MonoBehaviour
     private void OnClickClose()
     {
         Desc.gameObject.SetActive(false);
-        Singleton<PanelManager>.Instance.ClosePanel(74);
+        Singleton<PanelManager>.Instance.ClosePanel((int)ModuleID.DubbingHeighScoreUI);
       SingletonMonoBehaviour<MethodManager>.Instance.LoadSceneManager(GlobalVars.SCANNER_SCENE, true, false);
         IsEnd = false;
     }

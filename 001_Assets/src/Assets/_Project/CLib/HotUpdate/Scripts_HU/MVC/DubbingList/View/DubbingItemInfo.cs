@@ -102,9 +102,9 @@ public class DubbingItemInfo : MonoBehaviour
         JObject jObject = SingletonMonoBehaviour<MethodManager>.Instance.ToJObject(str);
         if (jObject != null)
         {
-            Singleton<PanelManager>.Instance.OpenPanel(76, false, false, false);
-            var comp = ResManager.GetInstance().GetCompentForID<DubbingListDetailsView>(76);
-            comp.SetInfo(jObject["info"].Value<JArray>(), Id, Icon.sprite, BookName, BookTitle, BookDesc, BookDate, BookScore);
+            Singleton<PanelManager>.Instance.OpenPanel((int)ModuleID.DubbingListDetailsUI, false, false, false);
+            var detailsView = ResManager.GetInstance().GetCompentForID<DubbingListDetailsView>((int)ModuleID.DubbingListDetailsUI);
+            detailsView.SetInfo(jObject["info"].Value<JArray>(), Id, Icon.sprite, BookName, BookTitle, BookDesc, BookDate, BookScore);
         }
     }
 
