@@ -316,8 +316,8 @@ public class CoverScanController : MonoBehaviour
             StartMatch();
             return;
         }
-        JArray retObj = obj["info"] as JArray;
-        if (retObj == null || retObj.Count == 0)
+        JArray bookList = obj["info"] as JArray;
+        if (bookList == null || bookList.Count == 0)
         {
             if (OnError != null)
             {
@@ -332,7 +332,7 @@ public class CoverScanController : MonoBehaviour
             }else{
                 GlobalVars.BookLayer = 1;
             }
-            GlobalVars.bookList = retObj;
+            GlobalVars.bookList = bookList;
             StartCoroutine(PackageDeal());
         }
     }
@@ -368,7 +368,7 @@ public class CoverScanController : MonoBehaviour
             BookMarker bookMarker = new BookMarker(markerKey, OnLocalFind);
             bookMarker.storageType = VoidAR.StorageType.Absolute;
             bookMarker.SetPath(filePath);
-            VoidAR.GetInstance().addTargetNew((IMarker)bookMarker);
+            VoidAR.GetInstance().addTargetNew(bookMarker);
         }
 
         VoidAR.GetInstance().FinishAddImageTarget();

@@ -22,11 +22,11 @@ public class ReturnStarView : MonoBehaviour
     /// <summary>
     /// 显示
     /// </summary>
-    /// <param name="num"></param>
-    public void SetInfo(int num, Action closeCallBack)
+    /// <param name="starNum"></param>
+    public void SetInfo(int starNum, Action closeCallBack)
     {
         CloseCallBack = closeCallBack;
-        StarDeal(num);
+        StarDeal(starNum);
     }
 
     private void OnDisable()
@@ -42,10 +42,10 @@ public class ReturnStarView : MonoBehaviour
     /// <summary>
     /// 星星展示处理
     /// </summary>
-    /// <param name="num"></param>
-    void StarDeal(int num)
+    /// <param name="starNum"></param>
+    void StarDeal(int starNum)
     {
-        for (int i = 0; i < num; i++)
+        for (int i = 0; i < starNum; i++)
         {
             Transform tran = Star.transform.GetChild(i);
             tran.Find("state").gameObject.SetActive(true);

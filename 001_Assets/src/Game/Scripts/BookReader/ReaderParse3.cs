@@ -17,15 +17,15 @@ namespace BookReader{
         /// <param name="text">Text.</param>
         public static List<NodeDesc> Parse(string text)
         {
-            string[] heads = text.Split('\n');
+            string[] lines = text.Split('\n');
 
             List<NodeDesc> list = new List<NodeDesc>();
             int count = 0;
-            foreach (var item in heads)
+            foreach (var item in lines)
             {
                 string lineText = item.Replace("\t", string.Empty).Replace("\r", string.Empty);
-                string[] str = lineText.Split(new char[] { ' ' }, System.StringSplitOptions.RemoveEmptyEntries);
-                string type = str[0];
+                string[] tokens = lineText.Split(new char[] { ' ' }, System.StringSplitOptions.RemoveEmptyEntries);
+                string type = tokens[0];
                 NodeDesc node = new NodeDesc();
                 bool isGroup = type.StartsWith("#");
                 Debug.Log("parse line text = " + lineText);
@@ -42,19 +42,19 @@ namespace BookReader{
                 if(list.Count!=0)
                     node.depth++;
                 string key = null;
-                for (int i = 1; i < str.Length; i++)
+                for (int i = 1; i < tokens.Length; i++)
                 {
-                    Debug.Log(str[i]);
-                    string[] strArr2 = str[i].Split('=');
-                    if (strArr2.Length < 2)
+                    Debug.Log(tokens[i]);
+                    string[] keyValue = tokens[i].Split('=');
+                    if (keyValue.Length < 2)
                     {
                         //没有等号：上一个属性值里的空格之后的部分
                         if (key != null)
-                            node.attributes[key] += " " + str[i];
+                            node.attributes[key] += " " + tokens[i];
                         continue;
                     }
-                    key = strArr2[0];
-                    node.attributes.Add(key, strArr2[1]);
+                    key = keyValue[0];
+                    node.attributes.Add(key, keyValue[1]);
                 }
                 list.Add(node);
             }
@@ -67,19 +67,19 @@ namespace BookReader{
         /// <param name="line">Line.</param>
         private static int TreeDepth(string line)
         {
-            int num = 0;
+            int depth = 0;
             for (int i = 0; i < line.Length; i++)
             {
                 if (char.IsWhiteSpace(line[i]))
                 {
-                    num++;
+                    depth++;
                 }
                 else
                 {
                     break;
                 }
             }
-            return num;
+            return depth;
         }
         /// <summary>
         /// 构建节点树
@@ -94,12 +94,12 @@ namespace BookReader{
             foreach (var item in nodeList)
             {
                 NodeDesc tempNode = item;
-                int dep = tempNode.depth;
-                if (dep > stack.Count)
+                int depth = tempNode.depth;
+                if (depth > stack.Count)
                 {
                     stack.Push(prevNode);
                 }
-                while (dep < stack.Count)
+                while (depth < stack.Count)
                 {
                     stack.Pop();
                 }

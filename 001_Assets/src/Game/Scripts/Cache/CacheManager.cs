@@ -137,9 +137,7 @@ public static class CacheManager
     /// <returns></returns>
     public static List<RecordSet> GetRecordList()
     {
-        List<RecordSet> recordList = recordStore.Load();
-
-        return recordList;
+        return recordStore.Load();
     }
 
     public static void DeleteRecordSet(RecordSet data)

@@ -109,10 +109,10 @@ namespace BookReader
 
         }
 
-        public void SetDisabled(bool b)
+        public void SetDisabled(bool disabled)
         {
             if (isLinked) return;
-            mImage.raycastTarget = !b;
+            mImage.raycastTarget = !disabled;
         }
 
         public void SetLinked()

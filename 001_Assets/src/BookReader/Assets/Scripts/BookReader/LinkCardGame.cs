@@ -61,17 +61,17 @@ namespace BookReader
             }
         }
 
-        public void OnLinkEnd(bool b)
+        public void OnLinkEnd(bool matched)
         {
-            ARReadController.Instance.PlayAudio(b ? success : fault, (audioClip) => {
-                if (!b)
+            ARReadController.Instance.PlayAudio(matched ? success : fault, (audioClip) => {
+                if (!matched)
                 {
                     audioDuration = audioClip.length;
                     audioPlayStartTime = Time.time;
                 }
             });
 
-            if (b)
+            if (matched)
             {
                 string[] dialogArr = successDialog.Split('|');
                 Image img = ARReadController.Instance.AddUIImage(dialogArr[0], true);
@@ -90,7 +90,7 @@ namespace BookReader
             }
 
             SetCardDisabled(true);
-            OnPlayScore(b);
+            OnPlayScore(matched);
         }
 
         private void OnLinkSuccess()
@@ -109,11 +109,11 @@ namespace BookReader
             }
         }
 
-        private void SetCardDisabled(bool b)
+        private void SetCardDisabled(bool disabled)
         {
             foreach (Node child in children)
             {
-                (child as LinkCard).SetDisabled(b);
+                (child as LinkCard).SetDisabled(disabled);
             }
         }
 

@@ -167,11 +167,11 @@ namespace BookReader
             if (frameSrc.Contains(","))
             {//生成一个框
 
-                string[] params1 = frameSrc.Split(',');
+                string[] frameParams = frameSrc.Split(',');
 
-                frameImage = ARReadController.Instance.AddUIImage(params1[0], true, GetFrameImageData);
-                RectTransform tt = frameImage.GetComponent<RectTransform>();
-                SingletonMonoBehaviour<ImageEffectManager>.Instance.GetCenterData(center, tt, x, y);
+                frameImage = ARReadController.Instance.AddUIImage(frameParams[0], true, GetFrameImageData);
+                RectTransform frameRect = frameImage.GetComponent<RectTransform>();
+                SingletonMonoBehaviour<ImageEffectManager>.Instance.GetCenterData(center, frameRect, x, y);
                 Button button = ARReadController.Instance.AddUIButton(src, true, GetImageData);
                 displayObject = button.gameObject;
                 trans = button.GetComponent<RectTransform>();
@@ -192,8 +192,8 @@ namespace BookReader
             if (frameSrc.Contains(","))
             {//生成一个框
 
-                string[] params1 = frameSrc.Split(',');
-                SingletonMonoBehaviour<ImageEffectManager>.Instance.GetImageData(img, float.Parse(params1[1]), float.Parse(params1[2]));
+                string[] frameParams = frameSrc.Split(',');
+                SingletonMonoBehaviour<ImageEffectManager>.Instance.GetImageData(img, float.Parse(frameParams[1]), float.Parse(frameParams[2]));
                 img.rectTransform.localScale = Vector3.one;
                 SingletonMonoBehaviour<ImageEffectManager>.Instance.GetImageEffect(frameImage, startEffect);
             }
@@ -235,12 +235,12 @@ namespace BookReader
             });
         }
 
-        public void SetDisabled(bool b)
+        public void SetDisabled(bool isDisabled)
         {
-            disabled = b;
+            disabled = isDisabled;
             if (displayObject != null)
-                displayObject.GetComponent<Button>().interactable = !b;
-            DebugLogManager.DebugInfo("OptionButton SetDisabled=" + b + "  src=" + src);
+                displayObject.GetComponent<Button>().interactable = !isDisabled;
+            DebugLogManager.DebugInfo("OptionButton SetDisabled=" + isDisabled + "  src=" + src);
         }
 
         public void Hide()

@@ -143,7 +143,7 @@ namespace BookReader
             {
                 if (isPlaying && mAudioSource.time / duration > 0.96f)
                 {//需要精确一点
-                    PKModel();
+                    TellPKSelectTimeUp();
                     isPlaying = false;
                     GlobalVars.IsNormalEnd = true;
                     return Status.Success;
@@ -153,7 +153,7 @@ namespace BookReader
             {
                 if (isPlaying && ElapsedTime > duration)
                 {//只会生成一次
-                    PKModel();
+                    TellPKSelectTimeUp();
                     isPlaying = false;
                     GlobalVars.IsNormalEnd = true;
                     return Status.Success;
@@ -190,21 +190,21 @@ namespace BookReader
 
 
         //pk音频播放结束时通知所属的PK选择题
-        private void PKModel()
+        private void TellPKSelectTimeUp()
         {
             if (tag == "pk")
             {
-                Node bigFailNode = ARPagesController.Instance.pageTree.GetParentNode(this);
-                if (bigFailNode is IReadPKSelect)
+                Node parentNode = ARPagesController.Instance.pageTree.GetParentNode(this);
+                if (parentNode is IReadPKSelect)
                 {
-                    (bigFailNode as PKSelect).OnTime();
+                    (parentNode as PKSelect).OnTime();
                 }
                 else
                 {
-                    Node bigFailNode2 = ARPagesController.Instance.pageTree.GetParentNode(bigFailNode);
-                    if (bigFailNode2 is IReadPKSelect)
+                    Node grandParentNode = ARPagesController.Instance.pageTree.GetParentNode(parentNode);
+                    if (grandParentNode is IReadPKSelect)
                     {
-                        (bigFailNode2 as PKSelect).OnTime();
+                        (grandParentNode as PKSelect).OnTime();
                     }
                 }
             }

@@ -16,7 +16,7 @@ public class DragManager : MonoBehaviour, IDragHandler, IBeginDragHandler, IEndD
 
     private Node parentNode;
 
-    private bool isCanDrug = true;
+    private bool isCanDrag = true;
 
     public void Init(DragCard drag, Node node)
     {
@@ -26,12 +26,12 @@ public class DragManager : MonoBehaviour, IDragHandler, IBeginDragHandler, IEndD
         endPos = new Vector3(drag.endX, drag.endY, 0);
         rect = GetComponent<RectTransform>();
 
-        isCanDrug = true;
+        isCanDrag = true;
     }
 
     public void OnDrag(PointerEventData eventData)
     {
-        if (!isCanDrug)
+        if (!isCanDrag)
             return;
         if (RectTransformUtility.ScreenPointToWorldPointInRectangle(drag_icon.GetComponent<RectTransform>(), eventData.position, eventData.pressEventCamera, out dragPos))
         {
@@ -41,13 +41,13 @@ public class DragManager : MonoBehaviour, IDragHandler, IBeginDragHandler, IEndD
 
     public void OnBeginDrag(PointerEventData eventData)
     {
-        if (!isCanDrug)
+        if (!isCanDrag)
             return;
     }
 
     public void OnEndDrag(PointerEventData eventData)
     {
-        if (!isCanDrug)
+        if (!isCanDrag)
             return;
         float dis = Vector3.Distance(rect.localPosition, endPos);
         if (dis > dragCard.dis)
@@ -58,14 +58,14 @@ public class DragManager : MonoBehaviour, IDragHandler, IBeginDragHandler, IEndD
         else
         {
             rect.anchoredPosition3D = new Vector3(dragCard.endX, dragCard.endY, 0);
-            isCanDrug = false;
+            isCanDrag = false;
             (parentNode as DragCardGame).DragResult(true, dragCard.audio);
         }
     }
 
     public void OnPointerDown(PointerEventData eventData)
     {
-        if (!isCanDrug)
+        if (!isCanDrag)
             return;
         DebugLogManager.DebugInfo("OnPointerDown");
         (parentNode as DragCardGame).ClickCard();

@@ -133,8 +133,8 @@ public class DubbingItemInfo : MonoBehaviour
     /// <summary>
     /// 显示星星数
     /// </summary>
-    /// <param name="num"></param>
-    private void ShowStar(int num)
+    /// <param name="starNum"></param>
+    private void ShowStar(int starNum)
     {
         int childCount = StarObj.transform.childCount;
         for (int i = 0; i < childCount; i++)
@@ -142,7 +142,7 @@ public class DubbingItemInfo : MonoBehaviour
             StarObj.transform.GetChild(i).gameObject.SetActive(false);
         }
 
-        for (int i = 0; i < num; i++)
+        for (int i = 0; i < starNum; i++)
         {
             StarObj.transform.GetChild(i).gameObject.SetActive(true);
         }
