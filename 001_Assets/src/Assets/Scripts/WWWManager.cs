@@ -123,8 +123,7 @@ public class WWWManager : SingletonMonoBehaviour<WWWManager> {
         if (string.IsNullOrEmpty (www.error)) {
             callback(www.text);
         } else {
-            string str="{\"errorcode\":\"404\",\"msg\":\"网络开小差了\"}";
-            callback(str);
+            callback("{\"errorcode\":\"404\",\"msg\":\"网络开小差了\"}");
             DebugLogManager.DebugInfo("url="+url+"    www.error="+www.error);
         }
         www.Dispose();
