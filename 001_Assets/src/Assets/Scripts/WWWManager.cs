@@ -42,8 +42,8 @@ public class WWWManager : SingletonMonoBehaviour<WWWManager> {
                         www.Dispose();
                         completetedIds.Add(reqId);
                     } else {
-                        double use = (DateTime.Now - request.StartTime).TotalMilliseconds;
-                        if (www.progress == 0.0f && use > GlobalVars.WWW_TIMEOUT * 1000) {
+                        double elapsedMs = (DateTime.Now - request.StartTime).TotalMilliseconds;
+                        if (www.progress == 0.0f && elapsedMs > GlobalVars.WWW_TIMEOUT * 1000) {
                             //超时处理
                             www.Dispose();
                             request.RespCallback(new WWWResponse(GlobalVars.TIMEOUT_TIP));
@@ -123,8 +123,7 @@ public class WWWManager : SingletonMonoBehaviour<WWWManager> {
         if (string.IsNullOrEmpty (www.error)) {
             callback(www.text);
         } else {
-            string str="{\"errorcode\":\"404\",\"msg\":\"网络开小差了\"}";
-            callback(str);
+            callback("{\"errorcode\":\"404\",\"msg\":\"网络开小差了\"}");
             DebugLogManager.DebugInfo("url="+url+"    www.error="+www.error);
         }
         www.Dispose();
