@@ -57,7 +57,7 @@ public class ReadTreeQueue : MonoBehaviour {
     }
     private void AudioEnd()
     {
-        Singleton<PanelManager>.Instance.DeletePanel(65);
+        Singleton<PanelManager>.Instance.DeletePanel((int)ModuleID.AwardUI);
     }
     private void OpenGiftBoxCall(string str)
     {
@@ -66,9 +66,9 @@ public class ReadTreeQueue : MonoBehaviour {
         {
             BoxClose.gameObject.SetActive(false);
             BoxOpen.SetActive(true);
-            Singleton<PanelManager>.Instance.OpenPanel (65, true, false,false);
-            AwardView script = ResManager.GetInstance().GetCompentForID<AwardView>(65);
-            script.SetInfo(jb["info"]["deer_money"].Value<string>());
+            Singleton<PanelManager>.Instance.OpenPanel ((int)ModuleID.AwardUI, true, false,false);
+            AwardView awardView = ResManager.GetInstance().GetCompentForID<AwardView>((int)ModuleID.AwardUI);
+            awardView.SetInfo(jb["info"]["deer_money"].Value<string>());
             GlobalVars.UserDatas.UserGold = jb ["info"] ["user_balance"].Value<int> ();
         }
     }
