@@ -173,7 +173,7 @@ public class MapLevelItem : MonoBehaviour {
 	}
 	//展示星星动效
 	public void ShowStarEffect(int index=0){
-        GameObject obj = index == 0 ? CreateStarObj(true, index) : cacleObj[cacleObj.Count - 1];   //mend: one star row, its stars in turn
+        GameObject obj = index == 0 ? CreateStarObj(true, index) : cacleObj[cacleObj.Count - 1];   //one star row, its stars in turn
         if (index < obj.transform.childCount)
         {
             Transform item = obj.transform.GetChild(index);
@@ -182,7 +182,7 @@ public class MapLevelItem : MonoBehaviour {
             {
                 view = item.gameObject.AddComponent<MapLevelStarItem>();
             }
-            //mend: MapLevelStarItem.SetInfo drives read-tree items only: the star shows with its sound, then the next one
+            //the star shows with its sound, then the next one
             item.gameObject.SetActive(true);
             AudioManager.Instance.LocalAudioCallBack("Audio/Star" + (index + 1), () => ShowStarEffect(index + 1));
         }
