@@ -15,7 +15,7 @@ public class MapLevelItem : MonoBehaviour {
 	int newState;
 	bool IsInit=false;
 	bool isCreateObj=false;
-	List<GameObject> cacleObj=new List<GameObject>();
+	List<GameObject> createdObjs=new List<GameObject>();
 	void Init(){
 		if(!IsInit){
 			LevelIcon=transform.GetComponent<Image>();
@@ -73,14 +73,14 @@ public class MapLevelItem : MonoBehaviour {
 	}
 	void OnDisable(){
 		isCreateObj=false;
-        for (int i = 0; i < cacleObj.Count; i++)
+        for (int i = 0; i < createdObjs.Count; i++)
         {
-            if (cacleObj[i] != null)
+            if (createdObjs[i] != null)
             {
-                Destroy(cacleObj[i]);
+                Destroy(createdObjs[i]);
             }
         }
-		cacleObj.Clear();
+		createdObjs.Clear();
 		this.gameObject.SetActive(false);
 	}
 	void OnClickLevelBtn(){
@@ -130,27 +130,27 @@ public class MapLevelItem : MonoBehaviour {
 		MapModel.Instance.mapView.NewImage.localScale=Vector3.one;
 	}
 	void CreateLevelNum(){
-		cacleObj.Clear();
-		char[] trunArr=level.ToString().ToCharArray();
-		if(trunArr.Length==1){
-			CreateNum(trunArr[0].ToString(),new Vector3(0,-30,0));
-		}else if(trunArr.Length==2){
-			CreateNum(trunArr[0].ToString(),new Vector3(-12,-30,0));
-			CreateNum(trunArr[1].ToString(),new Vector3(12,-30,0));
+		createdObjs.Clear();
+		char[] digits=level.ToString().ToCharArray();
+		if(digits.Length==1){
+			CreateNum(digits[0].ToString(),new Vector3(0,-30,0));
+		}else if(digits.Length==2){
+			CreateNum(digits[0].ToString(),new Vector3(-12,-30,0));
+			CreateNum(digits[1].ToString(),new Vector3(12,-30,0));
 		}
 	}
-	void CreateNum(string num,Vector3 v){
-		GameObject numObj=new GameObject("num_"+num.ToString());
+	void CreateNum(string digit,Vector3 position){
+		GameObject numObj=new GameObject("num_"+digit.ToString());
 		RectTransform rt = numObj.AddComponent<RectTransform>();
 		rt.SetPivotAndAnchors(new Vector2(0.5f,0.5f));
         numObj.transform.SetParent(this.transform);
         Image image=numObj.AddComponent<Image>();
-        Sprite sprite = Resources.Load("UIImage/Map/" + num.ToString(), typeof(Sprite)) as Sprite;
+        Sprite sprite = Resources.Load("UIImage/Map/" + digit.ToString(), typeof(Sprite)) as Sprite;
         image.sprite = sprite;
         rt.sizeDelta = new Vector2(sprite.texture.width, sprite.texture.height);
-        rt.anchoredPosition3D = v;
+        rt.anchoredPosition3D = position;
 		rt.localScale=Vector3.one;	
-		cacleObj.Add(numObj.gameObject);
+		createdObjs.Add(numObj.gameObject);
 	}
 	GameObject CreateStarObj(bool isHide=false,int index=0){
 		GameObject starObj=Resources.Load("Prefab/UI_MapLevelStarObj") as GameObject;
@@ -164,7 +164,7 @@ public class MapLevelItem : MonoBehaviour {
 		RectTransform rt=obj.GetComponent<RectTransform>();
 		rt.anchoredPosition3D=new Vector3(0,60,0);
 		rt.localScale=Vector3.one;
-		cacleObj.Add(obj);
+		createdObjs.Add(obj);
 		return obj;
 	}
 	IEnumerator WaitShowStarEffect(){
@@ -173,7 +173,7 @@ public class MapLevelItem : MonoBehaviour {
 	}
 	//展示星星动效
 	public void ShowStarEffect(int index=0){
-        GameObject obj = index == 0 ? CreateStarObj(true, index) : cacleObj[cacleObj.Count - 1];   //one star row, its stars in turn
+        GameObject obj = index == 0 ? CreateStarObj(true, index) : createdObjs[createdObjs.Count - 1];   //one star row, its stars in turn
         if (index < obj.transform.childCount)
         {
             Transform item = obj.transform.GetChild(index);
