@@ -40,12 +40,12 @@ public class MapManager : MonoBehaviour
         if (maintainCode != "0")
         {
             //可能的情况1为维护2为公告
-            string ntcCntt = data["maintain_notice"].Value<string>();
-            string ntcPunt = data["maintain_publisher"].Value<string>();
-            string ntcPunttime = data["maintain_publish_time"].Value<string>();
+            string noticeContent = data["maintain_notice"].Value<string>();
+            string noticePublisher = data["maintain_publisher"].Value<string>();
+            string noticePublishTime = data["maintain_publish_time"].Value<string>();
             if (maintainCode == "1" || maintainCode == "2")
             {
-                Singleton<NoticeModel>.Instance.OpenNotice(maintainCode, ntcCntt, ntcPunt, ntcPunttime, false, null);
+                Singleton<NoticeModel>.Instance.OpenNotice(maintainCode, noticeContent, noticePublisher, noticePublishTime, false, null);
             }
         }
     }
@@ -72,8 +72,8 @@ public class MapManager : MonoBehaviour
     private void LoadMapCallBack(WWW www)
     {
         DebugLogManager.DebugInfo("加载已下载的地图");
-        Texture2D x = www.texture;
-        Sprite spr = Sprite.Create(x, new Rect(0, 0, x.width, x.height), new Vector2(0.5f, 0.5f));
+        Texture2D texture = www.texture;
+        Sprite spr = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
         Singleton<MapModel>.Instance.MapSprite = spr;
         if (loading != null)
         {

@@ -145,11 +145,11 @@ public class IOSPopuLateGrid : MonoBehaviour
         return Path.Combine(Application.persistentDataPath, Path.GetFileName(url));
     }
     
-    void btnEvent(GameObject go, int index, int id, int islock)
+    void btnEvent(GameObject go, int index, int id, int isUnlocked)
     {
         go.GetComponent<Button>().onClick.AddListener(
             delegate () {
-                if(islock ==0){
+                if(isUnlocked ==0){
                      string str = "不要着急哦，还没有学到这里呢";
                    XSOther.StartTTSWithStr(str);
                 }else{

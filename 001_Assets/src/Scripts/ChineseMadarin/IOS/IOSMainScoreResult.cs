@@ -314,8 +314,8 @@ public class IOSMainScoreResult : MonoBehaviour
 
     public void gotoBack()
     {
-        int i = content.transform.childCount;
-        for (int j = 0; j < i; j++)
+        int childCount = content.transform.childCount;
+        for (int j = 0; j < childCount; j++)
         {
             GameObject.Destroy(content.transform.GetChild(j).gameObject);
         }
@@ -328,8 +328,8 @@ public class IOSMainScoreResult : MonoBehaviour
 
     public void gotoBack2()
     {
-        int i = content.transform.childCount;
-        for (int j = 0; j < i; j++)
+        int childCount = content.transform.childCount;
+        for (int j = 0; j < childCount; j++)
         {
             GameObject.Destroy(content.transform.GetChild(j).gameObject);
         }

@@ -183,8 +183,8 @@ public class FamilyMsgView : MonoBehaviour
     private void OnClickReturn()
     {
         Singleton<PanelManager>.Instance.ClosePanel((int)PanelDefine.FamilyMsgView);
-        FamilySetView FSV = ResManager.GetInstance().GetCompentForID<FamilySetView>((int)ViewDefine.FamilySetView);
-        FSV.UpdatePointState();
+        FamilySetView familySetView = ResManager.GetInstance().GetCompentForID<FamilySetView>((int)ViewDefine.FamilySetView);
+        familySetView.UpdatePointState();
     }
 
     #region 右上角菜单
@@ -221,10 +221,10 @@ public class FamilyMsgView : MonoBehaviour
         for (int i = 0; i < ContentObj.transform.childCount; i++)
         {
             Transform trans = ContentObj.transform.GetChild(i);
-            FamilyMsgItem mfi = trans.GetComponent<FamilyMsgItem>();
-            if (mfi != null)
+            FamilyMsgItem msgItem = trans.GetComponent<FamilyMsgItem>();
+            if (msgItem != null)
             {
-                mfi.HideSelect();
+                msgItem.HideSelect();
             }
         }
         TitleUI.SetActive(false);
@@ -244,10 +244,10 @@ public class FamilyMsgView : MonoBehaviour
         for (int i = 0; i < ContentObj.transform.childCount; i++)
         {
             Transform trans = ContentObj.transform.GetChild(i);
-            FamilyMsgItem mfi = trans.GetComponent<FamilyMsgItem>();
-            if (mfi != null)
+            FamilyMsgItem msgItem = trans.GetComponent<FamilyMsgItem>();
+            if (msgItem != null)
             {
-                mfi.ShowSelect();
+                msgItem.ShowSelect();
             }
 
             
@@ -262,10 +262,10 @@ public class FamilyMsgView : MonoBehaviour
         for (int i = 0; i < ContentObj.transform.childCount; i++)
         {
             Transform trans = ContentObj.transform.GetChild(i);
-            FamilyMsgItem mfi = trans.GetComponent<FamilyMsgItem>();
-            if(mfi != null)
+            FamilyMsgItem msgItem = trans.GetComponent<FamilyMsgItem>();
+            if(msgItem != null)
             {
-                mfi.ShowSelectAll();
+                msgItem.ShowSelectAll();
             }
             
         }
@@ -291,10 +291,10 @@ public class FamilyMsgView : MonoBehaviour
         for (int i = 0; i < ContentObj.transform.childCount; i++)
         {
             Transform trans = ContentObj.transform.GetChild(i);
-            FamilyMsgItem mfi = trans.GetComponent<FamilyMsgItem>();
-            if(mfi != null)
+            FamilyMsgItem msgItem = trans.GetComponent<FamilyMsgItem>();
+            if(msgItem != null)
             {
-                mfi.CancelSelectAll();
+                msgItem.CancelSelectAll();
             }
 
         }

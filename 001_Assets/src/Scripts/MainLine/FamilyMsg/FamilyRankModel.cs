@@ -15,16 +15,16 @@ public class FamilyRankModel : Singleton<FamilyRankModel>
         {
             if (MsgInfoList.Count > 0)
             {
-                bool flag = false;
+                bool isListed = false;
                 for (int j = 0; j < MsgInfoList.Count; j++)
                 {
                     if (MsgInfoList[j]["id"].Value<string>() == Info[i]["id"].Value<string>())
                     {
-                        flag = true;
+                        isListed = true;
                         break;
                     }
                 }
-                if (!flag)
+                if (!isListed)
                 {
                     MsgInfoList.Add(Info[i].Value<JObject>());
                 }
