@@ -101,10 +101,10 @@ namespace BookReader
                 answerSprite = sprite;
             });
 
-            string[] arr = fallTime.Split(',');
-            for(int i=0;i<arr.Length;i++)
+            string[] fallTimeParts = fallTime.Split(',');
+            for(int i=0;i<fallTimeParts.Length;i++)
             {
-                fallTimes[i] = int.Parse(arr[i]);
+                fallTimes[i] = int.Parse(fallTimeParts[i]);
             }
             
 		}
@@ -129,20 +129,20 @@ namespace BookReader
         }
 
         //Drag Callback
-        private void OnDragCallback(bool b)
+        private void OnDragCallback(bool dragging)
         {
-            dragMoving = b;
+            dragMoving = dragging;
             if(!moveNodeBusy)
             {
-                moveNode.SetAction(b?"move":"stand");
+                moveNode.SetAction(dragging?"move":"stand");
             }
         }
 
         //Enable Drag
-        private void DragEnable(bool b)
+        private void DragEnable(bool enable)
         {
-            dragMove.enabled = b;
-            if(!b)
+            dragMove.enabled = enable;
+            if(!enable)
             {
                 dragMoving = false;
                 startTime = 0;
@@ -204,12 +204,12 @@ namespace BookReader
                 for(int i=fallList.Count-1;i>=0;--i)
                 {
                     var card = fallList[i];
-                    Rect rect1 = RectTransformToScreenSpace(moveTrans);
-                    Rect rect2 = RectTransformToScreenSpace(card.image.transform as RectTransform);
-                    DrawRect(rect1);
-                    DrawRect(rect2);
+                    Rect moveRect = RectTransformToScreenSpace(moveTrans);
+                    Rect cardRect = RectTransformToScreenSpace(card.image.transform as RectTransform);
+                    DrawRect(moveRect);
+                    DrawRect(cardRect);
                     
-                    if(Intersects(rect1,rect2))
+                    if(Intersects(moveRect,cardRect))
                     {
                         FallEnd(card,true); 
                     }
@@ -244,9 +244,9 @@ namespace BookReader
         private void NextCard()
         {
             FallCard card = GetRandomFallCard();
-            FallCard f = card.Create();
-            fallList.Add(f);
-            RectTransform trans = f.image.GetComponent<RectTransform>();
+            FallCard newCard = card.Create();
+            fallList.Add(newCard);
+            RectTransform trans = newCard.image.GetComponent<RectTransform>();
             float startPosX = UnityEngine.Random.Range(80,Screen.width-140);
             trans.SetPivotAndAnchors(Vector2.zero);
             trans.localScale = new Vector3(0.5f,0.5f,0.5f);
@@ -299,10 +299,10 @@ namespace BookReader
             rect.yMax < otherRect.yMin);
         }
 
-        private void FallEnd(FallCard targetCard,bool b)
+        private void FallEnd(FallCard targetCard,bool caught)
         {
             fallList.Remove(targetCard);
-            if(b)
+            if(caught)
             {
                 DOTween.Kill(targetCard.image.transform);
                 bool success = answer == targetCard.tag;
@@ -337,7 +337,7 @@ namespace BookReader
             {
                 GameObject.Destroy(targetCard.image.gameObject);
             }
-            OnPlayScore(b);
+            OnPlayScore(caught);
         }
 
         private void PlayCardAudio(FallCard targetCard)

@@ -68,9 +68,9 @@ namespace BookReader
         }
 
         //Flip Handler
-        public void DoFlip(bool b = false)
+        public void DoFlip(bool isDisabled = false)
         {
-            if(b) return;
+            if(isDisabled) return;
             //第一次比较耗时处理多余的Click
             disabled = true;
             if(isBack)

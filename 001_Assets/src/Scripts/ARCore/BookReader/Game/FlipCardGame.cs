@@ -178,11 +178,11 @@ namespace BookReader
         }
         
         //Set card disabled
-        private void SetFlipDisabled(bool b)
+        private void SetFlipDisabled(bool disabled)
         {
             foreach (var c in children)
             {
-                (c as FlipCard).SetDisabled(b);
+                (c as FlipCard).SetDisabled(disabled);
             }
         }
 
@@ -211,10 +211,10 @@ namespace BookReader
             {
                 CurCard = FlipCardList[sequenceIndex];
                 sequenceIndex++;
-                string[] arr = CurCard.effect.Split(',');
-                string[] eff1 = arr[0].Split('/');
-                float time = float.Parse(arr[1], CultureInfo.InvariantCulture);
-                Vector3 to = new Vector3(float.Parse(eff1[0], CultureInfo.InvariantCulture),float.Parse(eff1[1], CultureInfo.InvariantCulture),float.Parse(eff1[2], CultureInfo.InvariantCulture));
+                string[] effectParts = CurCard.effect.Split(',');
+                string[] toCoords = effectParts[0].Split('/');
+                float time = float.Parse(effectParts[1], CultureInfo.InvariantCulture);
+                Vector3 to = new Vector3(float.Parse(toCoords[0], CultureInfo.InvariantCulture),float.Parse(toCoords[1], CultureInfo.InvariantCulture),float.Parse(toCoords[2], CultureInfo.InvariantCulture));
                 PlayAudio(cardEfAudio);
                 CurCard.mImage.rectTransform.DOLocalMove(to,time).OnComplete(()=>{
                    GetCardData();

@@ -35,22 +35,22 @@ namespace BookReader
             string[] actionAry = data.Split('|');
             foreach (var item in actionAry)
             {
-                string[] aryx = item.Split(',');
-                string[] iary = new string[aryx.Length-1];
-                for(int i=1;i<aryx.Length;i++)
+                string[] parts = item.Split(',');
+                string[] frameNames = new string[parts.Length-1];
+                for(int i=1;i<parts.Length;i++)
                 {
-                    string img = aryx[i];
+                    string img = parts[i];
                     if(!spriteMap.ContainsKey(img))
                         spriteMap.Add(img,null);
-                    iary[i-1] = img; 
+                    frameNames[i-1] = img; 
                 }
-                ainmMap.Add(aryx[0],iary);
+                ainmMap.Add(parts[0],frameNames);
             }
             foreach (var item in spriteMap)
             {
                 string img = item.Key;
-                ARReadController.Instance.LoadSprite(img,true,(Sprite _spt)=>{
-                    spriteMap[img]=_spt;
+                ARReadController.Instance.LoadSprite(img,true,(Sprite sprite)=>{
+                    spriteMap[img]=sprite;
                 });
             }
             lastStatus = Status.Running;
