@@ -236,10 +236,10 @@ public class CoverView : MonoBehaviour {
 
     private void WWWCallBack(WWW www)
     {             
-        Texture2D bgImage = www.texture as Texture2D;
-        BookIcon.rectTransform.sizeDelta = new Vector2(bgImage.width, bgImage.height);
-        var bg = Sprite.Create(bgImage, new Rect(0f, 0f, bgImage.width, bgImage.height), new Vector2(0.5f, 0.5f));
-        BookIcon.sprite = bg;
+        Texture2D texture = www.texture;
+        BookIcon.rectTransform.sizeDelta = new Vector2(texture.width, texture.height);
+        var sprite = Sprite.Create(texture, new Rect(0f, 0f, texture.width, texture.height), new Vector2(0.5f, 0.5f));
+        BookIcon.sprite = sprite;
         SingletonMonoBehaviour<ImageEffectManager>.Instance.GetImageData(BookIcon, FrameWidth, FrameHeight);
         BGIcon.gameObject.SetActive(true);
         ScaleMethod(BigScaleConfig);
@@ -385,7 +385,7 @@ public class CoverView : MonoBehaviour {
 
     private void WantCallBack(string str)
     {
-        JObject json = (JObject)SingletonMonoBehaviour<MethodManager>.Instance.ToJObject(str);
+        JObject json = SingletonMonoBehaviour<MethodManager>.Instance.ToJObject(str);
         if(json != null)
         {
             SingletonMonoBehaviour<MethodManager>.Instance.OpenErrorInfo(json["msg"].Value<string>());

@@ -76,7 +76,7 @@ public class IOSPopuLateGrid : MonoBehaviour
         int currentID = Ucamera.GetComponent<IOSMainScript>().currentId;
         for (int i = 0; i < CategoryList.Count; i++)
         {
-            GameObject newButton = Instantiate(prefab, transform) as GameObject;
+            GameObject newButton = Instantiate(prefab, transform);
             newButton.transform.GetChild(4).gameObject.SetActive(false);
             newButton.AddComponent<Button>();
             JObject job = JsonConvert.DeserializeObject<JObject>(CategoryList[i].ToString());

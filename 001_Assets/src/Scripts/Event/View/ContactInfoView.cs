@@ -24,7 +24,7 @@ public class ContactInfoView : MonoBehaviour
     private void AboutInfoCallBack(string str)
     {
         Debug.Log("联系方式数据=" + str);
-        JObject json = (JObject)SingletonMonoBehaviour<MethodManager>.Instance.ToJObject(str);
+        JObject json = SingletonMonoBehaviour<MethodManager>.Instance.ToJObject(str);
         if(json != null)
         {
             ContantInfo.text = json["info"]["company_desc"].Value<string>().Replace("\\n", "\n");
