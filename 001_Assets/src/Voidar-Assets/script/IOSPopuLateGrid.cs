@@ -150,8 +150,7 @@ public class IOSPopuLateGrid : MonoBehaviour
         go.GetComponent<Button>().onClick.AddListener(
             delegate () {
                 if(isUnlocked ==0){
-                     string str = "不要着急哦，还没有学到这里呢";
-                   XSOther.StartTTSWithStr(str);
+                   XSOther.StartTTSWithStr("不要着急哦，还没有学到这里呢");
                 }else{
                     Ucamera.GetComponent<IOSMainScript>().getUnlockedResource(id);
                 }

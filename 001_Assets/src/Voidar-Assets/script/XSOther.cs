@@ -165,8 +165,7 @@ public static class XSOther
 
     public static bool IsSpeeking()
     {
-        bool temp = false;
-        return temp;
+        return false;
     }
 
     public static void SetTL(string str)
@@ -216,8 +215,7 @@ public static class XSOther
 
     public static bool IsISR()
     {
-        bool temp = false;
-        return temp;
+        return false;
     }
 
     //beging

@@ -119,8 +119,7 @@ public class FamilyMsgView : MonoBehaviour
             FamilyMsgModel.Instance.MsgDeleteDataList.Clear();
             FamilyMsgModel.Instance.HideTimeIndex.Clear();
 
-            bool ret = DataSourceMgr.Get.DeleteAllCheckedItem();
-            if (ret == false)
+            if (DataSourceMgr.Get.DeleteAllCheckedItem() == false)
             {
                 return;
             }

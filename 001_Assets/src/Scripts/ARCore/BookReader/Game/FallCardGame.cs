@@ -327,8 +327,7 @@ namespace BookReader
                 DragEnable(false);
                 Debug.Log("----------moveNodeBusy  true");
                 ARPagesController.Instance.PlayAudio(success?successAudioSrc:faultAudioSrc,(AudioClip clip)=>{
-                    float length = clip.length;
-                    moveNode.TimeOut(length,()=>{
+                    moveNode.TimeOut(clip.length,()=>{
                         PlayCardAudio(targetCard);
                     });
                 });
@@ -351,8 +350,7 @@ namespace BookReader
             else
             {
                 ARPagesController.Instance.PlayAudio(targetCard.audio,(AudioClip clip)=>{
-                    float length = clip.length;
-                    moveNode.TimeOut(length,()=>{
+                    moveNode.TimeOut(clip.length,()=>{
                         moveNode.SetAction(dragMoving?"move":"stand");
                         moveNodeBusy = false;
                         DragEnable(true);
