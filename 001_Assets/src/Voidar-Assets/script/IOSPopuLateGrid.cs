@@ -76,7 +76,7 @@ public class IOSPopuLateGrid : MonoBehaviour
         int currentID = Ucamera.GetComponent<IOSMainScript>().currentId;
         for (int i = 0; i < CategoryList.Count; i++)
         {
-            GameObject newButton = Instantiate(prefab, transform) as GameObject;
+            GameObject newButton = Instantiate(prefab, transform);
             newButton.transform.GetChild(4).gameObject.SetActive(false);
             newButton.AddComponent<Button>();
             JObject job = JsonConvert.DeserializeObject<JObject>(CategoryList[i].ToString());
@@ -145,13 +145,12 @@ public class IOSPopuLateGrid : MonoBehaviour
         return Path.Combine(Application.persistentDataPath, Path.GetFileName(url));
     }
     
-    void btnEvent(GameObject go, int index, int id, int islock)
+    void btnEvent(GameObject go, int index, int id, int isUnlocked)
     {
         go.GetComponent<Button>().onClick.AddListener(
             delegate () {
-                if(islock ==0){
-                     string str = "不要着急哦，还没有学到这里呢";
-                   XSOther.StartTTSWithStr(str);
+                if(isUnlocked ==0){
+                   XSOther.StartTTSWithStr("不要着急哦，还没有学到这里呢");
                 }else{
                     Ucamera.GetComponent<IOSMainScript>().getUnlockedResource(id);
                 }

@@ -119,8 +119,7 @@ public class FamilyMsgView : MonoBehaviour
             FamilyMsgModel.Instance.MsgDeleteDataList.Clear();
             FamilyMsgModel.Instance.HideTimeIndex.Clear();
 
-            bool ret = DataSourceMgr.Get.DeleteAllCheckedItem();
-            if (ret == false)
+            if (DataSourceMgr.Get.DeleteAllCheckedItem() == false)
             {
                 return;
             }
@@ -183,8 +182,8 @@ public class FamilyMsgView : MonoBehaviour
     private void OnClickReturn()
     {
         Singleton<PanelManager>.Instance.ClosePanel((int)PanelDefine.FamilyMsgView);
-        FamilySetView FSV = ResManager.GetInstance().GetCompentForID<FamilySetView>((int)ViewDefine.FamilySetView);
-        FSV.UpdatePointState();
+        FamilySetView familySetView = ResManager.GetInstance().GetCompentForID<FamilySetView>((int)ViewDefine.FamilySetView);
+        familySetView.UpdatePointState();
     }
 
     #region 右上角菜单
@@ -221,10 +220,10 @@ public class FamilyMsgView : MonoBehaviour
         for (int i = 0; i < ContentObj.transform.childCount; i++)
         {
             Transform trans = ContentObj.transform.GetChild(i);
-            FamilyMsgItem mfi = trans.GetComponent<FamilyMsgItem>();
-            if (mfi != null)
+            FamilyMsgItem msgItem = trans.GetComponent<FamilyMsgItem>();
+            if (msgItem != null)
             {
-                mfi.HideSelect();
+                msgItem.HideSelect();
             }
         }
         TitleUI.SetActive(false);
@@ -244,10 +243,10 @@ public class FamilyMsgView : MonoBehaviour
         for (int i = 0; i < ContentObj.transform.childCount; i++)
         {
             Transform trans = ContentObj.transform.GetChild(i);
-            FamilyMsgItem mfi = trans.GetComponent<FamilyMsgItem>();
-            if (mfi != null)
+            FamilyMsgItem msgItem = trans.GetComponent<FamilyMsgItem>();
+            if (msgItem != null)
             {
-                mfi.ShowSelect();
+                msgItem.ShowSelect();
             }
 
             
@@ -262,10 +261,10 @@ public class FamilyMsgView : MonoBehaviour
         for (int i = 0; i < ContentObj.transform.childCount; i++)
         {
             Transform trans = ContentObj.transform.GetChild(i);
-            FamilyMsgItem mfi = trans.GetComponent<FamilyMsgItem>();
-            if(mfi != null)
+            FamilyMsgItem msgItem = trans.GetComponent<FamilyMsgItem>();
+            if(msgItem != null)
             {
-                mfi.ShowSelectAll();
+                msgItem.ShowSelectAll();
             }
             
         }
@@ -291,10 +290,10 @@ public class FamilyMsgView : MonoBehaviour
         for (int i = 0; i < ContentObj.transform.childCount; i++)
         {
             Transform trans = ContentObj.transform.GetChild(i);
-            FamilyMsgItem mfi = trans.GetComponent<FamilyMsgItem>();
-            if(mfi != null)
+            FamilyMsgItem msgItem = trans.GetComponent<FamilyMsgItem>();
+            if(msgItem != null)
             {
-                mfi.CancelSelectAll();
+                msgItem.CancelSelectAll();
             }
 
         }
