@@ -86,15 +86,15 @@ public class LoginController : Singleton<LoginController>
 		Debug.Log("LoginController LoginTokenCache");
 		PlayerPrefs.SetString("access_token", access_token);
 		PlayerPrefs.SetString("refresh_token", refresh_token);
-		int accessExpiresIn = int.Parse(access_token_expires);
-		int refreshExpiresIn = int.Parse(refresh_token_expires);
-		PlayerPrefs.SetInt("access_token_expires", accessExpiresIn);
-		PlayerPrefs.SetInt("refresh_token_expires", refreshExpiresIn);
+		int num = int.Parse(access_token_expires);
+		int num2 = int.Parse(refresh_token_expires);
+		PlayerPrefs.SetInt("access_token_expires", num);
+		PlayerPrefs.SetInt("refresh_token_expires", num2);
 		long sysTime = MethodManager.Instance.GetSysTime();
 		PlayerPrefs.SetString("reToken_time", sysTime + string.Empty);
 		PlayerPrefs.SetString("token_time", sysTime + string.Empty);
 		GlobalVars.AUTH_TOKEN = access_token;
-		GlobalVars.TOKEN_TIMEOUT = accessExpiresIn - this.tokenLimitTime;
+		GlobalVars.TOKEN_TIMEOUT = (float)(num - this.tokenLimitTime);
 	}
 	private void LoginSuccess(string token)
 	{
@@ -140,21 +140,21 @@ public class LoginController : Singleton<LoginController>
 		Newtonsoft.Json.Linq.JObject jObject = MethodManager.Instance.ToJObject(jsonStr, new Action<int, string>(this.WWWErrorHandler));
 		if (jObject != null)
 		{
-			string accessToken = jObject["access_token"].Value<string>();
-			int expiresIn = jObject["expires_in"].Value<int>();
-			PlayerPrefs.SetString("access_token", accessToken);
-			PlayerPrefs.SetInt("access_token_expires", expiresIn);
+			string text = jObject["access_token"].Value<string>();
+			int num = jObject["expires_in"].Value<int>();
+			PlayerPrefs.SetString("access_token", text);
+			PlayerPrefs.SetInt("access_token_expires", num);
 			long sysTime = MethodManager.Instance.GetSysTime();
 			PlayerPrefs.SetString("token_time", sysTime + string.Empty);
-			GlobalVars.AUTH_TOKEN = accessToken;
-			GlobalVars.TOKEN_TIMEOUT = expiresIn - this.tokenLimitTime;
+			GlobalVars.AUTH_TOKEN = text;
+			GlobalVars.TOKEN_TIMEOUT = (float)(num - this.tokenLimitTime);
 			if (isLogin)
 			{
 				this.GetInitUserInfo();
 			}
 			else
 			{
-				WebPageController.Instance.EvaluateJavaScript("refreshToken(\"" + accessToken + "\")");
+				WebPageController.Instance.EvaluateJavaScript("refreshToken(\"" + text + "\")");
 			}
 		}
 		else
@@ -197,37 +197,37 @@ public class LoginController : Singleton<LoginController>
 			}
 			else
 			{
-				int refreshTokenExpires = PlayerPrefs.GetInt("refresh_token_expires");
-				string refreshToken = PlayerPrefs.GetString("refresh_token");
-				int accessTokenExpires = PlayerPrefs.GetInt("access_token_expires");
-				long savedTime = long.Parse(PlayerPrefs.GetString("reToken_time"));
-				string accessToken = PlayerPrefs.GetString("access_token");
-				GlobalVars.AUTH_TOKEN = accessToken;
+				int @int = PlayerPrefs.GetInt("refresh_token_expires");
+				string @string = PlayerPrefs.GetString("refresh_token");
+				int int2 = PlayerPrefs.GetInt("access_token_expires");
+				long num = long.Parse(PlayerPrefs.GetString("reToken_time"));
+				string string2 = PlayerPrefs.GetString("access_token");
+				GlobalVars.AUTH_TOKEN = string2;
 				Debug.Log(string.Concat(new object[]
 				{
 					"CheckToken access_token_expires=",
-					accessTokenExpires,
+					int2,
 					" refresh_token_expires=",
-					refreshTokenExpires
+					@int
 				}));
 				long sysTime = MethodManager.Instance.GetSysTime();
-				long elapsed = sysTime - savedTime;
-				if (refreshTokenExpires - elapsed <= 86400L)
+				long num2 = sysTime - num;
+				if ((long)@int - num2 <= 86400L)
 				{
 					this.LoginState = LoginStateEnum.RELOGIN;
 				}
 				else
 				{
-					savedTime = long.Parse(PlayerPrefs.GetString("token_time"));
+					num = long.Parse(PlayerPrefs.GetString("token_time"));
 					sysTime = MethodManager.Instance.GetSysTime();
-					elapsed = sysTime - savedTime;
-					GlobalVars.TOKEN_TIMEOUT = (float)accessTokenExpires - this.tokenLimitTime - elapsed;
+					num2 = sysTime - num;
+					GlobalVars.TOKEN_TIMEOUT = (float)int2 - (float)this.tokenLimitTime - (float)num2;
 					if (GlobalVars.TOKEN_TIMEOUT <= 0f)
 					{
 						this.LoginState = LoginStateEnum.WAITING;
 						this.RefreshToken(true);
 					}
-					else if (!string.IsNullOrEmpty(accessToken))
+					else if (!string.IsNullOrEmpty(string2))
 					{
 						this.LoginState = LoginStateEnum.WAITING;
 						WWWManager.Instance.Post(GlobalVars.CHECKTOKEN, new NameValueCollection
