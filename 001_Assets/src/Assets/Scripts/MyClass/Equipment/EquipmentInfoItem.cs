@@ -4,7 +4,7 @@ using UnityEngine.Events;
 using DG.Tweening;
 using Newtonsoft.Json.Linq;
 
-public class EquipenmtInfoItem : UILoopGridItem {
+public class EquipmentInfoItem : UILoopGridItem {
 
     Image Icon;
     Button button;

@@ -59,7 +59,7 @@ public class EquipmentInfoModel : Singleton<EquipmentInfoModel> {
             return;
         }
         List<string> worn = GetChangePropData();
-        foreach (EquipenmtInfoItem item in EquView.GetComponentsInChildren<EquipenmtInfoItem>()) {
+        foreach (EquipmentInfoItem item in EquView.GetComponentsInChildren<EquipmentInfoItem>()) {
             if (item.State != null) {
                 item.State.SetActive(worn.Contains(item.GoodsId));
             }

@@ -4,7 +4,7 @@ using UnityEngine.UI;
 
 /// <summary>
 /// Panel 17 ("UI_EquipmentShow"): the child's wardrobe. The props the user owns (GETUSERPACK) on an equipment and a
-/// pet tab, worn ones marked; a tap tries one on the avatar (EquipenmtInfoItem) and the new dress is sent.
+/// pet tab, worn ones marked; a tap tries one on the avatar (EquipmentInfoItem) and the new dress is sent.
 /// </summary>
 public class EquipmentShowView : MonoBehaviour {
 
