@@ -58,7 +58,7 @@ public class MainScoreResult : MonoBehaviour {
     private Vector3 arrowImagePos;
     private Vector3 lockedItemPos;
 
-    private VoiceView vocieView;
+    private VoiceView voiceView;
     private AndroidJavaClass asrClass;
 
     private Vector3 chackPos;

@@ -36,7 +36,7 @@ public class IOSMainScript : MonoBehaviour
     public GameObject duihuaFram1;
     public GameObject duihuaFram2;
 
-    private VoiceView vocieView;
+    private VoiceView voiceView;
 
     public Animation _animation;
 
@@ -71,7 +71,7 @@ public class IOSMainScript : MonoBehaviour
     void Start()
     {
 
-        vocieView = null;
+        voiceView = null;
         DuihuauJson = string.Empty;
         Gendu = string.Empty;
         KantuShuohua = string.Empty;
@@ -619,8 +619,8 @@ public class IOSMainScript : MonoBehaviour
         XSOther.GetTTSAudioPermission();
         closeScore();
         Singleton<PanelManager>.Instance.OpenPanel((int)WindowID.VOICE_VIEW, false, false, false);
-        vocieView = ResManager.GetInstance().GetCompentForID<VoiceView>((int)WindowID.VOICE_VIEW);
-        vocieView.StartRecord();
+        voiceView = ResManager.GetInstance().GetCompentForID<VoiceView>((int)WindowID.VOICE_VIEW);
+        voiceView.StartRecord();
         _animation.Play("Listen");
 
         if (currentCategoryType == "1")
@@ -656,7 +656,7 @@ public class IOSMainScript : MonoBehaviour
         {
             float scoreFloat = Convert.ToSingle(score);
 
-            vocieView.ShowScore(scoreFloat, scoreCallBack);
+            voiceView.ShowScore(scoreFloat, scoreCallBack);
         }
     }
     void scoreCallBack(int score)
@@ -714,27 +714,27 @@ public class IOSMainScript : MonoBehaviour
 
     public void stopRecord()
     {
-        vocieView.StopRecord();
+        voiceView.StopRecord();
     }
 
     public void closeScore()
     {
-        if (vocieView == null)
+        if (voiceView == null)
         {
             return;
         }
 
-        vocieView.End();
+        voiceView.End();
     }
 
     public void closeNow()
     {
-        if (vocieView == null)
+        if (voiceView == null)
         {
             return;
         }
 
-        vocieView.EndNow();
+        voiceView.EndNow();
     }
 
     public string getScoreJson()

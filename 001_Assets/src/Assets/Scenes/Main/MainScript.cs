@@ -65,7 +65,7 @@ public class MainScript : MonoBehaviour
 
     public Text genduText;
 
-    VoiceView vocieView;
+    VoiceView voiceView;
 
     public int currentCategoryIndex;   //当前知识卡ID
 
@@ -113,7 +113,7 @@ public class MainScript : MonoBehaviour
     void Start()
     {
 
-        vocieView = null;
+        voiceView = null;
         DuihuauJson = string.Empty;
         Gendu = string.Empty;
         downing.gameObject.SetActive(false);
@@ -285,37 +285,37 @@ public class MainScript : MonoBehaviour
     {
         closeScore();
         Singleton<PanelManager>.Instance.OpenPanel((int)ModuleID.VoiceUI, false, false, false);
-        vocieView = ResManager.GetInstance().GetCompentForID<VoiceView>((int)ModuleID.VoiceUI);
-        vocieView.StartRecord();
+        voiceView = ResManager.GetInstance().GetCompentForID<VoiceView>((int)ModuleID.VoiceUI);
+        voiceView.StartRecord();
 
     }
 
     public void showScore(string score)
     {
-        vocieView.ShowScore(Convert.ToSingle(score), scoreCallBack);
+        voiceView.ShowScore(Convert.ToSingle(score), scoreCallBack);
     }
 
     public void stopRecord()
     {
-        vocieView.StopRecord();
+        voiceView.StopRecord();
     }
 
     public void closeScore()
     {
-        if (vocieView == null)
+        if (voiceView == null)
         {
             return;
         }
-        vocieView.End();
+        voiceView.End();
     }
 
     public void closeNow()
     {
-        if (vocieView == null)
+        if (voiceView == null)
         {
             return;
         }
-        vocieView.EndNow();
+        voiceView.EndNow();
     }
 
     private void scoreCallBack(int score)

@@ -36,7 +36,7 @@ public class IOSMainScoreResult : MonoBehaviour
     public GameObject Type;
     public int CategoryType = 0;
 
-    VoiceView vocieView;
+    VoiceView voiceView;
 
     Vector3 chackPos;
     Vector3 unlockItemPos;
