@@ -277,7 +277,7 @@ public class ReadTreeView : MonoBehaviour
     private void OnClickReturn()
     {
         Singleton<UserDataManageModel>.Instance.ReadTree_UserData1();
-        Singleton<PanelManager>.Instance.ClosePanel((int)PanelType.ReadTreeUI);
+        Singleton<PanelManager>.Instance.ClosePanel(PanelType.ReadTreeUI);
         SingletonMonoBehaviour<MethodManager>.Instance.MainCameraState(true, false);
         MainView mainView = ResManager.GetInstance().GetCompentForID<MainView>((int)ModuleID.LoadMainUI);
         mainView.OpenCloudAI();

@@ -34,7 +34,7 @@ public class RecommendView : MonoBehaviour
         {
             if (Singleton<MapModel>.Instance.IsLevelEntermMap)
             {
-                Singleton<PanelManager>.Instance.ClosePanel((int)PanelType.RecommendPanel);
+                Singleton<PanelManager>.Instance.ClosePanel(PanelType.RecommendPanel);
             }
             else
             {
@@ -44,7 +44,7 @@ public class RecommendView : MonoBehaviour
         else
         {
             Singleton<MapModel>.Instance.IsClickEnterRecommon = false;
-            Singleton<PanelManager>.Instance.ClosePanel((int)PanelType.RecommendPanel);
+            Singleton<PanelManager>.Instance.ClosePanel(PanelType.RecommendPanel);
         }
     }
 
