@@ -77,7 +77,7 @@ public class StageProcessView : MonoBehaviour
     /// </summary>
     public void UpdateStageProgress(int stage, BookReader.BookMenu.Progress progress)
     {
-        float p = (float)progress.current / (float)progress.count;
+        float p = (float)progress.current / progress.count;
         this.Stage = stage;
         this.Process = p;
         this.Cur = progress.current.ToString();

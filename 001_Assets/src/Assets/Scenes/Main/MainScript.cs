@@ -204,7 +204,7 @@ public class MainScript : MonoBehaviour
 	//展示下载进度
     void client_DownloadProgressChanged(object sender, DownloadProgressChangedEventArgs e)
     {
-        downloadProgress = (float)e.BytesReceived / (float)e.TotalBytesToReceive;
+        downloadProgress = (float)e.BytesReceived / e.TotalBytesToReceive;
 
         Debug.Log("downloadProgress == " + downloadProgress * 100);
 

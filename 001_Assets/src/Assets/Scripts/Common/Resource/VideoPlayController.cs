@@ -28,6 +28,6 @@ public class VideoPlayController : MonoBehaviour
         texture.Resize(vPlayer.videoWidth, vPlayer.videoHeight);
          targetImage.texture = texture;
         targetImage.enabled = true;
-        GetComponent<AspectRatioFitter>().aspectRatio = (float)vPlayer.videoWidth/ (float)vPlayer.videoHeight;
+        GetComponent<AspectRatioFitter>().aspectRatio = (float)vPlayer.videoWidth/ vPlayer.videoHeight;
     }
 }

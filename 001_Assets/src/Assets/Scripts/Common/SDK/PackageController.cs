@@ -277,7 +277,7 @@ public class PackageController : MonoBehaviour
     {
         if (downloadPackage.zipFileSize == 0)
             downloadPackage.zipFileSize = e.TotalBytesToReceive;
-        downloadPackage.downloadProgress = (float)e.BytesReceived / (float)e.TotalBytesToReceive;
+        downloadPackage.downloadProgress = (float)e.BytesReceived / e.TotalBytesToReceive;
     }
 
     private void client_DownloadFileCompleted(object sender, AsyncCompletedEventArgs e)
@@ -304,7 +304,7 @@ public class PackageController : MonoBehaviour
             {
                 FileManager.ExtractZip(fileDest, targetPath, false, (fileSize) =>
                 {
-                    downloadPackage.unzipProgress = (float)fileSize / (float)downloadPackage.zipFileSize;
+                    downloadPackage.unzipProgress = (float)fileSize / downloadPackage.zipFileSize;
                     if (downloadPackage.unzipProgress > 1) downloadPackage.unzipProgress = 1;
                     packageSize = fileSize;
                 });
@@ -313,7 +313,7 @@ public class PackageController : MonoBehaviour
                 BookObject book = new BookObject(downloadPackage.bookID);
                 FileManager.ConvertMarkers(book.pageImagesList, targetPath, (markerIndex, markerSize) =>
                 {
-                    downloadPackage.convertProgress = (float)markerIndex / (float)markerSize;
+                    downloadPackage.convertProgress = (float)markerIndex / markerSize;
                 });
                 CacheManager.CacheBookPackage(downloadPackage.bookID, downloadPackage.bookName, book.cover, book.feature, downloadPackage.version, packageSize);
                 packageBookID = downloadPackage.bookID;
