@@ -59,8 +59,7 @@ public static class XSOther
 
     public static bool IsSpeeking()
     {
-        bool temp = false;
-        return temp;
+        return false;
     }
 
     public static void SetTL(string str)
