@@ -8,7 +8,7 @@ public class MapLevelStarItem : MonoBehaviour {
 	Image StateImage;
 	bool IsInit=false;
 	int Index=0;
-	string AudioClip;
+	string audioPath;
     string effectConfig = "S,3/3/3,0.2|S,1/1/1,0.2";
 	void Init(){
         if (!IsInit)
@@ -21,8 +21,8 @@ public class MapLevelStarItem : MonoBehaviour {
         Init();
 		Index=index;
         View = view;
-        AudioClip= "Audio/Star" + (index + 1).ToString();
-		AudioManager.Instance.LocalAudioCallBack(AudioClip,AudioEnd);
+        audioPath= "Audio/Star" + (index + 1).ToString();
+		AudioManager.Instance.LocalAudioCallBack(audioPath,AudioEnd);
 		StateImage.rectTransform.localScale=Vector3.one;
 		StateImage.gameObject.SetActive(true);
         ImageEffectManager.Instance.GetImage(StateImage);
