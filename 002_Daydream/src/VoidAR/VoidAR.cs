@@ -376,7 +376,7 @@ public class VoidAR
         String recStr = System.Text.Encoding.UTF8.GetString(shapeImagsStr);
         char[] sep = { ',' };
         String[] strList = recStr.Split(sep);
-        char[] serp1 = {'|'};
+        char[] markSep = {'|'};
 
         if (matchingCameraType == -1)
         {
@@ -405,18 +405,18 @@ public class VoidAR
                 sign = 1;
             backGround.transform.localRotation = Quaternion.Euler(new Vector3(0, 0, 90 * sign));
 
-            Quaternion xxxq = new Quaternion();
+            Quaternion bgRotation = new Quaternion();
 
             if (matchingCameraType == 0)
             {
-                xxxq.eulerAngles = new Vector3(0, 0, 90 * sign);
+                bgRotation.eulerAngles = new Vector3(0, 0, 90 * sign);
             }
             else
             {
-                xxxq.eulerAngles = new Vector3(0, 0, -90 * sign);
+                bgRotation.eulerAngles = new Vector3(0, 0, -90 * sign);
             }
 
-            BGM = Matrix4x4.TRS(new Vector3(0, 0, 0), xxxq, new Vector3(1, 1, 1));
+            BGM = Matrix4x4.TRS(new Vector3(0, 0, 0), bgRotation, new Vector3(1, 1, 1));
         }
         else
         {
@@ -428,9 +428,9 @@ public class VoidAR
             {
                 backGround.transform.localScale = new Vector3(-bgscale.x, -bgscale.y, 1);
 
-                Quaternion xxxq = new Quaternion();
-                xxxq.eulerAngles = new Vector3(0, 0, -180);
-                BGM = Matrix4x4.TRS(new Vector3(0, 0, 0), xxxq, new Vector3(1, 1, 1));
+                Quaternion bgRotation = new Quaternion();
+                bgRotation.eulerAngles = new Vector3(0, 0, -180);
+                BGM = Matrix4x4.TRS(new Vector3(0, 0, 0), bgRotation, new Vector3(1, 1, 1));
             }
 
             backGround.transform.localRotation = Quaternion.Euler(new Vector3(0, 0, 0));
@@ -456,8 +456,7 @@ public class VoidAR
 				Matrix4x4 camera_mat1 = BGM * BGT * _CM  * BGA;
 				camera_mat1 = camera_mat1.inverse;
 				
-				Vector3 po = VoidARUtils.GetPosition (camera_mat1);
-				Camera.main.transform.position = po;
+				Camera.main.transform.position = VoidARUtils.GetPosition (camera_mat1);
 				Camera.main.transform.rotation = VoidARUtils.GetRotation(camera_mat1);		        	
 				Camera.main.transform.localScale = VoidARUtils.GetScale(camera_mat1);
 					
@@ -489,7 +488,7 @@ public class VoidAR
                 BGA = Matrix4x4.TRS(new Vector3(0, 0, 0), xq, new Vector3(1, 1, -1));
             }
 
-			bool index0 = false;
+			bool firstMarkerPlaced = false;
 			Matrix4x4 modelViewMat = Matrix4x4.identity;
 			
 			
@@ -505,7 +504,7 @@ public class VoidAR
 		        VoidARUtils.getMatrix(j, vmMatrixData, ref _CM);
 				foreach( var k in mMarkers)
 				{
-					String[] results = strList[j].Split(serp1);
+					String[] results = strList[j].Split(markSep);
                 	if (results.Length >= 2)
 	                {
                     	String markName = results[0];
@@ -520,14 +519,13 @@ public class VoidAR
 	                        k.Value.find = true;					
 						if(k.Value.gameObject != null)
 						{
-							if(!index0)
+							if(!firstMarkerPlaced)
 							{
-								index0 = true;
+								firstMarkerPlaced = true;
 								_CM = BGM * BGT * _CM * BGA;
 								modelViewMat = _CM;
 								Matrix4x4 cameraMatrix = _CM.inverse;
-								Vector3 po = VoidARUtils.GetPosition(cameraMatrix);
-								Camera.main.transform.position = po;
+								Camera.main.transform.position = VoidARUtils.GetPosition(cameraMatrix);
 								Camera.main.transform.rotation = VoidARUtils.GetRotation(cameraMatrix);
 	                        
 								
@@ -538,34 +536,33 @@ public class VoidAR
 							{
 								_CM = BGM * BGT * _CM * BGA;
 								_CM = modelViewMat.inverse * _CM ;
-								Vector3 po = VoidARUtils.GetPosition(_CM);
-								k.Value.gameObject.transform.localPosition = po;
+								k.Value.gameObject.transform.localPosition = VoidARUtils.GetPosition(_CM);
 								k.Value.gameObject.transform.localRotation = VoidARUtils.GetRotation(_CM);
 							}
 							
 							
                         	
-	                        float lgtxxx = 1;
-	                        float lgt3_xxx = 1;
-	                        float lgt3_ttz = 1;
+	                        float markerScaleX = 1;
+	                        float markerScaleY = 1;
+	                        float markerScaleZ = 1;
 
 	                        if (isFrontCamera)
 	                        {
 	                                if (matchingCameraType == 0 || matchingCameraType == 2)
 	                                {
-	                                    lgt3_ttz *= -1;
+	                                    markerScaleZ *= -1;
 	                                }
 	                                else
 	                                {
-	                                    lgt3_ttz *= -1;
+	                                    markerScaleZ *= -1;
 	                                }
 	                        }
 	                        if (isCameraMirror)
 	                        {
-	                            lgtxxx *= -1;
+	                            markerScaleX *= -1;
 	                        }
 							
-							k.Value.gameObject.transform.localScale = new Vector3(lgtxxx, lgt3_xxx, lgt3_ttz);
+							k.Value.gameObject.transform.localScale = new Vector3(markerScaleX, markerScaleY, markerScaleZ);
 							
 						}
 	                        break;
@@ -580,23 +577,23 @@ public class VoidAR
 			}
         }
 		{ // Camera.main.transform.localScale。
-			float tttxxx = 1;
-			float xxx3xxx = 1;
-			float xxx3ttt = 1;
+			float cameraScaleX = 1;
+			float cameraScaleY = 1;
+			float cameraScaleZ = 1;
 			
             if (isFrontCamera)
             { 
             		if (matchingCameraType == 0 || matchingCameraType == 2)
 	                {
-	                    tttxxx *= -1;
+	                    cameraScaleX *= -1;
 	                }
 	                else
 	                {
-	                    tttxxx *= -1;
+	                    cameraScaleX *= -1;
 	                }
             }
 			
-			Camera.main.transform.localScale = new Vector3(tttxxx, xxx3xxx, xxx3ttt);
+			Camera.main.transform.localScale = new Vector3(cameraScaleX, cameraScaleY, cameraScaleZ);
 		}
     }
 	
@@ -620,13 +617,13 @@ public class VoidAR
 			name = System.Text.Encoding.UTF8.GetString(targetNameBuf);
         	matadata = System.Text.Encoding.UTF8.GetString(targetMetadataBuf);
 		
-			String[] uuu = url.Split(separator);
-			String[] uuu1 = name.Split(separator);
-			String[] uuu2 = matadata.Split(separator);
+			String[] urlParts = url.Split(separator);
+			String[] nameParts = name.Split(separator);
+			String[] metadataParts = matadata.Split(separator);
 
-			url = uuu[0];
-			name = uuu1[0];
-			matadata = uuu2[0];
+			url = urlParts[0];
+			name = nameParts[0];
+			matadata = metadataParts[0];
 		}
         return imageData;
     }
