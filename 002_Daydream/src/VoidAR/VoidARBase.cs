@@ -136,22 +136,22 @@ public class VoidARBase : VoidAREventBehaviour
                 Debug.LogError("MarkerlessNode error");
                 return;
             }
-            currTracking = (ITricking)markerlessParent.GetComponent(typeof(ITricking));
+            currTracking = (ITracking)markerlessParent.GetComponent(typeof(ITracking));
         }
 		isARRunning = true;
 		isInit = true;
     }
 
-    public void EnableAR(bool b)
+    public void EnableAR(bool enable)
     {
         if (!isInit)
             return;
 
-        if (isARRunning != b)
+        if (isARRunning != enable)
         {
-            isARRunning = b;
+            isARRunning = enable;
 
-            if (b)
+            if (enable)
             {
                 int opened = 0;
                 VoidAR.GetInstance().OpenCamera(CameraIndex, ref opened);
@@ -209,7 +209,7 @@ public class VoidARBase : VoidAREventBehaviour
 	
 	private int lastTrackingState = -1;
 	
-	private ITricking currTracking;
+	private ITracking currTracking;
 	
 	public void UpdateTracking(int stateCode)
 	{

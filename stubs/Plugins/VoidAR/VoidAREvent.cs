@@ -1,4 +1,4 @@
-// Stand-in of the VoidAR SDK's events (VoidAREvent, VoidAREventBehaviour, ITricking): named events dispatched to listeners.
+// Stand-in of the VoidAR SDK's events (VoidAREvent, VoidAREventBehaviour, ITracking): named events dispatched to listeners.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -43,7 +43,7 @@ public class VoidAREventBehaviour : MonoBehaviour
 }
 
 /// <summary>What a markerless node implements to hear the tracking state.</summary>
-public interface ITricking
+public interface ITracking
 {
     void SetActive(bool active);
     void UpdateTracking(int stateCode);
