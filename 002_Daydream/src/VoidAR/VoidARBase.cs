@@ -235,7 +235,7 @@ public class VoidARBase : VoidAREventBehaviour
 	{
 		if(markerType == EMarkerType.Markerless && markerlessParent != null)
 		{
-			markerlessParent.transform.localPosition = (Vector3)newPos;
+			markerlessParent.transform.localPosition = newPos;
     	    markerlessParent.transform.eulerAngles = new Vector3(0, 0, 0 );
 		}
     }
