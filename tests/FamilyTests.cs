@@ -422,6 +422,10 @@ public class FamilyTests {
         TestApp.RunUntil(() => Rows(62).Count == 3);
         Assert.Equal("2", TestApp.Seen(GlobalVars.GETACCOUNTDETAILURL).Fields["page_no"]);
         Assert.Equal("Top-up 3", Row(Rows(62)[2], "Title"));
+        Reply(GlobalVars.GETACCOUNTDETAILURL, new[] { record(4) });      // the list still shows its last row: page 3
+        EngineHost.Drag(Child(62, "ScrollView_TopToBottom"), new Vector2(0, 300));
+        TestApp.RunUntil(() => Rows(62).Count == 4);
+        Assert.Equal("3", TestApp.Seen(GlobalVars.GETACCOUNTDETAILURL).Fields["page_no"]);
         Tap(62, "TitleBG/Return");
         Assert.Null(Panel(62));
         Assert.True(Shown(54));

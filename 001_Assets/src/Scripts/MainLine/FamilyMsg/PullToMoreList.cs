@@ -103,7 +103,7 @@ namespace SuperScrollView
         public void OnEndDrag(PointerEventData eventData)
         {
             if (eventData.position.y - eventData.pressPosition.y < LoadMorePull || !IsGetData
-                || mLoopListView.GetShownItemByItemIndex(mLoopListView.ItemTotalCount - 1) == null) {
+                || mLoopListView.GetShownItemByItemIndex(DataCount - 1) == null) {
                 return;
             }
             mLoadingMore = true;
